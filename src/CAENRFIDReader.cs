@@ -1,0 +1,1574 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.IO.Ports;
+using System.Threading;
+
+
+namespace com.renvolor.RFIDLibrary
+{
+    /// <summary>
+    /// Enumerating error source
+    /// 
+    /// </summary>
+    public enum CAENRFIDErrorSource
+    {
+        OUTBOUND = 0,
+        INBOUND,
+        LIBRARY
+    };
+
+    /// <summary>
+    /// Enumerating supported RF configuration parameters bitrate
+    /// 
+    /// </summary>
+    public enum CAENRFIDBitRate 
+    { 
+        TX10RX40,
+        TX40RX40,
+        TX40RX160,
+        DSB_ASK_FM0_TX10RX40,
+        DSB_ASK_FM0_TX40RX40,
+        DSB_ASK_FM0_TX40RX160,
+        DSB_ASK_FM0_TX160RX400,
+        DSB_ASK_M2_TX40RX160,
+        PR_ASK_M4_TX40RX250,
+        PR_ASK_M4_TX40RX300,
+        PR_ASK_M2_TX40RX250,
+        DSB_ASK_M4_TX40RX256,
+        PR_ASK_M4_TX40RX320,
+        PR_ASK_FM0_TX40RX640,
+        PR_ASK_M4_TX80RX320,
+        PR_ASK_M4_TX40RX256,
+        DSB_ASK_M8_TX40RX256,
+        PR_ASK_M2_TX133RX640,
+        PR_ASK_M2_TX50RX320,
+        PR_ASK_M4_TX50RX320,
+        PR_ASK_M4_TX50RX250,
+        PR_ASK_FM0_TX133RX640,
+        PR_ASK_M2_TX66RX320,
+        PR_ASK_M8_TX50RX160,
+        PR_ASK_M4_TX133RX640,
+        DSB_ASK_FM0_TX160RX640,
+        DSB_ASK_M2_TX160RX640,
+        PR_ASK_FM0_TX66RX426,
+        IPX_PPM_RX256
+    };
+
+
+    /// <summary>
+    /// Enumerating supported protocol
+    /// 
+    /// </summary>
+    public enum CAENRFIDProtocol 
+    { 
+        CAENRFID_ISO18000_6B,
+        CAENRFID_EPC119, 
+        CAENRFID_EPC_C1G1, 
+        CAENRFID_EPC_C1G2, 
+        CAENRFID_KEEP_ALIVE, 
+        CAENRFID_MULTYPROTOCOL,
+        CAENRFID_BARCODE
+    };
+
+    /// <summary>
+    /// Enumerating reader event modes
+    /// </summary>
+    public enum CAENRFIDReaderEventMode
+    {
+        EVENT_MODE_DISABLED = 0,
+        ANTENNA_ERROR = 0x0400,
+        FRAME_ERROR = 0x0800,
+        EMPTY_FRAME = 0x1000,
+        INTERNAL_ERROR = 0x0040
+    };
+
+    public enum CAENRFIDReadPointStatus
+    {
+        STATUS_GOOD = 0,
+        STATUS_POOR = 1,
+        STATUS_BAD  = 2
+    };
+
+    public enum CAENRFIDMatchingParams
+    {
+        MATCHING_LOAD = 14,
+        MATCHING_WORKING_FREQ = 54
+    };
+   
+    public partial class CAENRFIDReader : IDisposable
+    {
+       /// <summary>
+        /// Configure the RF bit rate of the reader
+        /// 
+        /// </summary>
+        public void SetBitRate(CAENRFIDBitRate BitRate) 
+        {
+
+            // Every packet starts at the 10-byte header; each Add call returns the bytes it
+            // appended, and the sum is written back as the total length before sending.
+            const short HEADER_SIZE = 10;
+
+            short packetLength = HEADER_SIZE;
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+            short packetID;
+            // Values with no match below keep the default of 1. The older unnamed rates share wire
+            // codes 1 to 3 with their DSB_ASK_FM0 twins, and wire code 9 is never used.
+            short _bitRate = 1; //TX10RX40--
+
+            if (BitRate == CAENRFIDBitRate.TX10RX40) 
+                _bitRate = 1;
+            if (BitRate == CAENRFIDBitRate.TX40RX40) 
+                _bitRate = 2;
+            if (BitRate == CAENRFIDBitRate.TX40RX160) 
+                _bitRate = 3;
+
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_FM0_TX10RX40)
+                _bitRate = 1;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_FM0_TX40RX40)
+                _bitRate = 2;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_FM0_TX40RX160)
+                _bitRate = 3;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_FM0_TX160RX400)
+                _bitRate = 4;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_M2_TX40RX160)
+                _bitRate = 5;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX40RX250)
+                _bitRate = 6;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX40RX300)
+                _bitRate = 7;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M2_TX40RX250)
+                _bitRate = 8;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_M4_TX40RX256)
+                _bitRate = 10;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX40RX320)
+                _bitRate = 11;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_FM0_TX40RX640)
+                _bitRate = 12;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX80RX320)
+                _bitRate = 13;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX40RX256)
+                _bitRate = 14;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_M8_TX40RX256)
+                _bitRate = 15;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M2_TX133RX640)
+                _bitRate = 16;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M2_TX50RX320)
+                _bitRate = 17;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX50RX320)
+                _bitRate = 18;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX50RX250)
+                _bitRate = 19;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_FM0_TX133RX640)
+                _bitRate = 20;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M2_TX66RX320)
+                _bitRate = 21;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M8_TX50RX160)
+                _bitRate = 22;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_M4_TX133RX640)
+                _bitRate = 23;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_FM0_TX160RX640)
+                _bitRate = 24;
+            if (BitRate == CAENRFIDBitRate.DSB_ASK_M2_TX160RX640)
+                _bitRate = 25;
+            if (BitRate == CAENRFIDBitRate.PR_ASK_FM0_TX66RX426)
+                _bitRate = 26;
+            if (BitRate == CAENRFIDBitRate.IPX_PPM_RX256)
+                _bitRate = 27;
+           
+            //@ Write SETRFPROFILE Command
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x0072);
+            packetLength += commbuf.AddShortAVP(81, _bitRate);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k358]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k359]");
+            }
+
+            // Each reply must carry this request's packet ID and the same command code, or it is
+            // rejected as a communication error.
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k360]");
+            }
+
+            if (!commbuf.CheckCommand(0x0072))
+            {
+                throw new CAENRFIDException("@ Communication Error [k361]");
+            }
+
+            // Any status other than Status_OK is thrown with the reader's status text as the
+            // message.
+            string currentState = commbuf.getAVPStatus();
+            if (currentState.Equals("Status_OK"))
+            {
+                return;
+            }
+            else
+            {
+                throw new CAENRFIDException(currentState);
+            }
+        }
+
+        /// <summary>
+        /// Configure the RF protocol of the ready
+        /// 
+        /// </summary>
+        public void SetProtocol(CAENRFIDProtocol Protocol) 
+        {
+
+            const short HEADER_SIZE = 10;
+
+            // ISO18000_6B and EPC119 both go out as 0. EPC_C1G2 is 3 and barcode is 6, so the enum
+            // order does not follow the wire value; keep this explicit mapping.
+            int _Protocol = 0x0000;
+            short packetLength = HEADER_SIZE;
+            IOBuffer commbuf = new IOBuffer(m_data_provider); 
+            short packetID;
+
+            if (Protocol == CAENRFIDProtocol.CAENRFID_ISO18000_6B)
+                _Protocol = 0x0000;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_EPC119)
+                _Protocol = 0x0000;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_EPC_C1G1)
+                _Protocol = 0x0001;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_KEEP_ALIVE)
+                _Protocol = 0x0002;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_EPC_C1G2)
+                _Protocol = 0x0003;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_MULTYPROTOCOL)
+                _Protocol = 0x0004;
+            if (Protocol == CAENRFIDProtocol.CAENRFID_BARCODE)
+                _Protocol = 0x0006;
+
+
+            //@ Write SETPROTOCOL Command
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x0074);
+            packetLength += commbuf.AddIntAVP(84, _Protocol);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k362]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k363]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k364]");
+            }
+
+            if (!commbuf.CheckCommand(0x0074))
+            {
+                throw new CAENRFIDException("@ Communication Error [k365]");
+            }
+
+            string currentState = commbuf.getAVPStatus();
+            if (currentState.Equals("Status_OK"))
+            {
+                return;
+            }
+            else
+            {
+                throw new CAENRFIDException(currentState);
+            }
+
+        }
+
+        /// <summary>
+        /// Configure the events that reader will generate (class "Operational",section ""events" of the C108 Mid Range"
+        /// it is an error to enable an event without enabling automatic inventory mode first. 
+        /// EVENT_MODE_DISABLED to do disable the event mode    
+        /// </summary>   
+        public void SetEventMode(HashSet<CAENRFIDReaderEventMode> Modes)
+        {
+            const short HEADER_SIZE = 10;
+
+            Int16 mode = 0;
+            short packetLength = HEADER_SIZE;
+            IOBuffer commbuf;
+            short packetID;
+            string currentState;
+
+            // The chosen modes are ORed into one 16-bit mask; an empty set or EVENT_MODE_DISABLED
+            // alone gives 0, which turns event mode off.
+            foreach (CAENRFIDReaderEventMode val in Modes)
+            {
+                mode = (Int16)(mode|(Int16)val);
+            }
+
+          
+            
+            //@ Write SETEVENTMODE Command
+            commbuf = new IOBuffer(m_data_provider);
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x0091);
+            packetLength += commbuf.AddShortAVP(110, mode);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k366]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k367]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k368]");
+            }
+
+            if (!commbuf.CheckCommand(0x0091))
+            {
+                throw new CAENRFIDException("@ Communication Error [k369]");
+            }
+
+            currentState = commbuf.getAVPStatus();
+
+
+            if (currentState.Equals("Status_OK"))
+            {
+                //memorize whether or not the event mode is enabled to keep unchanged the value after SetReset and the other restoring. 
+                isEventModeEnabled = mode > 0 ? true : false;
+
+                //enable/disable SetEndOfRound when setting the event mode on the device
+                m_data_provider.EnableEventMode(isEventModeEnabled);
+
+                //finish
+                return;
+            }
+            else
+            {
+                throw new CAENRFIDException(currentState);
+            }
+       }
+
+        /// <summary>
+        /// Get the quality of the antenna (class "Maintenance", section "Antenna Quality" of the C108 Mid Range"
+        /// ReadPoint valid value is "RP1" or "RP2"
+        /// </summary>
+       public CAENRFIDReadPointStatus GetReadPointStatus(string ReadPoint)
+       {
+           const short HEADER_SIZE = 10;
+
+           int Status;
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider); 
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x0076);
+           packetLength += commbuf.AddStringAVP(34, ReadPoint);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k370]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k371]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k372]");
+           }
+
+           if (!commbuf.CheckCommand(0x0076))
+           {
+               throw new CAENRFIDException("@ Communication Error [k373]");
+           }
+
+           string currentState;
+           try 
+           {
+               // Status is read before the status AVP is checked, so if the value AVP is missing
+               // an exception is thrown even when the reader reported an error.
+               Status = commbuf.getIntAVP(86);
+               currentState = commbuf.getAVPStatus();
+           }
+           catch (CAENRFIDException Exception)
+           {
+               throw new CAENRFIDException(Exception.ToString());
+           }
+
+           if (currentState.Equals("Status_OK"))
+           {
+               // A status outside 0 to 2 falls through and is reported as STATUS_GOOD.
+               switch(Status)
+               {
+                   case 0: // good
+                       return CAENRFIDReadPointStatus.STATUS_GOOD;                            
+                   case 1: //poor
+                        return CAENRFIDReadPointStatus.STATUS_POOR;                            
+                   case 2: // bad
+                        return CAENRFIDReadPointStatus.STATUS_BAD;                                                        
+               }
+
+              
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+
+           return CAENRFIDReadPointStatus.STATUS_GOOD;
+       }
+
+        /// <summary>
+        /// class "Maintenance", section "Antenna Matching" of the C108 Mid Range
+        /// Return: indipendent quality from 0 to 35
+        /// </summary>
+       public float MatchReadPointImpedance(string ReadPoint)
+       {
+           const short HEADER_SIZE = 10;
+
+           float Impedance;
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider); 
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00B4);
+           packetLength += commbuf.AddStringAVP(34, ReadPoint);
+           // With no parameters given, matching uses the load setting with value 0; the overload
+           // below lets the caller choose both.
+           packetLength += commbuf.AddIntAVP(106, (int)CAENRFIDMatchingParams.MATCHING_LOAD);
+           packetLength += commbuf.AddIntAVP(107, 0x0000); // Auto Mode
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k374]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k375]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k376]");
+           }
+
+           if (!commbuf.CheckCommand(0x00B4))
+           {
+               throw new CAENRFIDException("@ Communication Error [k377]");
+           }
+
+           string currentState;
+           try
+           {
+               Impedance = commbuf.getFloatAVP(0x53);
+               currentState = commbuf.getAVPStatus();
+           }
+           catch (CAENRFIDException Exception)
+           {
+               throw new CAENRFIDException(Exception.ToString());
+           }
+
+           if (currentState.Equals("Status_OK"))
+           {
+               return Impedance;                   
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+
+       }
+        /// <summary>
+        /// Return: indipendent quality from 0 to 35
+        /// </summary>
+       public float MatchReadPointImpedance(string ReadPoint,
+                                            CAENRFIDMatchingParams MatchParam,
+                                            Int16 MatchParamValue)
+       {
+           const short HEADER_SIZE = 10;
+
+           float Impedance;
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider); 
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00B4);
+           packetLength += commbuf.AddStringAVP(34, ReadPoint);
+           packetLength += commbuf.AddIntAVP(106, (int)MatchParam);
+           packetLength += commbuf.AddIntAVP(107, MatchParamValue); 
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k378]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k379]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k380]");
+           }
+
+           if (!commbuf.CheckCommand(0x00B4))
+           {
+               throw new CAENRFIDException("@ Communication Error [k381]");
+           }
+
+           string currentState;
+           try
+           {
+               Impedance = commbuf.getFloatAVP(0x53);
+               currentState = commbuf.getAVPStatus();
+           }
+           catch (CAENRFIDException Exception)
+           {
+               throw new CAENRFIDException(Exception.ToString());
+           }
+
+           if (currentState.Equals("Status_OK"))
+           {
+               return Impedance;                   
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public void SetNetwork(string IPAddress,string NetMask,string Gateway)
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider); 
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x007A);
+           packetLength += commbuf.AddStringAVP(88, IPAddress);
+           packetLength += commbuf.AddStringAVP(89, NetMask);
+           packetLength += commbuf.AddStringAVP(90, Gateway);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k390]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k391]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k392]");
+           }
+
+           if (!commbuf.CheckCommand(0x007A))
+           {
+               throw new CAENRFIDException("@ Communication Error [k393]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+
+       }
+       
+       public CAENRFIDNetworkInfo GetNetwork()
+       {
+            const short HEADER_SIZE = 10;
+
+            short packetLength = HEADER_SIZE;
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+            short packetID;
+
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x00C1);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k390]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k391]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k392]");
+            }
+
+            if (!commbuf.CheckCommand(0x00C1))
+            {
+                throw new CAENRFIDException("@ Communication Error [k393]");
+            }
+
+            CAENRFIDNetworkInfo RFIDNetworkInfo;
+            string currentState;
+            try
+            {
+                // All three fields are read before the status is checked, so a missing field
+                // throws even when the reader reported its own error.
+                string IPAddress = commbuf.getstringAVP(88, MAX_CHAR_DESCRIPTION);
+                string NetMask = commbuf.getstringAVP(89, MAX_CHAR_DESCRIPTION);
+                string Gateway = commbuf.getstringAVP(90, MAX_CHAR_DESCRIPTION);
+                RFIDNetworkInfo = new CAENRFIDNetworkInfo(IPAddress, NetMask, Gateway);
+
+                currentState = commbuf.getAVPStatus();
+            }
+            catch (CAENRFIDException Exception)
+            {
+                throw new CAENRFIDException(Exception.ToString());
+            }
+
+            if (currentState.Equals("Status_OK"))
+            {
+                return RFIDNetworkInfo;
+            }
+            else
+            {
+                throw new CAENRFIDException(currentState);
+            }
+
+       }
+
+        ///<summary>
+        /// THIS METHOD IS OBSOLETE. NO LONGER SUPPORT.
+        ///</summary>
+       [Obsolete("This method is obsolete.No longer support")]
+       public void SetReaderOptions(Int16 option)
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider); 
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00AA);
+           packetLength += commbuf.AddShortAVP(123, option);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k394]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k395]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k396]");
+           }
+
+           if (!commbuf.CheckCommand(0x00AA))
+           {
+               throw new CAENRFIDException("@ Communication Error [k397]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+
+       }
+
+       public void SetAdminPassword(int Password) 
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00AC);
+           packetLength += commbuf.AddIntAVP(115, Password);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k398]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k399]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k400]");
+           }
+
+           if (!commbuf.CheckCommand(0x00AC))
+           {
+               throw new CAENRFIDException("@ Communication Error [k401]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public void DoLogin(int Password)
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00AD);
+           packetLength += commbuf.AddIntAVP(115, Password);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k402]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k403]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k404]");
+           }
+
+           if (!commbuf.CheckCommand(0x00AD))
+           {
+               throw new CAENRFIDException("@ Communication Error [k405]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public void DoLogout()
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x00AE);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k406]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k407]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k408]");
+           }
+
+           if (!commbuf.CheckCommand(0x00AE))
+           {
+               throw new CAENRFIDException("@ Communication Error [k409]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public void SetDateTime(string DateTime)
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x0084);
+           packetLength += commbuf.AddStringAVP(101, DateTime);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k410]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k411]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k412]");
+           }
+
+           if (!commbuf.CheckCommand(0x0084))
+           {
+               throw new CAENRFIDException("@ Communication Error [k413]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public short GetQ_EPC_C1G2()
+       {
+           const short HEADER_SIZE = 10;
+
+           short Q;
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x009C);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k414]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k415]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k416]");
+           }
+
+           if (!commbuf.CheckCommand(0x009C))
+           {
+               throw new CAENRFIDException("@ Communication Error [k417]");
+           }
+
+           string currentState;
+           try
+           {
+               Q = commbuf.getShortAVP(117);
+               currentState = commbuf.getAVPStatus();
+           }
+           catch (CAENRFIDException Exception)
+           {
+               throw new CAENRFIDException(Exception.ToString());
+           }
+
+           if (currentState.Equals("Status_OK"))
+           {
+               return Q;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+
+       public void SetQ_EPC_C1G2(Int16 Q)
+       {
+           const short HEADER_SIZE = 10;
+
+           short packetLength = HEADER_SIZE;
+           IOBuffer commbuf = new IOBuffer(m_data_provider);
+           short packetID;
+
+           packetID = commbuf.AddHeader();
+           packetLength += commbuf.AddCommand(0x009B);
+           packetLength += commbuf.AddShortAVP(117, Q);
+           commbuf.SetPacketLength(packetLength);
+
+           if (!commbuf.SendPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k418]");
+           }
+
+           if (!commbuf.GetPacket())
+           {
+               throw new CAENRFIDException("@ Communication Error [k419]");
+           }
+
+           if (!commbuf.CheckHeader(packetID))
+           {
+               throw new CAENRFIDException("@ Communication Error [k420]");
+           }
+
+           if (!commbuf.CheckCommand(0x009B))
+           {
+               throw new CAENRFIDException("@ Communication Error [k421]");
+           }
+
+           string currentState = commbuf.getAVPStatus();
+           if (currentState.Equals("Status_OK"))
+           {
+               return;
+           }
+           else
+           {
+               throw new CAENRFIDException(currentState);
+           }
+       }
+        
+       /// <summary>
+       /// Runs inventory. 
+       /// </summary>
+       /// <param name="Source">select antenna (Session, MidRange)</param>
+       /// <param name="bank">indicate to the reader the section of the memory of the tag you are interested into. @see CAENRFIDTag.Bank enum has three choices EPC, TIDANDUSER, ALL</param>
+       /// <param name="Mask">a filter to apply to the tag recognition (Session, MidRange)</param>
+       /// <param name="MaskLength">length of the Mask parameter (Session, MidRange)</param>
+       /// <param name="position">the position inside a tag where to start the filter recognition (Session, MidRange)</param>
+       /// <param name="flags">bits 1-15 are the same of C108 'flags' bits 16-31 describe the subcommand functionality</param>
+       /// <param name="subCommand">additional specification of the type of inventory</param>
+       /// <returns> if subcommand is NONE list of tags found, if subcommand is G2_READ list of tags with datas read
+       /// if subcommand is G2_WRITE list of tags written.</returns>  
+       protected internal CAENRFIDTag[] InventoryTag(string Source, 
+                                            short bank,
+                                            byte[] Mask,
+                                            Int16 MaskLength, 
+                                            Int16 position, 
+                                            ulong  flags,
+                                            InventorySubCommand subCommand)
+       {
+            const short HEADER_SIZE = 10;
+
+            int i, ii;
+            Int16 packetID;
+            short packetLength = HEADER_SIZE;
+            ArrayList CAENRFIDTagsArrayList;
+            bool session;
+            bool singleptCycle;
+            bool continuousCycle;
+            bool continuousEvents;
+            bool startEvent;
+            bool abortEvent;
+            bool endEvent;
+
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+            short MasklengthNumByte = MaskLength;
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+
+            CAENRFIDTag[] CAENRFIDTagsArray = null;
+
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+            if(Mask == null)
+            {
+                Mask = new byte[0];
+            }
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+
+            short tmp = (short)(flags & 0xffff);
+            // The mode booleans are read from the low 16 bits before the continuous bits are
+            // masked off below, so the response parser still sees what the caller asked for.
+            session = (tmp & 1) == 1;
+            singleptCycle = (tmp & 8) == 8;
+            continuousCycle = (tmp & 16) == 16;
+            continuousEvents = (tmp & 64) == 64;
+            startEvent = (tmp & 256) == 256;
+            abortEvent = (tmp & (1 << 13)) == (1 << 13);
+            endEvent = (tmp & (1 << 14)) == (1 << 14);
+
+            // mask continuous flags always sending in COMMAND INVENTORY WR
+            flags &= MASK_CONTINUOUS_FLAGS;
+
+            //@ building the commbuf 
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x0013);
+            packetLength += commbuf.AddStringAVP(251, Source);
+            // Bank 1 is left out of the packet, so the reader uses its own default for it; every
+            // other value is sent explicitly.
+            if (bank != 1) 
+                packetLength += commbuf.AddShortAVP(113, bank);
+            packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
+            packetLength += commbuf.AddDataAVP(17, Mask);
+            packetLength += commbuf.AddShortAVP(78, position);
+            // A subcommand is signalled by bit 16 of flags, which goes out as the second flags
+            // word; without a subcommand that bit is cleared so a caller cannot request one by
+            // setting the flag alone.
+            flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
+            // Finds the highest 16-bit word of flags that is non-zero; only words up to that one
+            // are sent. For example flags 0x0001_0009 gives sendAVP 1, so two flag AVPs go out,
+            // 0x0009 then 0x0001.
+            int sendAVP = int.MaxValue;
+            for (i = 3; i >= 0; i--)
+            {
+                if ((short)((flags >> i * 16) & 0xffff) != 0)
+                {
+                    if (sendAVP == int.MaxValue)
+                    {
+                        sendAVP = i;
+                        break;
+                    }
+                }
+            }
+            // If every word is zero no flags AVP is sent at all, leaving the reader on its own
+            // defaults.
+            if (sendAVP != int.MaxValue)
+            {
+                // Flag words go out lowest first, and the reader relies on this order to rebuild
+                // the 64-bit value; skipping a zero word in the middle would shift the higher
+                // words down.
+                for (i = 0; i <= sendAVP; i++)
+                    packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
+            }
+            if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
+            {
+                byte subCommandInRenvolorFormat = (byte)subCommand.CommandType;
+                // For a read the length is the requested word count; for a write it is the length
+                // of the data array.
+                short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short) subCommand.WordsToWrite.Length;
+                packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
+                packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
+                packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
+                packetLength += commbuf.AddShortAVP(80, lenWords);
+                if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
+                {
+                    packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                }
+                // An access password of zero is treated as "none", and no password AVP is sent.
+                if (subCommand.AccessPassword != 0)
+                {
+                    packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                }
+            }
+            commbuf.SetPacketLength(packetLength);
+
+            // in session mode the library must wait for a response to the command INVENTORY 
+            // it is a blocking operation,the DLL will wait for a response from the rfid reader
+            // the response will be "FramedTag"
+            // at the end a response "EndOfInventory" will be send together with all the framed tags read.
+
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k434]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k435]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k436]");
+            }
+
+            if (!commbuf.CheckCommand(0x0013))
+            {
+                throw new CAENRFIDException("@ Communication Error [k437]");
+            }
+
+            try
+            {
+                // parsing the response
+                //we suppose that after a response to the command INVENTORY we have a list of framed tags, each of them with its relative RSSI 
+
+                CAENRFIDTagsArrayList = commbuf.getIDsAVPNew(GetSource(Source),
+                                                        singleptCycle, session,
+                                                        continuousCycle, continuousEvents,
+                                                        startEvent, abortEvent, endEvent, subCommand);
+
+                // Tags are moved out of the list from the front so the returned array keeps the
+                // order the reader reported. If none were found the method returns null, not an
+                // empty array.
+                ii = CAENRFIDTagsArrayList.Count;
+                if (ii > 0)
+                {
+                    //tags list creation
+                    CAENRFIDTagsArray = new CAENRFIDTag[ii];
+                    for (i = 0; i < ii; i++)
+                    {
+
+                        // This always takes the front element then removes it; the loop count is
+                        // fixed beforehand, so it stays correct as the list shrinks.
+                        CAENRFIDTagsArray[i] = (CAENRFIDTag)(CAENRFIDTagsArrayList[0]);
+                        CAENRFIDTagsArrayList.RemoveAt(0);
+                        
+                    }
+                    
+                }
+
+                return CAENRFIDTagsArray;
+            }
+            catch (CAENRFIDException Exception)
+            {
+
+                throw new CAENRFIDException(Exception.ToString());
+            }
+
+
+       }
+
+       /// <summary>
+       /// Method to execute the inventory in event mode.
+       /// </summary>
+       /// <param name="Source">select antenna (Session, MidRange)</param>
+       /// <param name="bank">indicate to the reader the section of the memory of the tag you are interested into. @see CAENRFIDTag.Bank enum has three choices EPC, TIDANDUSER, ALL</param>
+       /// <param name="Mask">a filter to apply to the tag recognition.</param>
+       /// <param name="MaskLength">length of the Mask parameter (can be zero if the Mask length is null)</param>
+       /// <param name="position">the position inside a tag where to start the filter recognition.</param>
+       /// <param name="flags">command flags as described in AN301</param>
+       /// <param name="subCommand">subcommand if required</param>
+       /// <returns>false if the background thread cannot be initialized</returns>
+       protected internal bool EventInventoryTag(string Source,
+                                        short bank,
+                                        byte[] Mask,
+                                        short MaskLength,
+                                        short position,
+                                        ulong flags,
+                                        InventorySubCommand subCommand)
+        {
+            // a background inventory is already in execution
+            _inventory_mutex.WaitOne();
+            // The flag is only checked here and set after the thread starts, so two callers racing
+            // through this point could both start an inventory.
+            if (_inventory_in_progress == true)
+            {
+                _inventory_mutex.ReleaseMutex();
+                return false;
+            }
+            _inventory_mutex.ReleaseMutex();
+
+            const short HEADER_SIZE = 10;
+
+            int i;
+            Int16 packetID;
+            short packetLength = HEADER_SIZE;
+            bool session;
+            bool framed;
+            bool continuous;
+            bool singleptCycle;
+            bool continuousCycle;
+            bool eventTrigger;
+            bool continuousEvents;
+            bool startEvent;
+            bool abortEvent;
+            bool endEvent;
+
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+            short MasklengthNumByte = MaskLength;
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+
+
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+
+            // Added for support to C108 2.3.2-EPC2, 2.4.2            
+            if(Mask == null)
+            {
+                Mask = new byte[0];
+            }
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+
+            short tmp = (short)(flags & 0xffff);
+            session = (tmp & 1) == 1;
+            framed = (tmp & 2) == 2;
+            continuous = (tmp & 4) == 4;
+            singleptCycle = (tmp & 8) == 8;
+            continuousCycle = (tmp & 16) == 16;
+            eventTrigger = (tmp & 32) == 32;
+            continuousEvents = (tmp & 64) == 64;
+            startEvent = (tmp & 256) == 256;
+            abortEvent = (tmp & (1<<13)) == (1<<13);
+            endEvent = (tmp & (1<<14)) == (1<<14);
+
+            // Single-point cycles, continuous mode and event triggering all need framed mode; any
+            // mix that breaks this returns false before anything is sent.
+            if (singleptCycle && !framed)
+            {
+                return false;
+            }
+
+            if (continuous && !framed)
+            {
+                return false;
+            }
+
+            if (eventTrigger)
+            {
+                if((!continuous || !framed))
+                {
+                    return false;
+                }
+            }
+
+            //@ building the commbuf 
+            packetID = commbuf.AddHeader();
+
+            // support for events sincronization
+            m_data_provider.SetInventoryPID(packetID);
+
+            packetLength += commbuf.AddCommand(0x0013);
+            packetLength += commbuf.AddStringAVP(251, Source);
+            if (bank != 1) 
+                packetLength += commbuf.AddShortAVP(113, bank);
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+            packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
+            // Added for support to C108 2.3.2-EPC2, 2.4.2
+            packetLength += commbuf.AddDataAVP(17, Mask);
+            packetLength += commbuf.AddShortAVP(78, position);
+
+            flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
+            int sendAVP = int.MaxValue;
+            for (i = 3; i >= 0; i--)
+            {
+                if ((short)((flags >> i * 16) & 0xffff) != 0)
+                {
+                    if (sendAVP == int.MaxValue)
+                    {
+                        sendAVP = i;
+                        break;
+                    }
+                }
+            }
+            if (sendAVP != int.MaxValue)
+            {
+                for (i = 0; i <= sendAVP; i++)
+                    packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
+            }
+            if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
+            {
+                byte subCommandInRenvolorFormat = (byte)subCommand.CommandType;
+                short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short)subCommand.WordsToWrite.Length;
+                packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
+                packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
+                packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
+                packetLength += commbuf.AddShortAVP(80, lenWords);
+                if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
+                {
+                    packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                }
+                if (subCommand.AccessPassword != 0)
+                {
+                    packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                }
+            }
+            commbuf.SetPacketLength(packetLength);
+
+            // Sending a command through the library, in session mode the library must wait for a response to the command INVENTORY 
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k438]");
+            }
+
+            //@ Get the packaet from the socket
+            if (!commbuf.GetPacket())
+            {
+                return false;
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                return false;
+            }
+
+            if (!commbuf.CheckCommand(0x0013))
+            {
+                return false;
+            }
+
+            // inventory event mode
+            //negative(inconsistent) commands prevented above
+            if(!continuous || (!continuous && !framed))
+            {
+                if (CAENRFIDEventInventoryTagEndEvent != null)
+                {
+                    CAENRFIDEventInventoryTagEndEvent(this, new CAENRFIDEventInventoryTagEndEventArgs("Flags parameter doesn't contains continuous and framed flags."));
+                }
+                return false;
+            }
+
+            // instantiate the InventoryListener
+            inventoryListenerFunction = new InventoryListener(this, commbuf, GetSource(Source),
+                                                                packetID,
+                                                                framed, session,
+                                                                continuousCycle, singleptCycle,
+                                                                continuousEvents, startEvent, abortEvent, endEvent,
+                                                                subCommand);
+            // run the background thread
+            threadInventoryListener = new Thread(new ThreadStart(inventoryListenerFunction.runThread));
+            threadInventoryListener.Start();
+
+            // set the inventory in progress flag
+            _inventory_mutex.WaitOne();
+            _inventory_in_progress = true;
+            _inventory_mutex.ReleaseMutex();
+            
+            return true;
+        }
+
+
+       /// <summary>
+       /// Return a list of the buffered data.
+       /// </summary>
+       /// <param name="Source">select antenna (Session, MidRange)</param>
+       /// <returns>a list of the buffered data</returns>  
+       protected internal CAENRFIDTag[] GetBufferedData(string Source)
+       {
+             const short HEADER_SIZE = 10;
+
+            int i, ii;
+            Int16 packetID;
+            short packetLength = HEADER_SIZE;
+            ArrayList CAENRFIDTagsArrayList = new ArrayList();
+            bool falseVar = true;
+            bool framed = false;            
+            CAENRFIDTag[] CAENRFIDTagsArray = null;
+
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+
+            //@ building the commbuf
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x00B0);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k439]");
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k440]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k441]");
+            }
+
+            if (!commbuf.CheckCommand(0x00B0))
+            {
+                throw new CAENRFIDException("@ Communication Error [k442]");
+            }
+            
+            string reason = string.Empty;
+            try
+            {                
+                // Framed tags are read until one ends the frame or the parser throws. A throw only
+                // ends the loop, so a short or broken reply returns the tags gathered so far with
+                // no error.
+                while (falseVar)
+                {
+                    try
+                    {
+                        CAENRFIDTag tag = commbuf.getFramedTag(GetSource(Source),
+                                                         false, false, false,
+                                                         false, false, false,
+                                                         false, out framed, out reason, InventorySubCommand.buildNoneSubCommand());
+                        if(tag != null)
+                            CAENRFIDTagsArrayList.Add(tag);
+
+                    }
+                    catch (System.Exception)
+                    {
+                        break;
+                    }
+
+                    if (framed == true)
+                    {
+                        falseVar = false;
+                    }
+                }
+
+                // Tags keep the reader's order; null is returned when the buffer holds no tags.
+                ii = CAENRFIDTagsArrayList.Count;
+                if (ii > 0)
+                {
+                    //tags list creation
+                    CAENRFIDTagsArray = new CAENRFIDTag[ii];
+                    for (i = 0; i < ii; i++)
+                    {
+                        CAENRFIDTagsArray[i] = (CAENRFIDTag)(CAENRFIDTagsArrayList[0]);
+                        CAENRFIDTagsArrayList.RemoveAt(0);
+                    }
+                    
+                }
+
+                return CAENRFIDTagsArray;
+            }
+            catch (CAENRFIDException Exception)
+            {
+                throw new CAENRFIDException(Exception.ToString());
+            }
+       }
+
+
+        /// <summary>
+        /// Return a list of the buffered data.
+        /// </summary>
+        /// <param name="Source">antenna source</param>
+        /// <returns>a list of the buffered data</returns>  
+        protected internal CAENRFIDTag[] GetBufferedData(string Source,int address, int length)
+        {
+            const short HEADER_SIZE = 10;
+
+            int i, ii;
+            Int16 packetID;
+            short packetLength = HEADER_SIZE;
+            ArrayList CAENRFIDTagsArrayList = new ArrayList();
+            bool falseVar = true;
+            bool framed = false;
+            CAENRFIDTag[] CAENRFIDTagsArray = null;
+
+            IOBuffer commbuf = new IOBuffer(m_data_provider);
+
+            //@ building the commbuf
+            packetID = commbuf.AddHeader();
+            packetLength += commbuf.AddCommand(0x00B0);
+            // This overload asks for a slice of the reader's buffer from the given address with
+            // the given length; the other overload sends neither AVP.
+            packetLength += commbuf.AddIntAVP(130, address);
+            packetLength += commbuf.AddIntAVP(129, length);
+            commbuf.SetPacketLength(packetLength);
+
+            if (!commbuf.SendPacket())
+            {
+
+                throw new CAENRFIDException("@ Communication Error [k443]");
+
+            }
+
+            if (!commbuf.GetPacket())
+            {
+                throw new CAENRFIDException("@ Communication Error [k444]");
+            }
+
+            if (!commbuf.CheckHeader(packetID))
+            {
+                throw new CAENRFIDException("@ Communication Error [k445]");
+            }
+
+            if (!commbuf.CheckCommand(0x00B0))
+            {
+                throw new CAENRFIDException("@ Communication Error [k446]");
+            }
+
+            string reason = string.Empty;
+            try
+            {
+                while (falseVar)
+                {
+                    try
+                    {
+                        CAENRFIDTag tag = commbuf.getFramedTag(GetSource(Source),
+                                                        false, false, false,
+                                                        false, false, false,
+                                                        false, out framed, out reason, InventorySubCommand.buildNoneSubCommand());
+                        if (tag != null)
+                            CAENRFIDTagsArrayList.Add(tag);
+
+                    }
+                    catch (System.Exception)
+                    {
+                        break;
+                    }
+
+                    if (framed == true)
+                    {
+                        falseVar = false;
+                    }
+                }
+
+                ii = CAENRFIDTagsArrayList.Count;
+                if (ii > 0)
+                {
+                    //tags list creation
+                    CAENRFIDTagsArray = new CAENRFIDTag[ii];
+                    for (i = 0; i < ii; i++)
+                    {
+                        CAENRFIDTagsArray[i] = (CAENRFIDTag)(CAENRFIDTagsArrayList[0]);
+                        CAENRFIDTagsArrayList.RemoveAt(0);
+                    }
+
+                }
+
+                return CAENRFIDTagsArray;
+            }
+            catch (CAENRFIDException Exception)
+            {
+                throw new CAENRFIDException(Exception.ToString());
+            }
+        }
+    }
+}
