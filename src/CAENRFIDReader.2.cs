@@ -25,7 +25,7 @@ namespace com.renvolor.RFIDLibrary
 			HeaderRequestID = oBuffer.AddHeader();
 			// Convert.ToInt16 throws OverflowException if the total exceeds 32767. The running
 			// length therefore caps the whole packet at 32767 bytes.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.GetBufferSize));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.GET_BUFFERSIZE_COMMAND));
 
 			//---Add Specific Command Value-----------------
 
@@ -57,7 +57,7 @@ namespace com.renvolor.RFIDLibrary
 
 			// The reply must echo the same command code. A valid header with a different command
 			// still counts as a communication error.
-			if (oBuffer.CheckCommand((short)Commands.GetBufferSize) == false)
+			if (oBuffer.CheckCommand((short)Commands.GET_BUFFERSIZE_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k450]");
 			}
@@ -67,7 +67,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// The value is read before the status. If the value AVP is absent, the parse error
 				// is raised even when the reader reported a failure status.
-				BufferSize = oBuffer.getIntAVP((short)AVPCode.AVP_BufferSize);
+				BufferSize = oBuffer.getIntAVP((short)AVPCommands.AVP_LONG_LENGTH);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -101,7 +101,7 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ClearBuffer));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CLEARBUFFER_COMMAND));
 
 			//---Add Specific Command Value-----------------
 
@@ -128,7 +128,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k453]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ClearBuffer) == false)
+			if (oBuffer.CheckCommand((short)Commands.CLEARBUFFER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k454]");
 			}
@@ -149,7 +149,7 @@ namespace com.renvolor.RFIDLibrary
 
 		/// <summary>
 		/// Sends an abort, then blocks until the inventory flag clears. If that takes longer than
-		/// TIMEOUT, the abort is emulated locally and the call throws once the flag clears.
+		/// Timeout, the abort is emulated locally and the call throws once the flag clears.
 		/// </summary>
 		public void InventoryAbort()
 		{
@@ -185,10 +185,10 @@ namespace com.renvolor.RFIDLibrary
 				inventori_con_flag = _inventory_in_progress;
 				_inventory_mutex.ReleaseMutex();
 
-				// The timeout flag makes EmulateAbort run at most once. After TIMEOUT ms, for
-				// example t0 = 1000 and TIMEOUT = 500, it fires on the first check after tick
+				// The timeout flag makes EmulateAbort run at most once. After Timeout ms, for
+				// example t0 = 1000 and Timeout = 500, it fires on the first check after tick
 				// 1500.
-				if (!timeout && Environment.TickCount - t0 > TIMEOUT) {
+				if (!timeout && Environment.TickCount - t0 > Timeout) {
                     // The loop keeps waiting after the emulated abort. It ends only when
                     // _inventory_in_progress becomes false, which presumably the emulated abort
                     // brings about.
@@ -222,13 +222,13 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.AddReadPoint));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ADDREADPOINT_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The source name goes first, then the read point name. The same order is used by
 			// RemoveReadPoint.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ReadPointName, Antenna));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, Antenna));
 
 			//---Send Packet--------------------------------
 
@@ -252,7 +252,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k485]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.AddReadPoint) == false)
+			if (oBuffer.CheckCommand((short)Commands.ADDREADPOINT_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k486]");
 			}
@@ -282,11 +282,11 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.RemoveReadPoint));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.REMOVEREADPOINT_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ReadPointName, Antenna));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, Antenna));
 
 			//---Send Packet--------------------------------
 
@@ -310,7 +310,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k489]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.RemoveReadPoint) == false)
+			if (oBuffer.CheckCommand((short)Commands.REMOVEREADPOINT_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k490]");
 			}
@@ -342,12 +342,12 @@ namespace com.renvolor.RFIDLibrary
 			//---Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.IsReadPointInSource));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CHECKREADPOINTINSOURCE_COMMAND));
 
 			//---Add Specific Command Value-----------------
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ReadPointName, Antenna));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, Antenna));
 			// Unlike AddReadPoint, this packet places the read point name before the source name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 
 			//---Send Packet--------------------------------
 
@@ -371,7 +371,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k493]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.IsReadPointInSource) == false)
+			if (oBuffer.CheckCommand((short)Commands.CHECKREADPOINTINSOURCE_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k494]");
 			}
@@ -381,7 +381,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// The entity value is returned as sent by the reader. This method gives it no
 				// further meaning.
-				ent = oBuffer.getShortAVP((short)AVPCode.AVP_Entity);
+				ent = oBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -412,12 +412,12 @@ namespace com.renvolor.RFIDLibrary
 		//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.SetSourceConfiguration));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.SETSOURCECONFIG_COMMAND));
 
 		//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)(AVPCode.AVP_SourceName), Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)(AVPCode.AVP_ConfigurationParameterType), ParType));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)(AVPCode.AVP_ConfigurationParameterValue), ParValue));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)(AVPCommands.AVP_SOURCE_NAME), Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)(AVPCommands.AVP_CONFIGPARAMETER), ParType));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)(AVPCommands.AVP_CONFIGVALUE), ParValue));
 
 		//---Send Packet--------------------------------
 
@@ -441,7 +441,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k497]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.SetSourceConfiguration) == false)
+			if (oBuffer.CheckCommand((short)Commands.SETSOURCECONFIG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k498]");
 			}
@@ -474,11 +474,11 @@ namespace com.renvolor.RFIDLibrary
 			//---Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.GetSourceConfiguration));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.GETSOURCECONFIG_COMMAND));
 
 			//---Add Specific Command Value-----------------
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCode.AVP_ConfigurationParameterType, ParType));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCommands.AVP_CONFIGPARAMETER, ParType));
 
 			//---Send Packet--------------------------------
 
@@ -502,7 +502,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k501]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.GetSourceConfiguration) == false)
+			if (oBuffer.CheckCommand((short)Commands.GETSOURCECONFIG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k502]");
 			}
@@ -510,7 +510,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				parV = oBuffer.getIntAVP((short)AVPCode.AVP_ConfigurationParameterValue);
+				parV = oBuffer.getIntAVP((short)AVPCommands.AVP_CONFIGVALUE);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -539,12 +539,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.AddChannelTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ADDNOTIFYTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 			// The channel name goes first, then the trigger name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -568,7 +568,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k505]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.AddChannelTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.ADDNOTIFYTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k506]");
 			}
@@ -599,11 +599,11 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.RemoveChannelTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.REMOVENOTIFYTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -627,7 +627,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k509]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.RemoveChannelTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.REMOVENOTIFYTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k510]");
 			}
@@ -657,13 +657,13 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.AddSource));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ADDSOURCETOCHANNEL_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The source name goes before the channel name, even though the parameters arrive as
 			// channel then source.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 
 			//---Send Packet--------------------------------
 
@@ -687,7 +687,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k513]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.AddSource) == false)
+			if (oBuffer.CheckCommand((short)Commands.ADDSOURCETOCHANNEL_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k514]");
 			}
@@ -718,11 +718,11 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.RemoveSource));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.REMOVESOURCEFROMCHANNEL_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 
 			//---Send Packet--------------------------------
 
@@ -746,7 +746,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k517]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.RemoveSource) == false)
+			if (oBuffer.CheckCommand((short)Commands.REMOVESOURCEFROMCHANNEL_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k518]");
 			}
@@ -776,12 +776,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.AddSourceTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ADDREADTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The source name goes first, then the trigger name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -805,7 +805,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k521]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.AddSourceTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.ADDREADTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k522]");
 			}
@@ -836,11 +836,11 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.RemoveSourceTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.REMOVEREADTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -864,7 +864,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k525]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.RemoveSourceTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.REMOVEREADTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k526]");
 			}
@@ -895,12 +895,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.IsSourceInChannel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CHECKSOURCEINCHANNEL_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The source name goes first here, while the caller passes the channel first.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 
 			//---Send Packet--------------------------------
 
@@ -924,7 +924,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k529]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.IsSourceInChannel) == false)
+			if (oBuffer.CheckCommand((short)Commands.CHECKSOURCEINCHANNEL_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k530]");
 			}
@@ -932,7 +932,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				b = oBuffer.getShortAVP((short)AVPCode.AVP_Entity);
+				b = oBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -960,12 +960,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.IsNotifyTriggerInChannel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CHECKTRIGGERINCHANNEL_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 			// The trigger name goes first, then the channel name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 
 			//---Send Packet--------------------------------
 
@@ -989,7 +989,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k533]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.IsNotifyTriggerInChannel) == false)
+			if (oBuffer.CheckCommand((short)Commands.CHECKTRIGGERINCHANNEL_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k534]");
 			}
@@ -997,7 +997,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				b = oBuffer.getShortAVP((short)AVPCode.AVP_Entity);
+				b = oBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1025,12 +1025,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.IsSourceInTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CHECKSOURCEINTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The source name goes before the trigger name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -1054,7 +1054,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k537]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.IsSourceInTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.CHECKSOURCEINTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k538]");
 			}
@@ -1062,7 +1062,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				b = oBuffer.getShortAVP((short)AVPCode.AVP_Entity);
+				b = oBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1090,12 +1090,12 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.IsChannelInTrigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.CHECKCHANNELINTRIGGER_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_ChannelName, Channel));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel));
 			// The channel name goes before the trigger name.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_TriggerName, Trigger));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_TRIGGER_NAME, Trigger));
 
 			//---Send Packet--------------------------------
 
@@ -1119,7 +1119,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k541]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.IsChannelInTrigger) == false)
+			if (oBuffer.CheckCommand((short)Commands.CHECKCHANNELINTRIGGER_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k542]");
 			}
@@ -1127,7 +1127,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				b = oBuffer.getShortAVP((short)AVPCode.AVP_Entity);
+				b = oBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1159,16 +1159,16 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ReadTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2READTAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The tag length is sent before the tag ID bytes it describes.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, the_tag_to_be_read.GetLength()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, the_tag_to_be_read.GetId()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, the_tag_to_be_read.GetLength()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, the_tag_to_be_read.GetId()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
 
 			//---Send Packet--------------------------------
 
@@ -1192,7 +1192,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k545]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ReadTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2READTAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k546]");
 			}
@@ -1201,7 +1201,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// nbyte is passed as the expected length of the returned data.
-				tread = oBuffer.getDataAVP((short)AVPCode.AVP_TagReadData, nbyte);
+				tread = oBuffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, nbyte);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1232,17 +1232,17 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ReadTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2READTAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, tag.GetLength()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, tag.GetId()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, tag.GetLength()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
 			// The password is sent as a 4-byte int AVP, after all other parameters.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCode.AVP_C1G2_AccessPassword, SecurePassword));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword));
 
 			//---Send Packet--------------------------------
 
@@ -1266,7 +1266,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k549]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ReadTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2READTAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k550]");
 			}
@@ -1274,7 +1274,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				tread = oBuffer.getDataAVP((short)AVPCode.AVP_TagReadData, nbyte);
+				tread = oBuffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, nbyte);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1306,21 +1306,21 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ReadTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2READTAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
 			// The first MemoryBank, Address and TagLength AVPs describe the mask (bank, bit
 			// position, length), followed by the mask bytes. The reader tells the two sets apart
 			// by position only, so this order must not change.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, BankMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, PositionMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, LengthMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, Mask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask));
 			// This second MemoryBank/Address/NoBytes set describes the area to read.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
 
 			//---Send Packet--------------------------------
 
@@ -1344,7 +1344,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k553]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ReadTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2READTAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k554]");
 			}
@@ -1352,7 +1352,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				tread = oBuffer.getDataAVP((short)AVPCode.AVP_TagReadData, nbyte);
+				tread = oBuffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, nbyte);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1383,18 +1383,18 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ReadTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2READTAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, BankMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, PositionMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, LengthMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, Mask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCode.AVP_C1G2_AccessPassword, SecurePassword));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword));
 
 			//---Send Packet--------------------------------
 
@@ -1418,7 +1418,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k557]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ReadTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2READTAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k558]");
 			}
@@ -1426,7 +1426,7 @@ namespace com.renvolor.RFIDLibrary
 			//---Get Specific Response AVPs-----------------
 			try
 			{
-				tread = oBuffer.getDataAVP((short)AVPCode.AVP_TagReadData, nbyte);
+				tread = oBuffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, nbyte);
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1458,16 +1458,16 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.ReadBlockPermalockCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2READBLOCKPERMALOCK_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, tag.GetLength()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, tag.GetId()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, Blockptr));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, BlockRange));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCode.AVP_C1G2_AccessPassword, SecurePassword));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, tag.GetLength()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, Blockptr));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, BlockRange));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword));
 
 			//---Send Packet--------------------------------
 
@@ -1491,7 +1491,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k561]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.ReadBlockPermalockCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2READBLOCKPERMALOCK_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k562]");
 			}
@@ -1501,7 +1501,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// The expected reply is BlockRange * 2 bytes, e.g. 3 blocks give 6 bytes. The
 				// product is cast to short, so values over 16383 wrap.
-				BlockPermaLock = oBuffer.getDataAVP((short)AVPCode.AVP_TagReadData, (short)(BlockRange * 2));
+				BlockPermaLock = oBuffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, (short)(BlockRange * 2));
 				StatusString = oBuffer.getAVPStatus();
 			}
 			catch (CAENRFIDException err)
@@ -1532,18 +1532,18 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.WriteTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2WRITETAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, tag.GetLength()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, tag.GetId()));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, tag.GetLength()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId()));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
 			// The data to write travels in the AVP_TagReadData code, the same code the read
 			// replies use.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagReadData, twrite));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite));
 
 			//---Send Packet--------------------------------
 
@@ -1567,7 +1567,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k565]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.WriteTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2WRITETAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k566]");
 			}
@@ -1599,19 +1599,19 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.WriteTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2WRITETAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, BankMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, PositionMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, LengthMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)(AVPCode.AVP_TagData), Mask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)(AVPCommands.AVP_TAGID), Mask));
 			// The second MemoryBank and Address AVPs give the write target, not the mask.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagReadData, twrite));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite));
 
 			//---Send Packet--------------------------------
 
@@ -1635,7 +1635,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k569]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.WriteTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2WRITETAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k570]");
 			}
@@ -1666,20 +1666,20 @@ namespace com.renvolor.RFIDLibrary
 			//   Prepare Packet to Send---------------------
 			IOBuffer oBuffer = new IOBuffer(m_data_provider);
 			HeaderRequestID = oBuffer.AddHeader();
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.WriteTagCommand));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddCommand((short)Commands.G2WRITETAG_COMMAND));
 
 			//   Add AVP
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCode.AVP_SourceName, Source));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, BankMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, PositionMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_TagLength, LengthMask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagData, Mask));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_MemoryBank, membank));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_Address, address));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCode.AVP_NoBytes, nbyte));
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCode.AVP_TagReadData, twrite));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite));
 			// The password follows the data AVP and is the last AVP in the packet.
-			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCode.AVP_C1G2_AccessPassword, SecurePassword));
+			PacketLength = System.Convert.ToInt16(PacketLength + oBuffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword));
 
 			//---Send Packet--------------------------------
 
@@ -1703,7 +1703,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException("@ Communication Error [k573]");
 			}
 
-			if (oBuffer.CheckCommand((short)Commands.WriteTagCommand) == false)
+			if (oBuffer.CheckCommand((short)Commands.G2WRITETAG_COMMAND) == false)
 			{
 				throw new CAENRFIDException("@ Communication Error [k574]");
 			}

@@ -39,21 +39,21 @@ namespace com.renvolor.RFIDLibrary
             // The value AddHeader returns identifies this request; CheckHeader compares it with
             // the reply so a reply to some other exchange is rejected.
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_WRITE_TAG_DATA);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+            len += buffer.AddCommand((short)Commands.G2WRITETAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             // The reader takes the tag length as a short, so the tag identity goes out as a length
             // attribute followed by the identifier bytes, in that order.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, membank);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
             // The byte offset goes out under the LOCKSTATE attribute id and the byte count under
             // MASK; the reader matches these ids in this order for this command, so changing an id
             // or the order changes what the reader reads.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, address);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, nbyte);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, twrite);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite);
             // The password always goes out as a 32-bit attribute, even when it is 0.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, SecurePassword);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword);
             // This must come after the last Add call, because later additions would not be counted
             // in the declared length.
             buffer.SetPacketLength(len);
@@ -67,7 +67,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k577]");
             // A reply with a different command code is treated as a communication error even when
             // the header matched.
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_WRITE_TAG_DATA))
+            if (!buffer.CheckCommand((short)Commands.G2WRITETAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k578]");
             // Any status text other than exactly "Status_OK" (ordinal, case-sensitive) becomes the
             // message of the thrown exception, so reader-side failures reach the caller as text.
@@ -104,17 +104,17 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_WRITE);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, membank);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, address);
+            len += buffer.AddCommand((short)Commands.G2BLOCKWRITETAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
             // Block length and data length both go out under the MASK attribute id; the reader
             // tells them apart only by position, so blockLength must stay ahead of nbyte.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, blockLength);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, nbyte);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, twrite);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k575]");
@@ -122,7 +122,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k576]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k577]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_WRITE))
+            if (!buffer.CheckCommand((short)Commands.G2BLOCKWRITETAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k578]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -155,20 +155,20 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_WRITE);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, membank);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, address);
+            len += buffer.AddCommand((short)Commands.G2BLOCKWRITETAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
             // Both values share the MASK id and are told apart by position: blockLength first,
             // then nbyte.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, blockLength);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, nbyte);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, twrite);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, twrite);
             // The password must stay after the payload to keep the attribute order used by the
             // overload without a password.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, accessPassword);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, accessPassword);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k575]");
@@ -176,7 +176,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k576]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k577]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_WRITE))
+            if (!buffer.CheckCommand((short)Commands.G2BLOCKWRITETAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k578]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -208,17 +208,17 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_NXP_BLOCK_PERMALOCK);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, membank);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, BlockPtr);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, Blockrange);
+            len += buffer.AddCommand((short)Commands.G2LOCKBLOCKPERMABLOCK_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, BlockPtr);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, Blockrange);
             // Mask is sent as given, with no length check here; its size comes from the array
             // itself.
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, Mask);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, SecurePassword);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, Mask);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword);
             buffer.SetPacketLength(len);
             // Error codes k579 to k582 are unique to this command.
             if (!buffer.SendPacket())
@@ -227,7 +227,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k580]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k581]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_NXP_BLOCK_PERMALOCK))
+            if (!buffer.CheckCommand((short)Commands.G2LOCKBLOCKPERMABLOCK_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k582]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -266,18 +266,18 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+            len += buffer.AddCommand((short)Commands.G2LOCKTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             // BankMask goes under MEMBANK, PositionMask under LOCKSTATE and LengthMask under
             // TAG_LENGTH, and the lock mask bytes under TAG_ID; the reader reads these by
             // attribute id, so the ids must not be swapped.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, BankMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, PositionMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, LengthMask);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Mask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
             // The payload goes out as a 32-bit integer attribute, not as a byte array, although
             // only its low bits are described.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_PAYLOAD, payload);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_PAYLOAD, payload);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k583]");
@@ -285,7 +285,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k584]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k585]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2LOCKTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k586]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -308,11 +308,11 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_PAYLOAD, payload);
+            len += buffer.AddCommand((short)Commands.G2LOCKTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_PAYLOAD, payload);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k587]");
@@ -320,7 +320,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k588]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k589]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2LOCKTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k590]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -355,16 +355,16 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, BankMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, PositionMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, LengthMask);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Mask);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_PAYLOAD, payload);
+            len += buffer.AddCommand((short)Commands.G2LOCKTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_PAYLOAD, payload);
             // The secure password follows the payload, matching the overload without a password
             // apart from this extra attribute.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, SecurePassword);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k591]");
@@ -372,7 +372,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k592]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k593]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2LOCKTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k594]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -394,14 +394,14 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
+            len += buffer.AddCommand((short)Commands.G2LOCKTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             // The payload comes before the password here as well, so both tag-based overloads
             // share one attribute order.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_PAYLOAD, payload);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, SecurePassword);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_PAYLOAD, payload);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k595]");
@@ -409,7 +409,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k596]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k597]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_LOCK_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2LOCKTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k598]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -431,11 +431,11 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_KILL_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, passwd);
+            len += buffer.AddCommand((short)Commands.G2KILLTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, passwd);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k599]");
@@ -443,7 +443,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k600]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k601]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_KILL_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2KILLTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k602]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -479,15 +479,15 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_KILL_TAG);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+            len += buffer.AddCommand((short)Commands.G2KILLTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             // The kill request with masks uses the same attribute mapping as the mask-based lock:
             // MEMBANK, LOCKSTATE, TAG_LENGTH, then the mask bytes under TAG_ID.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_MEMBANK, BankMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_LOCKSTATE, PositionMask);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, LengthMask);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Mask);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, passwd);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, passwd);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k603]");
@@ -495,7 +495,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k604]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k605]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_KILL_TAG))
+            if (!buffer.CheckCommand((short)Commands.G2KILLTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k606]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -519,13 +519,13 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_PROGRAM_ID);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
+            len += buffer.AddCommand((short)Commands.G2PROGRAMID_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             // The identifier goes out as a 16-bit short, so values outside the short range cannot
             // be passed.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_NSI, nsi);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_G2NSI, nsi);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k607]");
@@ -533,7 +533,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k608]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k609]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_PROGRAM_ID))
+            if (!buffer.CheckCommand((short)Commands.G2PROGRAMID_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k610]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -557,12 +557,12 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_PROGRAM_ID);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_NSI, nsi);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, SecurePassword);
+            len += buffer.AddCommand((short)Commands.G2PROGRAMID_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_G2NSI, nsi);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, SecurePassword);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k611]");
@@ -570,7 +570,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k612]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k613]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_PROGRAM_ID))
+            if (!buffer.CheckCommand((short)Commands.G2PROGRAMID_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k614]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -595,13 +595,13 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_PROGRAM_ID);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_NSI, NSI);
+            len += buffer.AddCommand((short)Commands.G2BLOCKPROGRAMID_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_G2NSI, NSI);
             // The block length goes out under the MASK attribute, after the identifier.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, blockLength);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k607]");
@@ -609,7 +609,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k608]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k609]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_PROGRAM_ID))
+            if (!buffer.CheckCommand((short)Commands.G2BLOCKPROGRAMID_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k610]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -632,14 +632,14 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_PROGRAM_ID);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_NSI, NSI);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, blockLength);
+            len += buffer.AddCommand((short)Commands.G2BLOCKPROGRAMID_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_G2NSI, NSI);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
             // The password is the last attribute, after the block length.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, password);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, password);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k607]");
@@ -647,7 +647,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k608]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k609]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_BLOCK_PROGRAM_ID))
+            if (!buffer.CheckCommand((short)Commands.G2BLOCKPROGRAMID_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k610]");
             status = buffer.getAVPStatus();
             if (status.Equals("Status_OK")) return;
@@ -667,8 +667,8 @@ namespace com.renvolor.RFIDLibrary
             short count;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_QUERY);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+            len += buffer.AddCommand((short)Commands.G2QUERYTAG_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k615]");
@@ -676,7 +676,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k616]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k617]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_QUERY))
+            if (!buffer.CheckCommand((short)Commands.G2QUERYTAG_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k618]");
             // A status other than "Status_OK" returns false instead of throwing, so "no tag" and
             // other reader-side statuses look the same to the caller; transport and matching
@@ -702,8 +702,8 @@ namespace com.renvolor.RFIDLibrary
             byte[] response = new byte[0];
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_QUERY_ACK);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+            len += buffer.AddCommand((short)Commands.G2QUERYACK_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k619]");
@@ -711,12 +711,12 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k620]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k621]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_QUERY_ACK))
+            if (!buffer.CheckCommand((short)Commands.G2QUERYACK_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k622]");
             try
             {
                 // The data is read from the TAG_ID attribute with a requested length of 0.
-                response = buffer.getDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, 0);
+                response = buffer.getDataAVP((short)AVPCommands.AVP_TAGID, 0);
                 status = buffer.getAVPStatus();
             }
             catch (CAENRFIDException ex)
@@ -785,18 +785,18 @@ namespace com.renvolor.RFIDLibrary
             }
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_UNTRACEABLE);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)Tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Tag.GetId());
+            len += buffer.AddCommand((short)Commands.UNTRACEABLE_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)Tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Tag.GetId());
             // The packed option word goes under EPC_ELEMENT and the new EPC length under
             // TAG_LENGTH. This is the second TAG_LENGTH attribute in the packet, so the reader
             // tells it apart from the tag length by position.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_EPC_ELEMENT, tmp);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)newEPCLen);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_OPTION, tmp);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)newEPCLen);
             // The unsigned password is cast to int; in an unchecked context the 32 bits are kept,
             // so values above int.MaxValue go out as negative numbers with the same bit pattern.
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, (int)password);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, (int)password);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k623]");
@@ -804,7 +804,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k624]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k625]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_UNTRACEABLE))
+            if (!buffer.CheckCommand((short)Commands.UNTRACEABLE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k626]");
             try
             {
@@ -856,19 +856,19 @@ namespace com.renvolor.RFIDLibrary
             if (incRepLen) opt |= 0x100;
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_AUTHENTICATE);
-            len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)Tag.GetLength());
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Tag.GetId());
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_EPC_ELEMENT, opt);
+            len += buffer.AddCommand((short)Commands.AUTHENTICATE_COMMAND);
+            len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)Tag.GetLength());
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Tag.GetId());
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_OPTION, opt);
             // challenge must not be null, since its Length is read here; its length and bytes go
             // out as a MASK and PAYLOAD pair.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, (short)challenge.Length);
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, challenge);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, (short)challenge.Length);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, challenge);
             // repLen goes out under a second MASK attribute after the challenge, even when
             // incRepLen is clear; the reader tells the two MASK values apart by position.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, repLen);
-            len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, (int)password);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, repLen);
+            len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, (int)password);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
                 throw new CAENRFIDException("@ Communication Error [k627]");
@@ -876,13 +876,13 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k628]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k629]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_AUTHENTICATE))
+            if (!buffer.CheckCommand((short)Commands.AUTHENTICATE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k630]");
             try
             {
                 // The reply is read from PAYLOAD using repLen as the requested length, so the same
                 // value sets both the request and how the reply is read.
-                response = buffer.getDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, repLen);
+                response = buffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, repLen);
                 status = buffer.getAVPStatus();
             }
             catch (CAENRFIDException ex)
@@ -937,28 +937,28 @@ namespace com.renvolor.RFIDLibrary
             IOBuffer buffer = new IOBuffer(m_data_provider);
             count = buffer.AddHeader();
             SubCmdData[0] = SubCmd;
-            len += buffer.AddCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_CUSTOM_CMD);
+            len += buffer.AddCommand((short)Commands.G2CUSTOMCMD_COMMAND);
             if (Source != null)
-                len += buffer.AddStringAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_VERBOSE_NAME, Source);
+                len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             if (Tag != null)
             {
-                len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_LENGTH, (short)Tag.GetLength());
-                len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_TAG_ID, Tag.GetId());
+                len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)Tag.GetLength());
+                len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Tag.GetId());
             }
-            len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SUB_COMMAND, SubCmdData);
+            len += buffer.AddDataAVP((short)AVPCommands.AVP_SUBCMD, SubCmdData);
             // Data is sent only when Length is not 0, so callers with no payload may pass null
             // Data. Length is sent as given and is not checked against Data.Length.
             if (Length != 0)
             {
-                len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, (short)Length);
-                len += buffer.AddDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, Data);
+                len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, (short)Length);
+                len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, Data);
             }
             // TRLength always goes out, after the optional payload pair; like the payload length
             // it uses the MASK id and is told apart by position.
-            len += buffer.AddShortAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_MASK, TRLength);
+            len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, TRLength);
             if (SecurePassword != null)
             {
-                len += buffer.AddIntAVP((short)CAENRFIDCommandProtocol.PROTOCOL_ATTRIBUTE_SECUREPASSWORD, (int)SecurePassword);
+                len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, (int)SecurePassword);
             }
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
@@ -967,12 +967,12 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k636]");
             if (!buffer.CheckHeader(count))
                 throw new CAENRFIDException("@ Communication Error [k637]");
-            if (!buffer.CheckCommand((short)CAENRFIDCommandProtocol.API_SOFTWARE_JAVA_COMMAND_EPC_C1G2_CUSTOM_CMD))
+            if (!buffer.CheckCommand((short)Commands.G2CUSTOMCMD_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k638]");
             try
             {
                 // The reply payload is read with TRLength as the requested length.
-                response = buffer.getDataAVP((short)CAENRFIDCommandProtocol.PROTCOL_ATTRIBUTE_PAYLOAD, TRLength);
+                response = buffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, TRLength);
                 status = buffer.getAVPStatus();
             }
             catch (CAENRFIDException ex)

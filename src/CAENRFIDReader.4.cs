@@ -285,12 +285,12 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(Commands.AC95_CHARGE_DEVICE); //0x12
+            BufferLength += OutputBuffer.AddCommand((short)Commands.CHARGEDEVICE_COMMAND); //0xC2
 
             /// Add inventory AVPs selected and increment the buffer length 
-            BufferLength += OutputBuffer.AddShortAVP(AVPIdentifiers.AVP_CHARGE, OnOff); //0x57
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_BOOLEAN, OnOff); //0x57
             // The on/off AVP is added before the charge type, and both are short AVPs.
-            BufferLength += OutputBuffer.AddShortAVP(AVPIdentifiers.AVP_CHARGE_FIELD, ChargeType); //0x66
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_SELUNSEL_OP, ChargeType); //0x66
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -311,7 +311,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(Commands.AC95_CHARGE_DEVICE)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.CHARGEDEVICE_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k774]");
             }
 
@@ -351,7 +351,7 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(Commands.AC95_GET_RF_REGULATION); // 0xA2
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETRFREGULATION_COMMAND); // 0xA2
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -372,7 +372,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(Commands.AC95_GET_RF_REGULATION)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.GETRFREGULATION_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k642]");
             }
 

@@ -10,7 +10,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 
 			/// <summary>
-			/// Polls for the reply matching m_pid. The try count is CommunicationTimeout / 10, so a
+			/// Polls for the reply matching m_pid. The try count is Timeout / 10, so a
 			/// timeout of 1000 gives 100 tries, and a timeout below 10 gives none. Any exception
 			/// from the provider ends the wait at once. Both failure paths clear the provider's
 			/// buffer.
@@ -18,7 +18,7 @@ namespace com.renvolor.RFIDLibrary
 			protected internal bool GetPacket(){
 				// The sleep between tries is HEADER_SIZE milliseconds, so the real wait is ntry *
 				// HEADER_SIZE and equals the timeout only when HEADER_SIZE is 10.
-				int ntry = (int)(CommunicationTimeout / 10);
+				int ntry = (int)(Timeout / 10);
 				while(ntry > 0){
 					try
 					{
@@ -47,7 +47,7 @@ namespace com.renvolor.RFIDLibrary
 			/// provider's buffer untouched.
 			/// </summary>
 			protected internal bool GetPacket(short pid){
-				int ntry = (int)(CommunicationTimeout / 10);
+				int ntry = (int)(Timeout / 10);
 				while(ntry > 0)
 				{
 					try

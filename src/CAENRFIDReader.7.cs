@@ -120,6 +120,7 @@ namespace com.renvolor.RFIDLibrary
             G2BLOCKWRITETAG_COMMAND = 0xBF,
             G2BLOCKPROGRAMID_COMMAND = 0xC0,
             GETNETWORK_COMMAND = 0xC1,
+            CHARGEDEVICE_COMMAND = 0xC2,
         };
 
         /// <summary>   (Immutable) the AVP codes. </summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.IO.Ports;
@@ -19,86 +20,135 @@ namespace com.renvolor.RFIDLibrary
         LIBRARY
     };
 
-    /// <summary>
-    /// Enumerating supported RF configuration parameters bitrate
-    /// 
-    /// </summary>
-    public enum CAENRFIDBitRate 
-    { 
-        TX10RX40,
-        TX40RX40,
-        TX40RX160,
-        DSB_ASK_FM0_TX10RX40,
-        DSB_ASK_FM0_TX40RX40,
-        DSB_ASK_FM0_TX40RX160,
-        DSB_ASK_FM0_TX160RX400,
-        DSB_ASK_M2_TX40RX160,
-        PR_ASK_M4_TX40RX250,
-        PR_ASK_M4_TX40RX300,
-        PR_ASK_M2_TX40RX250,
-        DSB_ASK_M4_TX40RX256,
-        PR_ASK_M4_TX40RX320,
-        PR_ASK_FM0_TX40RX640,
-        PR_ASK_M4_TX80RX320,
-        PR_ASK_M4_TX40RX256,
-        DSB_ASK_M8_TX40RX256,
-        PR_ASK_M2_TX133RX640,
-        PR_ASK_M2_TX50RX320,
-        PR_ASK_M4_TX50RX320,
-        PR_ASK_M4_TX50RX250,
-        PR_ASK_FM0_TX133RX640,
-        PR_ASK_M2_TX66RX320,
-        PR_ASK_M8_TX50RX160,
-        PR_ASK_M4_TX133RX640,
-        DSB_ASK_FM0_TX160RX640,
-        DSB_ASK_M2_TX160RX640,
-        PR_ASK_FM0_TX66RX426,
-        IPX_PPM_RX256
-    };
-
-
-    /// <summary>
-    /// Enumerating supported protocol
-    /// 
-    /// </summary>
-    public enum CAENRFIDProtocol 
-    { 
-        CAENRFID_ISO18000_6B,
-        CAENRFID_EPC119, 
-        CAENRFID_EPC_C1G1, 
-        CAENRFID_EPC_C1G2, 
-        CAENRFID_KEEP_ALIVE, 
-        CAENRFID_MULTYPROTOCOL,
-        CAENRFID_BARCODE
-    };
-
-    /// <summary>
-    /// Enumerating reader event modes
-    /// </summary>
-    public enum CAENRFIDReaderEventMode
-    {
-        EVENT_MODE_DISABLED = 0,
-        ANTENNA_ERROR = 0x0400,
-        FRAME_ERROR = 0x0800,
-        EMPTY_FRAME = 0x1000,
-        INTERNAL_ERROR = 0x0040
-    };
-
-    public enum CAENRFIDReadPointStatus
-    {
-        STATUS_GOOD = 0,
-        STATUS_POOR = 1,
-        STATUS_BAD  = 2
-    };
-
-    public enum CAENRFIDMatchingParams
-    {
-        MATCHING_LOAD = 14,
-        MATCHING_WORKING_FREQ = 54
-    };
    
     public partial class CAENRFIDReader : IDisposable
     {
+        /// <summary>
+        /// Size of the packet header; GetPacket also sleeps this many milliseconds between polls.
+        /// </summary>
+        private const short HEADER_SIZE = 10;
+
+        /// <summary>
+        /// Longest string value read from a reply. The same 0x0100 word opens an event record,
+        /// which is how EventModeAnalyzer tells such records apart.
+        /// </summary>
+        private const int MAX_CHAR_DESCRIPTION = 256;
+
+        /// <summary>
+        /// A one-shot inventory never asks for framed (2), continuous (4) or event-trigger (32)
+        /// mode.
+        /// </summary>
+        private const ulong MASK_CONTINUOUS_FLAGS = ~(ulong)(2 | 4 | 32);
+
+        private DataProvider m_data_provider;
+        private Mutex _inventory_mutex = new Mutex();
+        private bool _inventory_in_progress = false;
+        private bool isEventModeEnabled = false;
+        private Thread threadInventoryListener;
+        private InventoryListener inventoryListenerFunction;
+
+        // Event mode: DataProvider queues the records it finds, this thread hands them on.
+        private Thread threadEventMode;
+        private SemaphoreSlim eventModeSemaphore;
+        private volatile bool eventModeRunning;
+
+        /// <summary>
+        /// Raised for every pass of an event inventory.
+        /// </summary>
+        public event CAENRFIDEventHandler CAENRFIDEvent;
+
+        /// <summary>
+        /// Raised when an event inventory ends.
+        /// </summary>
+        public event CAENRFIDEventInventoryTagEndEventHandler CAENRFIDEventInventoryTagEndEvent;
+
+        /// <summary>
+        /// Raised for every event record the reader sends while event mode is on.
+        /// </summary>
+        public event CAENRFIDEventModeNotificationHandler CAENRFIDEventModeNotification;
+
+        public CAENRFIDReader()
+        {
+        }
+
+        /// <summary>
+        /// Connects to the reader. The address is "host[:port]" for TCP and
+        /// "port[:baud[:parity[:databits[:stopbits]]]]" for RS232 and USB.
+        /// </summary>
+        public void Connect(CAENRFIDPort ConnectionType, string Address)
+        {
+            ConcurrentQueue<CAENRFIDEventModeEventArgs> queue = new ConcurrentQueue<CAENRFIDEventModeEventArgs>();
+            SemaphoreSlim semaphore = new SemaphoreSlim(0);
+
+            m_data_provider = new DataProvider(isEventModeEnabled, queue, semaphore);
+            m_data_provider.Connect(ConnectionType, Address);
+
+            eventModeSemaphore = semaphore;
+            eventModeRunning = true;
+            threadEventMode = new Thread(() =>
+            {
+                CAENRFIDEventModeEventArgs notification;
+                while (true)
+                {
+                    semaphore.Wait();
+                    if (!eventModeRunning)
+                        return;
+                    if (queue.TryDequeue(out notification) && CAENRFIDEventModeNotification != null)
+                        CAENRFIDEventModeNotification(this, notification);
+                }
+            });
+            threadEventMode.IsBackground = true;
+            threadEventMode.Start();
+        }
+
+        /// <summary>
+        /// Stops a running event inventory listener and the event mode thread, then closes the
+        /// connection.
+        /// </summary>
+        public void Disconnect()
+        {
+            if (threadInventoryListener != null && threadInventoryListener.IsAlive)
+                inventoryListenerFunction.CancelSync();
+
+            if (threadEventMode != null)
+            {
+                eventModeRunning = false;
+                eventModeSemaphore.Release();
+                threadEventMode.Join();
+                threadEventMode = null;
+            }
+
+            if (m_data_provider != null)
+                m_data_provider.Disconnect();
+        }
+
+        public void Dispose()
+        {
+            Disconnect();
+        }
+
+        /// <summary>
+        /// Returns the logical source with the given name.
+        /// </summary>
+        public CAENRFIDLogicalSource GetSource(string SourceName)
+        {
+            if (Array.IndexOf(_source_names, SourceName) < 0)
+                throw new CAENRFIDException("@ Invalid Source Name");
+            return new CAENRFIDLogicalSource(this, SourceName);
+        }
+
+        private void fireCAENRFIDEvent(object Sender, CAENRFIDEventArgs Event)
+        {
+            if (CAENRFIDEvent != null)
+                CAENRFIDEvent(Sender, Event);
+        }
+
+        private void fireCAENRFIDEventInventoryTagEnd(object Sender, CAENRFIDEventInventoryTagEndEventArgs Event)
+        {
+            if (CAENRFIDEventInventoryTagEndEvent != null)
+                CAENRFIDEventInventoryTagEndEvent(Sender, Event);
+        }
+
        /// <summary>
         /// Configure the RF bit rate of the reader
         /// 
@@ -234,7 +284,7 @@ namespace com.renvolor.RFIDLibrary
             IOBuffer commbuf = new IOBuffer(m_data_provider); 
             short packetID;
 
-            if (Protocol == CAENRFIDProtocol.CAENRFID_ISO18000_6B)
+            if (Protocol == CAENRFIDProtocol.CAENRFID_ISO18000_6b)
                 _Protocol = 0x0000;
             if (Protocol == CAENRFIDProtocol.CAENRFID_EPC119)
                 _Protocol = 0x0000;
@@ -291,7 +341,7 @@ namespace com.renvolor.RFIDLibrary
         /// <summary>
         /// Configure the events that reader will generate (class "Operational",section ""events" of the C108 Mid Range"
         /// it is an error to enable an event without enabling automatic inventory mode first. 
-        /// EVENT_MODE_DISABLED to do disable the event mode    
+        /// an empty set to do disable the event mode    
         /// </summary>   
         public void SetEventMode(HashSet<CAENRFIDReaderEventMode> Modes)
         {
@@ -303,8 +353,8 @@ namespace com.renvolor.RFIDLibrary
             short packetID;
             string currentState;
 
-            // The chosen modes are ORed into one 16-bit mask; an empty set or EVENT_MODE_DISABLED
-            // alone gives 0, which turns event mode off.
+            // The chosen modes are ORed into one 16-bit mask; an empty set gives 0, which turns
+            // event mode off.
             foreach (CAENRFIDReaderEventMode val in Modes)
             {
                 mode = (Int16)(mode|(Int16)val);
@@ -451,7 +501,7 @@ namespace com.renvolor.RFIDLibrary
            packetLength += commbuf.AddStringAVP(34, ReadPoint);
            // With no parameters given, matching uses the load setting with value 0; the overload
            // below lets the caller choose both.
-           packetLength += commbuf.AddIntAVP(106, (int)CAENRFIDMatchingParams.MATCHING_LOAD);
+           packetLength += commbuf.AddIntAVP(106, (int)CAENRFIDMatchingParams.RPCMATCHRFALG);
            packetLength += commbuf.AddIntAVP(107, 0x0000); // Auto Mode
            commbuf.SetPacketLength(packetLength);
 

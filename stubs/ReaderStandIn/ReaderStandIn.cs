@@ -1,0 +1,444 @@
+// Stand-in for the RFID reader device.
+//
+// This is not the device and not any reader software: it is a plain replacement, written from
+// what the library in src/ sends and reads back, so that the library's code can run without the
+// hardware. It listens on TCP (serial and USB reach it through socat), reads request packets,
+// and answers each command from a small simulated state: the four logical sources with their
+// read points and settings, the reader's settings and a field of EPC C1G2 tags.
+//
+// Wire format (big-endian), as the library writes and reads it:
+//   request header: 80 01, pid, int 21336, total length
+//   reply header:   00 01, pid, int 21336, total length
+//   AVP:            00 00, size (6 + value bytes), type, value
+// A reply echoes the command AVP (type 1), then the values in the order the library reads them,
+// then the result AVP (type 2, short code). An error reply carries only the result AVP.
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace ReaderStandIn
+{
+    /// <summary>
+    /// Result codes the library maps to its error texts.
+    /// </summary>
+    public static class Status
+    {
+        public const short OK = 0;
+        public const short InvalidSourceName = 104;
+        public const short BadReadPoint = 123;
+        public const short InvalidCommand = 127;
+        public const short BadParameterValue = 128;
+        public const short InvalidParameter = 200;
+        public const short TagNotPresent = 202;
+        public const short BadTagAddress = 205;
+        public const short TagLocked = 209;
+        public const short InsufficientPrivileges = 216;
+    }
+
+    /// <summary>
+    /// AVP types the library uses.
+    /// </summary>
+    public static class Avp
+    {
+        public const short COMMAND = 1;
+        public const short RESULT = 2;
+        public const short EVENTTYPE = 14;
+        public const short TAGIDLENGTH = 15;
+        public const short TIMESTAMP = 16;
+        public const short TAGID = 17;
+        public const short TAGTYPE = 18;
+        public const short READPOINT_NAME = 34;
+        public const short TAG_VALUE = 77;
+        public const short TAGADDRESS = 78;
+        public const short LENGTH = 80;
+        public const short BOOLEAN = 87;
+        public const short CONFIGPARAMETER = 106;
+        public const short CONFIGVALUE = 107;
+        public const short SOURCE_NAME = 251;
+    }
+
+    /// <summary>
+    /// A request packet: its pid, its command and its AVPs in the order they came.
+    /// </summary>
+    public class Request
+    {
+        public short Pid;
+        public short Command;
+        private readonly List<KeyValuePair<short, byte[]>> avps = new List<KeyValuePair<short, byte[]>>();
+        private readonly List<bool> taken = new List<bool>();
+
+        /// <summary>
+        /// Thrown when a request lacks an AVP the command needs.
+        /// </summary>
+        public class MissingAvp : Exception
+        {
+            public MissingAvp(short type) : base("missing AVP " + type) { }
+        }
+
+        public static Request Parse(byte[] packet)
+        {
+            Request request = new Request();
+            request.Pid = ReadShort(packet, 2);
+            int position = 10;
+            while (position + 6 <= packet.Length)
+            {
+                int size = (ushort)ReadShort(packet, position + 2);
+                short type = ReadShort(packet, position + 4);
+                if (size < 6 || position + size > packet.Length)
+                    break;
+                byte[] value = new byte[size - 6];
+                Array.Copy(packet, position + 6, value, 0, value.Length);
+                if (type == Avp.COMMAND && request.avps.Count == 0)
+                    request.Command = ReadShort(value, 0);
+                else
+                {
+                    request.avps.Add(new KeyValuePair<short, byte[]>(type, value));
+                    request.taken.Add(false);
+                }
+                position += size;
+            }
+            return request;
+        }
+
+        /// <summary>
+        /// True when an AVP of this type is still to be taken.
+        /// </summary>
+        public bool Has(short type)
+        {
+            return Find(type) >= 0;
+        }
+
+        /// <summary>
+        /// Takes the next AVP of this type. The library tells AVPs of one type apart by their
+        /// position, so each call returns the next one in order.
+        /// </summary>
+        public byte[] Data(short type)
+        {
+            int index = Find(type);
+            if (index < 0)
+                throw new MissingAvp(type);
+            taken[index] = true;
+            return avps[index].Value;
+        }
+
+        public short Short(short type)
+        {
+            return ReadShort(Data(type), 0);
+        }
+
+        public int Int(short type)
+        {
+            return ReadInt(Data(type), 0);
+        }
+
+        /// <summary>
+        /// A string AVP carries a trailing zero byte.
+        /// </summary>
+        public string String(short type)
+        {
+            byte[] value = Data(type);
+            int length = Array.IndexOf(value, (byte)0);
+            return Encoding.UTF8.GetString(value, 0, length < 0 ? value.Length : length);
+        }
+
+        private int Find(short type)
+        {
+            for (int i = 0; i < avps.Count; i++)
+                if (!taken[i] && avps[i].Key == type)
+                    return i;
+            return -1;
+        }
+
+        public static short ReadShort(byte[] data, int offset)
+        {
+            return (short)(data[offset] << 8 | data[offset + 1]);
+        }
+
+        public static int ReadInt(byte[] data, int offset)
+        {
+            return data[offset] << 24 | data[offset + 1] << 16 | data[offset + 2] << 8 | data[offset + 3];
+        }
+    }
+
+    /// <summary>
+    /// Builds the AVPs of a reply and the reply packet around them.
+    /// </summary>
+    public class Reply
+    {
+        private readonly MemoryStream values = new MemoryStream();
+
+        public Reply Data(short type, byte[] value)
+        {
+            byte[] avp = Chunk(type, value);
+            values.Write(avp, 0, avp.Length);
+            return this;
+        }
+
+        public Reply Short(short type, short value)
+        {
+            return Data(type, Bytes(value));
+        }
+
+        public Reply Int(short type, int value)
+        {
+            return Data(type, Bytes(value));
+        }
+
+        public Reply String(short type, string value)
+        {
+            byte[] text = Encoding.ASCII.GetBytes(value);
+            byte[] withZero = new byte[text.Length + 1];
+            Array.Copy(text, withZero, text.Length);
+            return Data(type, withZero);
+        }
+
+        /// <summary>
+        /// One AVP on its own: 00 00, size, type, value.
+        /// </summary>
+        public static byte[] Chunk(short type, byte[] value)
+        {
+            byte[] avp = new byte[6 + value.Length];
+            Array.Copy(Bytes((short)avp.Length), 0, avp, 2, 2);
+            Array.Copy(Bytes(type), 0, avp, 4, 2);
+            Array.Copy(value, 0, avp, 6, value.Length);
+            return avp;
+        }
+
+        /// <summary>
+        /// The reply packet: header, the command echoed, the values unless the status is an
+        /// error, then the result AVP.
+        /// </summary>
+        public byte[] Packet(short pid, short command, short status)
+        {
+            MemoryStream packet = new MemoryStream();
+            packet.Write(Bytes((short)1), 0, 2);
+            packet.Write(Bytes(pid), 0, 2);
+            packet.Write(Bytes(21336), 0, 4);
+            packet.Write(Bytes((short)0), 0, 2);
+            byte[] avp = Chunk(Avp.COMMAND, Bytes(command));
+            packet.Write(avp, 0, avp.Length);
+            if (status == Status.OK)
+                values.WriteTo(packet);
+            avp = Result(status);
+            packet.Write(avp, 0, avp.Length);
+            byte[] bytes = packet.ToArray();
+            Array.Copy(Bytes((short)bytes.Length), 0, bytes, 8, 2);
+            return bytes;
+        }
+
+        public static byte[] Result(short status)
+        {
+            return Chunk(Avp.RESULT, Bytes(status));
+        }
+
+        public static byte[] Bytes(short value)
+        {
+            return new byte[] { (byte)(value >> 8), (byte)value };
+        }
+
+        public static byte[] Bytes(int value)
+        {
+            return new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
+        }
+    }
+
+    /// <summary>
+    /// One client of the stand-in. Writes are serialised so that streamed chunks and event
+    /// records never cut into a reply.
+    /// </summary>
+    public class Connection
+    {
+        private readonly TcpClient client;
+        private readonly NetworkStream stream;
+        private readonly object writeLock = new object();
+
+        public Connection(TcpClient client)
+        {
+            this.client = client;
+            client.NoDelay = true;
+            stream = client.GetStream();
+        }
+
+        public NetworkStream Stream { get { return stream; } }
+
+        public void Send(byte[] bytes)
+        {
+            lock (writeLock)
+            {
+                try
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+                catch (Exception)
+                {
+                    // The client has gone; its read loop ends on its own.
+                }
+            }
+        }
+
+        public void Close()
+        {
+            client.Close();
+        }
+    }
+
+    public partial class StandInReader : IDisposable
+    {
+        private delegate short Handler(Request request, Reply reply, Connection connection);
+
+        private readonly TcpListener listener;
+        private readonly List<Connection> connections = new List<Connection>();
+        private readonly Dictionary<short, Handler> handlers = new Dictionary<short, Handler>();
+        // Guards the simulated state: one command at a time changes or reads it.
+        private readonly object state = new object();
+
+        /// <summary>
+        /// Starts listening at the address and port; port 0 takes a free port (see Port).
+        /// </summary>
+        public static StandInReader Start(string address, int port)
+        {
+            return new StandInReader(address, port);
+        }
+
+        private StandInReader(string address, int port)
+        {
+            InitSources();
+            handlers[0x5F] = AddReadPoint;
+            handlers[0x60] = RemoveReadPoint;
+            handlers[0x78] = CheckReadPointInSource;
+            handlers[0x8A] = SetSourceConfig;
+            handlers[0x8B] = GetSourceConfig;
+            handlers[0xA5] = ResetSession;
+
+            listener = new TcpListener(IPAddress.Parse(address), port);
+            listener.Start();
+            Thread accept = new Thread(AcceptLoop);
+            accept.IsBackground = true;
+            accept.Start();
+        }
+
+        public int Port
+        {
+            get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+            lock (connections)
+            {
+                foreach (Connection connection in connections)
+                    connection.Close();
+                connections.Clear();
+            }
+        }
+
+        private void AcceptLoop()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                Connection connection = new Connection(client);
+                lock (connections)
+                    connections.Add(connection);
+                Thread reader = new Thread(() => ReadLoop(connection));
+                reader.IsBackground = true;
+                reader.Start();
+            }
+        }
+
+        /// <summary>
+        /// Reads request packets until the client goes. A lone 0xAB byte is the abort code.
+        /// </summary>
+        private void ReadLoop(Connection connection)
+        {
+            byte[] header = new byte[10];
+            try
+            {
+                while (true)
+                {
+                    int first = connection.Stream.ReadByte();
+                    if (first < 0)
+                        break;
+                    if (first == 0xAB)
+                    {
+                        Abort(connection);
+                        continue;
+                    }
+                    if (first != 0x80)
+                        continue;
+                    header[0] = (byte)first;
+                    connection.Stream.ReadExactly(header, 1, 9);
+                    int length = (ushort)Request.ReadShort(header, 8);
+                    byte[] packet = new byte[Math.Max(length, 10)];
+                    Array.Copy(header, packet, 10);
+                    connection.Stream.ReadExactly(packet, 10, packet.Length - 10);
+                    Handle(Request.Parse(packet), connection);
+                }
+            }
+            catch (Exception)
+            {
+                // The client closed the connection.
+            }
+            lock (connections)
+                connections.Remove(connection);
+            connection.Close();
+        }
+
+        private void Handle(Request request, Connection connection)
+        {
+            Reply reply = new Reply();
+            short status;
+            Handler handler;
+            if (!handlers.TryGetValue(request.Command, out handler))
+                status = Status.InvalidCommand;
+            else
+            {
+                try
+                {
+                    lock (state)
+                        status = handler(request, reply, connection);
+                }
+                catch (Request.MissingAvp)
+                {
+                    status = Status.InvalidParameter;
+                }
+            }
+            connection.Send(reply.Packet(request.Pid, request.Command, status));
+        }
+
+        /// <summary>
+        /// The abort code: there is nothing running to stop yet, so only the bare result AVP
+        /// goes back.
+        /// </summary>
+        private void Abort(Connection connection)
+        {
+            connection.Send(Reply.Result(Status.OK));
+        }
+
+        public static void Main(string[] args)
+        {
+            string address = args.Length > 0 ? args[0] : "127.0.0.1";
+            int port = args.Length > 1 ? int.Parse(args[1]) : 1000;
+            StandInReader standIn = Start(address, port);
+            Console.WriteLine("Reader stand-in listening on " + address + ":" + standIn.Port);
+            while (Console.ReadLine() != null)
+            {
+            }
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}
