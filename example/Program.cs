@@ -1,5 +1,6 @@
-// Connects to a reader (or the stand-in in stubs/ReaderStandIn), sets up Source_0 and reads back
-// what it set. Usage: dotnet run --project example -- [host:port]
+// Connects to a reader (or the stand-in in stubs/ReaderStandIn), sets up Source_0, reads back
+// what it set, then runs an inventory and reads the start of each tag's TID bank.
+// Usage: dotnet run --project example -- [host:port]
 
 using System;
 using com.renvolor.RFIDLibrary;
@@ -18,6 +19,14 @@ class Program
             Console.WriteLine("Ant0 in Source_0: " + source.isReadPointPresent("Ant0"));
             source.SetReadCycle(3);
             Console.WriteLine("Read cycle: " + source.GetReadCycle());
+
+            CAENRFIDTag[] tags = source.InventoryTag() ?? new CAENRFIDTag[0];
+            Console.WriteLine("Tags found: " + tags.Length);
+            foreach (CAENRFIDTag tag in tags)
+            {
+                byte[] tid = source.ReadTagData_EPC_C1G2(tag, (short)CAENRFIDTag.MemBanks.TID, 0, 4);
+                Console.WriteLine("EPC " + Convert.ToHexString(tag.GetId()) + "  TID " + Convert.ToHexString(tid) + "...");
+            }
         }
         finally
         {

@@ -1282,7 +1282,7 @@ namespace com.renvolor.RFIDLibrary
 								{
 									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
 									TagsVector.Add(Tag);
-									i = 0;
+									i = compact ? 7 : 0;
 								}
 							}
 							catch (CAENRFIDException)
@@ -1308,7 +1308,7 @@ namespace com.renvolor.RFIDLibrary
 								{
 									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
 									TagsVector.Add(Tag);
-									i = 0;
+									i = compact ? 7 : 0;
 								}
 							}
 							catch (CAENRFIDException)
@@ -1318,9 +1318,9 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 10:
 						   try {
-								// The 122 AVP is stored in Tag_Selector_State. From here on, a
-								// finished record returns to state 7 for compact replies and to 0
-								// otherwise.
+								// The 122 AVP is stored in Tag_Selector_State. As after the phase
+								// and frequency, a finished record returns to state 7 for compact
+								// replies and to 0 otherwise.
 								Tag_Selector_State = getShortAVP(122);
 								// TAG SELECTOR AVP
 								if(TID) i = 11;

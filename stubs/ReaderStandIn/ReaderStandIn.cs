@@ -37,6 +37,7 @@ namespace ReaderStandIn
         public const short TagNotPresent = 202;
         public const short BadTagAddress = 205;
         public const short TagLocked = 209;
+        public const short KillTagError = 213;
         public const short InsufficientPrivileges = 216;
     }
 
@@ -57,20 +58,36 @@ namespace ReaderStandIn
         public const short TAGADDRESS = 78;
         public const short LENGTH = 80;
         public const short BOOLEAN = 87;
+        public const short BYTEMASK = 103;
         public const short CONFIGPARAMETER = 106;
         public const short CONFIGVALUE = 107;
+        public const short MEMBANK = 113;
+        public const short PAYLOAD = 114;
+        public const short G2PWD = 115;
+        public const short G2NSI = 116;
+        public const short SUBCMD = 121;
+        public const short RSSI = 122;
+        public const short XPC = 124;
+        public const short PC = 125;
+        public const short PHASE = 126;
+        public const short LONG_LENGTH = 129;
+        public const short LONG_ADDRESS = 130;
+        public const short UINT16 = 131;
+        public const short FREQUENCY = 132;
         public const short SOURCE_NAME = 251;
     }
 
     /// <summary>
-    /// A request packet: its pid, its command and its AVPs in the order they came.
+    /// A request packet: its pid, its command and its AVPs in the order they came. The library
+    /// tells AVPs of one type apart by their position, so they are read in order: each read takes
+    /// the next AVP of its type after the one read before.
     /// </summary>
     public class Request
     {
         public short Pid;
         public short Command;
         private readonly List<KeyValuePair<short, byte[]>> avps = new List<KeyValuePair<short, byte[]>>();
-        private readonly List<bool> taken = new List<bool>();
+        private int next;
 
         /// <summary>
         /// Thrown when a request lacks an AVP the command needs.
@@ -96,17 +113,14 @@ namespace ReaderStandIn
                 if (type == Avp.COMMAND && request.avps.Count == 0)
                     request.Command = ReadShort(value, 0);
                 else
-                {
                     request.avps.Add(new KeyValuePair<short, byte[]>(type, value));
-                    request.taken.Add(false);
-                }
                 position += size;
             }
             return request;
         }
 
         /// <summary>
-        /// True when an AVP of this type is still to be taken.
+        /// True when an AVP of this type is still ahead.
         /// </summary>
         public bool Has(short type)
         {
@@ -114,15 +128,22 @@ namespace ReaderStandIn
         }
 
         /// <summary>
-        /// Takes the next AVP of this type. The library tells AVPs of one type apart by their
-        /// position, so each call returns the next one in order.
+        /// True when the very next AVP is of this type: an optional AVP that sits in its place.
+        /// </summary>
+        public bool NextIs(short type)
+        {
+            return next < avps.Count && avps[next].Key == type;
+        }
+
+        /// <summary>
+        /// Takes the next AVP of this type.
         /// </summary>
         public byte[] Data(short type)
         {
             int index = Find(type);
             if (index < 0)
                 throw new MissingAvp(type);
-            taken[index] = true;
+            next = index + 1;
             return avps[index].Value;
         }
 
@@ -148,8 +169,8 @@ namespace ReaderStandIn
 
         private int Find(short type)
         {
-            for (int i = 0; i < avps.Count; i++)
-                if (!taken[i] && avps[i].Key == type)
+            for (int i = next; i < avps.Count; i++)
+                if (avps[i].Key == type)
                     return i;
             return -1;
         }
@@ -166,35 +187,38 @@ namespace ReaderStandIn
     }
 
     /// <summary>
-    /// Builds the AVPs of a reply and the reply packet around them.
+    /// Builds the AVPs of a reply and the reply packet around them. A streamed reply (Stream set)
+    /// is a packet with the command alone, then each chunk on its own, then the result AVP.
     /// </summary>
     public class Reply
     {
         private readonly MemoryStream values = new MemoryStream();
+        public List<byte[]> Stream;
+
+        public Reply Add(byte[] chunk)
+        {
+            values.Write(chunk, 0, chunk.Length);
+            return this;
+        }
 
         public Reply Data(short type, byte[] value)
         {
-            byte[] avp = Chunk(type, value);
-            values.Write(avp, 0, avp.Length);
-            return this;
+            return Add(Chunk(type, value));
         }
 
         public Reply Short(short type, short value)
         {
-            return Data(type, Bytes(value));
+            return Add(Chunk(type, value));
         }
 
         public Reply Int(short type, int value)
         {
-            return Data(type, Bytes(value));
+            return Add(Chunk(type, value));
         }
 
         public Reply String(short type, string value)
         {
-            byte[] text = Encoding.ASCII.GetBytes(value);
-            byte[] withZero = new byte[text.Length + 1];
-            Array.Copy(text, withZero, text.Length);
-            return Data(type, withZero);
+            return Add(Chunk(type, value));
         }
 
         /// <summary>
@@ -209,9 +233,30 @@ namespace ReaderStandIn
             return avp;
         }
 
+        public static byte[] Chunk(short type, short value)
+        {
+            return Chunk(type, Bytes(value));
+        }
+
+        public static byte[] Chunk(short type, int value)
+        {
+            return Chunk(type, Bytes(value));
+        }
+
         /// <summary>
-        /// The reply packet: header, the command echoed, the values unless the status is an
-        /// error, then the result AVP.
+        /// A string AVP carries a trailing zero byte.
+        /// </summary>
+        public static byte[] Chunk(short type, string value)
+        {
+            byte[] text = Encoding.ASCII.GetBytes(value);
+            byte[] withZero = new byte[text.Length + 1];
+            Array.Copy(text, withZero, text.Length);
+            return Chunk(type, withZero);
+        }
+
+        /// <summary>
+        /// The reply: header, the command echoed, the values unless the status is an error, then
+        /// the result AVP; or, for a streamed reply, the chunks after the header packet.
         /// </summary>
         public byte[] Packet(short pid, short command, short status)
         {
@@ -220,20 +265,27 @@ namespace ReaderStandIn
             packet.Write(Bytes(pid), 0, 2);
             packet.Write(Bytes(21336), 0, 4);
             packet.Write(Bytes((short)0), 0, 2);
-            byte[] avp = Chunk(Avp.COMMAND, Bytes(command));
+            byte[] avp = Chunk(Avp.COMMAND, command);
             packet.Write(avp, 0, avp.Length);
-            if (status == Status.OK)
+            if (Stream == null && status == Status.OK)
                 values.WriteTo(packet);
-            avp = Result(status);
-            packet.Write(avp, 0, avp.Length);
+            if (Stream == null)
+                packet.Write(Result(status), 0, 8);
             byte[] bytes = packet.ToArray();
             Array.Copy(Bytes((short)bytes.Length), 0, bytes, 8, 2);
-            return bytes;
+            if (Stream == null)
+                return bytes;
+            foreach (byte[] chunk in Stream)
+                packet.Write(chunk, 0, chunk.Length);
+            packet.Write(Result(status), 0, 8);
+            byte[] streamed = packet.ToArray();
+            Array.Copy(bytes, streamed, bytes.Length);
+            return streamed;
         }
 
         public static byte[] Result(short status)
         {
-            return Chunk(Avp.RESULT, Bytes(status));
+            return Chunk(Avp.RESULT, status);
         }
 
         public static byte[] Bytes(short value)
@@ -308,6 +360,22 @@ namespace ReaderStandIn
         private StandInReader(string address, int port)
         {
             InitSources();
+            InitTags();
+            handlers[0x13] = Inventory;
+            handlers[0xB0] = GetBufferedData;
+            handlers[0xB7] = GetBufferSize;
+            handlers[0xB8] = ClearBuffer;
+            handlers[0x96] = ReadTag;
+            handlers[0x97] = WriteTag;
+            handlers[0xBF] = BlockWriteTag;
+            handlers[0xB1] = LockBlockPermalock;
+            handlers[0xB2] = ReadBlockPermalock;
+            handlers[0x98] = LockTag;
+            handlers[0x99] = KillTag;
+            handlers[0x95] = ProgramId;
+            handlers[0xC0] = ProgramId;
+            handlers[0x9A] = Query;
+            handlers[0x9D] = QueryAck;
             handlers[0x5F] = AddReadPoint;
             handlers[0x60] = RemoveReadPoint;
             handlers[0x78] = CheckReadPointInSource;
