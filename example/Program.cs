@@ -1,6 +1,7 @@
 // Connects to a reader (or the stand-in in stubs/ReaderStandIn), sets up Source_0, reads back
 // what it set, then runs an inventory and reads the start of each tag's TID bank.
-// Usage: dotnet run --project example -- [host:port]
+// Usage: dotnet run --project example -- [address] [tcp|rs232|usb]
+// The address is host:port for TCP, port[:baud] for RS232 and USB.
 
 using System;
 using com.renvolor.RFIDLibrary;
@@ -10,8 +11,11 @@ class Program
     static void Main(string[] args)
     {
         string address = args.Length > 0 ? args[0] : "127.0.0.1:1000";
+        CAENRFIDPort port = CAENRFIDPort.CAENRFID_TCP;
+        if (args.Length > 1)
+            port = (CAENRFIDPort)Enum.Parse(typeof(CAENRFIDPort), "CAENRFID_" + args[1].ToUpperInvariant());
         CAENRFIDReader reader = new CAENRFIDReader();
-        reader.Connect(CAENRFIDPort.CAENRFID_TCP, address);
+        reader.Connect(port, address);
         try
         {
             CAENRFIDLogicalSource source = reader.GetSource("Source_0");

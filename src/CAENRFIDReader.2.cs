@@ -203,11 +203,13 @@ namespace com.renvolor.RFIDLibrary
 		}
 
 		/// <summary>
-		/// Hands the timeout to the data provider unchanged and returns its result. No request
-		/// packet or mutex is involved here.
+		/// Stops a running event inventory listener while the stream still feeds it, then hands
+		/// the timeout to the data provider unchanged and returns its result.
 		/// </summary>
 		public bool ForceAbort (long timeout)
 		{
+			if (threadInventoryListener != null && threadInventoryListener.IsAlive)
+				inventoryListenerFunction.CancelSync();
 			return m_data_provider.ForceAbort (timeout);
 		}
 

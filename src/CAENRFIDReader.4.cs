@@ -1499,7 +1499,7 @@ namespace com.renvolor.RFIDLibrary {
 
 
                 // notify that the tag end was detected
-                if (detectionTime != String.Empty) {
+                if (!String.IsNullOrEmpty(detectionTime)) {
                     // The tag-end event fires only when the framed path set a non-empty detection
                     // time. The non-framed path never sets it.
                     TheReader.fireCAENRFIDEventInventoryTagEnd(TheReader, new CAENRFIDEventInventoryTagEndEventArgs(detectionTime));

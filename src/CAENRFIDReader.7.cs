@@ -270,7 +270,6 @@ namespace com.renvolor.RFIDLibrary
                 global_rx_raw_buffer = null;
                 m_in_array = new byte[HEADER_SIZE];
                 m_in_tmp_buffer = new ByteBuffer();
-                m_tcp_read_buffer = new byte[1024];
                 InventoryWPID = 0;
                 InventoryRPID = 0;
                 tmp_ByteBuffer = null;
@@ -358,6 +357,7 @@ namespace com.renvolor.RFIDLibrary
 
                     m_abortMatchedMutex.WaitOne();
                     m_continuosDataStreaming = false;
+                    m_abortMatched = false;
                     m_abortMatchedMutex.ReleaseMutex();
 
                     sendAbortCode();
@@ -550,7 +550,9 @@ namespace com.renvolor.RFIDLibrary
                         break;
 
                     case CAENRFIDPort.CAENRFID_USB:
-                        break;
+                        // USB readers are CDC-ACM serial ports: the RS232 path serves them.
+                        m_connection_type = CAENRFIDPort.CAENRFID_RS232;
+                        goto case CAENRFIDPort.CAENRFID_RS232;
                 }
             }
 

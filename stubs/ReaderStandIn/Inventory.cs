@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ReaderStandIn
 {
@@ -65,11 +66,29 @@ namespace ReaderStandIn
             Source source;
             if (!sources.TryGetValue(sourceName, out source))
                 return Status.InvalidSourceName;
-            foreach (SimTag tag in InRange(source))
-                if (tag.Matches(bank, position, maskLength, mask))
-                    foreach (byte[] chunk in TagRecord(sourceName, source, tag, flags, subCommand))
+            // One cycle: a record of chunks for each tag in range that matches the mask.
+            Func<List<List<byte[]>>> cycle = () =>
+            {
+                lock (state)
+                    return InRange(source).FindAll(tag => tag.Matches(bank, position, maskLength, mask))
+                        .ConvertAll(tag => TagRecord(sourceName, source, tag, flags, subCommand));
+            };
+            // A framed inventory sends each AVP as a chunk of its own after the reply's header;
+            // a continuous one goes on cycle after cycle until the abort code.
+            if ((flags & (FlagFramed | FlagContinuous)) == (FlagFramed | FlagContinuous))
+                reply.Cycle = () => cycle().ConvertAll(record => Concat(record));
+            else if ((flags & FlagFramed) != 0)
+                reply.Stream = cycle().SelectMany(record => record).ToList();
+            else
+                foreach (List<byte[]> record in cycle())
+                    foreach (byte[] chunk in record)
                         reply.Add(chunk);
             return Status.OK;
+        }
+
+        private static byte[] Concat(List<byte[]> chunks)
+        {
+            return chunks.SelectMany(chunk => chunk).ToArray();
         }
 
         /// <summary>

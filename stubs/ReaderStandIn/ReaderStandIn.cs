@@ -61,6 +61,7 @@ namespace ReaderStandIn
         public const short BYTEMASK = 103;
         public const short CONFIGPARAMETER = 106;
         public const short CONFIGVALUE = 107;
+        public const short EVENTMODE = 110;
         public const short MEMBANK = 113;
         public const short PAYLOAD = 114;
         public const short G2PWD = 115;
@@ -194,6 +195,9 @@ namespace ReaderStandIn
     {
         private readonly MemoryStream values = new MemoryStream();
         public List<byte[]> Stream;
+        // A continuous stream: the packet carries the command alone, then this gives the records
+        // of each cycle until the abort code.
+        public Func<List<byte[]>> Cycle;
 
         public Reply Add(byte[] chunk)
         {
@@ -256,10 +260,12 @@ namespace ReaderStandIn
 
         /// <summary>
         /// The reply: header, the command echoed, the values unless the status is an error, then
-        /// the result AVP; or, for a streamed reply, the chunks after the header packet.
+        /// the result AVP. A streamed reply is the header and command alone, followed by the
+        /// chunks and the result AVP, or by the cycles of a continuous stream.
         /// </summary>
         public byte[] Packet(short pid, short command, short status)
         {
+            bool streamed = Stream != null || Cycle != null && status == Status.OK;
             MemoryStream packet = new MemoryStream();
             packet.Write(Bytes((short)1), 0, 2);
             packet.Write(Bytes(pid), 0, 2);
@@ -267,20 +273,22 @@ namespace ReaderStandIn
             packet.Write(Bytes((short)0), 0, 2);
             byte[] avp = Chunk(Avp.COMMAND, command);
             packet.Write(avp, 0, avp.Length);
-            if (Stream == null && status == Status.OK)
-                values.WriteTo(packet);
-            if (Stream == null)
+            if (!streamed)
+            {
+                if (status == Status.OK)
+                    values.WriteTo(packet);
                 packet.Write(Result(status), 0, 8);
+            }
             byte[] bytes = packet.ToArray();
             Array.Copy(Bytes((short)bytes.Length), 0, bytes, 8, 2);
             if (Stream == null)
                 return bytes;
+            MemoryStream all = new MemoryStream();
+            all.Write(bytes, 0, bytes.Length);
             foreach (byte[] chunk in Stream)
-                packet.Write(chunk, 0, chunk.Length);
-            packet.Write(Result(status), 0, 8);
-            byte[] streamed = packet.ToArray();
-            Array.Copy(bytes, streamed, bytes.Length);
-            return streamed;
+                all.Write(chunk, 0, chunk.Length);
+            all.Write(Result(status), 0, 8);
+            return all.ToArray();
         }
 
         public static byte[] Result(short status)
@@ -318,6 +326,42 @@ namespace ReaderStandIn
 
         public NetworkStream Stream { get { return stream; } }
 
+        private Thread streamThread;
+        private volatile bool streaming;
+
+        /// <summary>
+        /// Sends the records of one inventory cycle after another until StopStream.
+        /// </summary>
+        public void StartStream(Func<List<byte[]>> cycle)
+        {
+            streaming = true;
+            streamThread = new Thread(() =>
+            {
+                while (streaming)
+                {
+                    foreach (byte[] record in cycle())
+                        if (streaming)
+                            Send(record);
+                    Thread.Sleep(20);
+                }
+            });
+            streamThread.IsBackground = true;
+            streamThread.Start();
+        }
+
+        /// <summary>
+        /// Stops a running stream after the record it is sending; false when none was running.
+        /// </summary>
+        public bool StopStream()
+        {
+            if (streamThread == null)
+                return false;
+            streaming = false;
+            streamThread.Join();
+            streamThread = null;
+            return true;
+        }
+
         public void Send(byte[] bytes)
         {
             lock (writeLock)
@@ -335,6 +379,7 @@ namespace ReaderStandIn
 
         public void Close()
         {
+            streaming = false;
             client.Close();
         }
     }
@@ -376,6 +421,7 @@ namespace ReaderStandIn
             handlers[0xC0] = ProgramId;
             handlers[0x9A] = Query;
             handlers[0x9D] = QueryAck;
+            handlers[0x91] = SetEventMode;
             handlers[0x5F] = AddReadPoint;
             handlers[0x60] = RemoveReadPoint;
             handlers[0x78] = CheckReadPointInSource;
@@ -486,15 +532,18 @@ namespace ReaderStandIn
                 }
             }
             connection.Send(reply.Packet(request.Pid, request.Command, status));
+            if (reply.Cycle != null && status == Status.OK)
+                connection.StartStream(reply.Cycle);
         }
 
         /// <summary>
-        /// The abort code: there is nothing running to stop yet, so only the bare result AVP
-        /// goes back.
+        /// The abort code stops a running inventory stream, which then ends with a bare result
+        /// AVP. With nothing running there is nothing to answer.
         /// </summary>
         private void Abort(Connection connection)
         {
-            connection.Send(Reply.Result(Status.OK));
+            if (connection.StopStream())
+                connection.Send(Reply.Result(Status.OK));
         }
 
         public static void Main(string[] args)
@@ -503,8 +552,14 @@ namespace ReaderStandIn
             int port = args.Length > 1 ? int.Parse(args[1]) : 1000;
             StandInReader standIn = Start(address, port);
             Console.WriteLine("Reader stand-in listening on " + address + ":" + standIn.Port);
-            while (Console.ReadLine() != null)
+            // Console lines press the reader's buttons: "trigger" or "power".
+            string line;
+            while ((line = Console.ReadLine()) != null)
             {
+                if (line.Trim() == "trigger")
+                    standIn.PressTrigger();
+                else if (line.Trim() == "power")
+                    standIn.PressPower();
             }
             Thread.Sleep(Timeout.Infinite);
         }
