@@ -37,9 +37,6 @@ namespace ReaderStandIn
 
         private readonly List<BufferedRead> buffer = new List<BufferedRead>();
 
-        // The carrier frequency in kHz, reported with each tag when asked for.
-        private int frequency = 865700;
-
         private short Inventory(Request request, Reply reply, Connection connection)
         {
             string sourceName = request.String(Avp.SOURCE_NAME);
@@ -100,7 +97,7 @@ namespace ReaderStandIn
         private List<byte[]> TagRecord(string sourceName, Source source, SimTag tag, ulong flags, SubCommand subCommand)
         {
             List<byte[]> chunks = new List<byte[]>();
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now + clockOffset;
             byte[] epc = tag.Epc;
             if ((flags & FlagCompact) != 0)
                 chunks.Add(Reply.Chunk(Avp.TAGID, epc));
@@ -109,7 +106,7 @@ namespace ReaderStandIn
             if ((flags & FlagPhase) != 0)
                 chunks.Add(Reply.Chunk(Avp.PHASE, tag.Phase));
             if ((flags & FlagFrequency) != 0)
-                chunks.Add(Reply.Chunk(Avp.FREQUENCY, frequency));
+                chunks.Add(Reply.Chunk(Avp.FREQUENCY, Frequency));
             if ((flags & FlagRssi) != 0)
                 chunks.Add(Reply.Chunk(Avp.RSSI, tag.Rssi));
             if ((flags & FlagTid) != 0)

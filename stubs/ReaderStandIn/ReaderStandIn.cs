@@ -30,6 +30,7 @@ namespace ReaderStandIn
     {
         public const short OK = 0;
         public const short InvalidSourceName = 104;
+        public const short InvalidTime = 119;
         public const short BadReadPoint = 123;
         public const short InvalidCommand = 127;
         public const short BadParameterValue = 128;
@@ -57,8 +58,24 @@ namespace ReaderStandIn
         public const short TAG_VALUE = 77;
         public const short TAGADDRESS = 78;
         public const short LENGTH = 80;
+        public const short MODULATION = 81;
+        public const short VSWR = 83;
+        public const short PROTOCOL_NAME = 84;
+        public const short READPOINT_STATUS = 86;
         public const short BOOLEAN = 87;
+        public const short IPADDRESS = 88;
+        public const short IPNETMASK = 89;
+        public const short IPGATEWAY = 90;
+        public const short RFONOFF = 95;
+        public const short BAUDRATE = 96;
+        public const short DATABIT = 97;
+        public const short STOPBITS = 98;
+        public const short PARITY = 99;
+        public const short FLOWCONTROL = 100;
+        public const short DATETIME = 101;
+        public const short SELUNSEL_OP = 102;
         public const short BYTEMASK = 103;
+        public const short IOREGISTER = 105;
         public const short CONFIGPARAMETER = 106;
         public const short CONFIGVALUE = 107;
         public const short EVENTMODE = 110;
@@ -66,8 +83,12 @@ namespace ReaderStandIn
         public const short PAYLOAD = 114;
         public const short G2PWD = 115;
         public const short G2NSI = 116;
+        public const short G2Q = 117;
+        public const short RF_REGULATION = 119;
+        public const short RFCHANNEL = 120;
         public const short SUBCMD = 121;
         public const short RSSI = 122;
+        public const short OPTION = 123;
         public const short XPC = 124;
         public const short PC = 125;
         public const short PHASE = 126;
@@ -422,6 +443,30 @@ namespace ReaderStandIn
             handlers[0x9A] = Query;
             handlers[0x9D] = QueryAck;
             handlers[0x91] = SetEventMode;
+            handlers[0x72] = SetLinkProfile;
+            handlers[0x74] = SetProtocol;
+            handlers[0xA2] = GetRegulation;
+            handlers[0xA1] = SetRegulation;
+            handlers[0xA4] = GetChannel;
+            handlers[0xA3] = SetChannel;
+            handlers[0xA0] = GetLbtMode;
+            handlers[0x9F] = SetLbtMode;
+            handlers[0x80] = RfOnOff;
+            handlers[0x9C] = GetQ;
+            handlers[0x9B] = SetQ;
+            handlers[0x76] = ReadPointStatus;
+            handlers[0xB4] = MatchImpedance;
+            handlers[0x7A] = SetNetwork;
+            handlers[0xC1] = GetNetwork;
+            handlers[0x83] = SetSerial;
+            handlers[0x89] = GetIoDirection;
+            handlers[0x88] = SetIoDirection;
+            handlers[0x84] = SetDateTime;
+            handlers[0xAA] = SetReaderOptions;
+            handlers[0xAC] = SetAdminPassword;
+            handlers[0xAD] = Login;
+            handlers[0xAE] = Logout;
+            handlers[0xC2] = ChargeDevice;
             handlers[0x5F] = AddReadPoint;
             handlers[0x60] = RemoveReadPoint;
             handlers[0x78] = CheckReadPointInSource;
@@ -509,6 +554,8 @@ namespace ReaderStandIn
             }
             lock (connections)
                 connections.Remove(connection);
+            lock (state)
+                loggedIn.Remove(connection);
             connection.Close();
         }
 
