@@ -98,7 +98,7 @@ namespace ReaderStandIn
         {
             List<byte[]> chunks = new List<byte[]>();
             DateTime now = DateTime.Now + clockOffset;
-            byte[] epc = tag.Epc;
+            byte[] epc = brandIdentifier && tag.BrandId != null ? tag.Epc.Concat(tag.BrandId).ToArray() : tag.Epc;
             if ((flags & FlagCompact) != 0)
                 chunks.Add(Reply.Chunk(Avp.TAGID, epc));
             else

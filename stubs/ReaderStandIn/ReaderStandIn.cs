@@ -38,6 +38,7 @@ namespace ReaderStandIn
         public const short TagNotPresent = 202;
         public const short BadTagAddress = 205;
         public const short TagLocked = 209;
+        public const short Unsupported = 210;
         public const short KillTagError = 213;
         public const short InsufficientPrivileges = 216;
     }
@@ -442,6 +443,9 @@ namespace ReaderStandIn
             handlers[0xC0] = ProgramId;
             handlers[0x9A] = Query;
             handlers[0x9D] = QueryAck;
+            handlers[0xB9] = Untraceable;
+            handlers[0xBA] = Authenticate;
+            handlers[0xA8] = Custom;
             handlers[0x91] = SetEventMode;
             handlers[0x72] = SetLinkProfile;
             handlers[0x74] = SetProtocol;
