@@ -471,8 +471,8 @@ namespace ReaderStandIn
             handlers[0xAD] = Login;
             handlers[0xAE] = Logout;
             handlers[0xC2] = ChargeDevice;
-            handlers[0x5F] = AddReadPoint;
-            handlers[0x60] = RemoveReadPoint;
+            handlers[0x5F] = (request, reply, connection) => ChangeReadPoint(request, true);
+            handlers[0x60] = (request, reply, connection) => ChangeReadPoint(request, false);
             handlers[0x78] = CheckReadPointInSource;
             handlers[0x8A] = SetSourceConfig;
             handlers[0x8B] = GetSourceConfig;

@@ -56,7 +56,10 @@ namespace ReaderStandIn
             return source;
         }
 
-        private short AddReadPoint(Request request, Reply reply, Connection connection)
+        /// <summary>
+        /// Adds a read point to the source a request names, or removes it.
+        /// </summary>
+        private short ChangeReadPoint(Request request, bool add)
         {
             Source source = FindSource(request);
             string readPoint = request.String(Avp.READPOINT_NAME);
@@ -64,19 +67,10 @@ namespace ReaderStandIn
                 return Status.InvalidSourceName;
             if (System.Array.IndexOf(ReadPointNames, readPoint) < 0)
                 return Status.BadReadPoint;
-            source.ReadPoints.Add(readPoint);
-            return Status.OK;
-        }
-
-        private short RemoveReadPoint(Request request, Reply reply, Connection connection)
-        {
-            Source source = FindSource(request);
-            string readPoint = request.String(Avp.READPOINT_NAME);
-            if (source == null)
-                return Status.InvalidSourceName;
-            if (System.Array.IndexOf(ReadPointNames, readPoint) < 0)
-                return Status.BadReadPoint;
-            source.ReadPoints.Remove(readPoint);
+            if (add)
+                source.ReadPoints.Add(readPoint);
+            else
+                source.ReadPoints.Remove(readPoint);
             return Status.OK;
         }
 

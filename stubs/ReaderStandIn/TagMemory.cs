@@ -21,11 +21,8 @@ namespace ReaderStandIn
         /// </summary>
         private short ReadTag(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short bank = request.Short(Avp.MEMBANK);
             short address = request.Short(Avp.TAGADDRESS);
             short length = request.Short(Avp.LENGTH);
@@ -44,11 +41,8 @@ namespace ReaderStandIn
         /// </summary>
         private short WriteTag(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short bank = request.Short(Avp.MEMBANK);
             short address = request.Short(Avp.TAGADDRESS);
             short length = request.Short(Avp.LENGTH);
@@ -66,11 +60,8 @@ namespace ReaderStandIn
         /// </summary>
         private short BlockWriteTag(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short bank = request.Short(Avp.MEMBANK);
             short address = request.Short(Avp.TAGADDRESS);
             short blockLength = request.Short(Avp.LENGTH);
@@ -90,11 +81,8 @@ namespace ReaderStandIn
         /// </summary>
         private short LockBlockPermalock(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short bank = request.Short(Avp.MEMBANK);
             short pointer = request.Short(Avp.TAGADDRESS);
             short range = request.Short(Avp.LENGTH);
@@ -119,11 +107,8 @@ namespace ReaderStandIn
 
         private short ReadBlockPermalock(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short bank = request.Short(Avp.MEMBANK);
             short pointer = request.Short(Avp.TAGADDRESS);
             short range = request.Short(Avp.LENGTH);
@@ -144,11 +129,8 @@ namespace ReaderStandIn
 
         private short LockTag(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             int payload = request.Int(Avp.PAYLOAD);
             int password = Password(request);
             foreach (SimTag tag in tags)
@@ -162,11 +144,8 @@ namespace ReaderStandIn
         /// </summary>
         private short KillTag(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             int password = Password(request);
             foreach (SimTag tag in tags)
             {

@@ -25,11 +25,8 @@ namespace ReaderStandIn
         /// </summary>
         private short Untraceable(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             short option = request.Short(Avp.OPTION);
             short words = request.Short(Avp.TAGIDLENGTH);
             int password = Password(request);
@@ -55,11 +52,8 @@ namespace ReaderStandIn
         /// </summary>
         private short Authenticate(Request request, Reply reply, Connection connection)
         {
-            Source source = FindSource(request);
-            if (source == null)
-                return Status.InvalidSourceName;
             short status;
-            List<SimTag> tags = Addressed(request, source, out status);
+            List<SimTag> tags = Target(request, out status);
             request.Short(Avp.OPTION);
             request.Short(Avp.LENGTH);
             byte[] challenge = request.Data(Avp.TAG_VALUE);

@@ -83,6 +83,17 @@ namespace RFIDLibrary.Tests
         }
 
         [Fact]
+        public void DisconnectStopsARunningEventInventory()
+        {
+            Assert.True(Source.EventInventoryTag(new byte[0], 0, 0, Continuous));
+            NextTag();
+            Reader.Disconnect();
+            Drain();
+            Thread.Sleep(100);
+            Assert.Empty(Drain());
+        }
+
+        [Fact]
         public void ContinuousWithoutFramedIsRefused()
         {
             Assert.False(Source.EventInventoryTag(new byte[0], 0, 0, (ulong)Flag.CONTINUOUS));
