@@ -36,6 +36,15 @@ namespace RFIDLibrary.Tests
         }
 
         [Fact]
+        public void OneShotInventoryNeverAsksForAStream()
+        {
+            ulong flags = (ulong)(Flag.FRAMED | Flag.CONTINUOUS | Flag.EVENT_TRIGGER | Flag.RSSI);
+            CAENRFIDTag[] tags = Source.InventoryTag(new byte[0], 0, 0, flags);
+            Assert.Equal(new short[] { -480, -510 }, tags.Select(t => t.GetRSSI()));
+            Assert.Equal(2, Source.InventoryTag().Length);
+        }
+
+        [Fact]
         public void CompactInventoryReportsEachTag()
         {
             ulong flags = (ulong)(Flag.COMPACT | Flag.PHASE);
