@@ -91,7 +91,7 @@ namespace ReaderStandIn
             if (status != Status.OK)
                 return status;
             SimTag tag = tags[0];
-            if (tag.Access(password) != Status.OK || !tag.Secured(password))
+            if (!tag.Secured(password))
                 return Status.InsufficientPrivileges;
             if (bank != 3 || range < 0 || mask.Length < 2 * range)
                 return Status.BadTagAddress;

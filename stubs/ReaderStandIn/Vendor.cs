@@ -33,7 +33,7 @@ namespace ReaderStandIn
             if (status != Status.OK)
                 return status;
             SimTag tag = tags[0];
-            if (tag.Access(password) != Status.OK || !tag.Secured(password))
+            if (!tag.Secured(password))
                 return Status.InsufficientPrivileges;
             tag.Vendor["untraceable"] = Reply.Bytes(option);
             if ((option & 0x20) != 0)
