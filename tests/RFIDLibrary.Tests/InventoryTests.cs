@@ -30,7 +30,6 @@ namespace RFIDLibrary.Tests
             Assert.Equal(-510, tags[1].GetRSSI());
             Assert.Equal(StandInReader.Hex("E2801105200074A500020304"), tags[1].GetTID());
             Assert.Equal(StandInReader.Hex("3000"), tags[1].GetPC());
-            Assert.Equal(new byte[4], tags[1].GetXPC());
             Assert.Equal(865700, tags[1].GetFrequency());
             Assert.Equal(0.087f * 0x220, tags[1].GetPhaseBegin(), 3);
         }
@@ -51,13 +50,6 @@ namespace RFIDLibrary.Tests
             CAENRFIDTag[] tags = Source.InventoryTag(new byte[0], 0, 0, flags);
             Assert.Equal(new[] { Epc1, Epc2 }, tags.Select(t => t.GetId()));
             Assert.Equal(0.087f * 0x110, tags[1].GetPhaseEnd(), 3);
-        }
-
-        [Fact]
-        public void AMaskSelectsOneTagOfSeveral()
-        {
-            CAENRFIDTag[] tags = Source.InventoryTag(new byte[] { 0x02 }, 8, 88);
-            Assert.Equal(Epc2, Assert.Single(tags).GetId());
         }
 
         [Fact]

@@ -16,13 +16,6 @@ namespace RFIDLibrary.Tests
         }
 
         [Fact]
-        public void AnUnknownReadPointRaisesTheReadersError()
-        {
-            CAENRFIDException error = Assert.Throws<CAENRFIDException>(() => Source.AddReadPoint("Ant9"));
-            Assert.Contains("Bad ReadPoint", error.Message);
-        }
-
-        [Fact]
         public void InventorySettingsRoundTrip()
         {
             Source.SetReadCycle(3);

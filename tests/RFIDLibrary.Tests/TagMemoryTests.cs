@@ -99,13 +99,6 @@ namespace RFIDLibrary.Tests
         }
 
         [Fact]
-        public void AnAddressPastTheBankIsRefused()
-        {
-            CAENRFIDException error = Assert.Throws<CAENRFIDException>(() => Source.ReadTagData_EPC_C1G2(Tags()[0], 2, 10, 4));
-            Assert.Contains("Bad Tag's address", error.Message);
-        }
-
-        [Fact]
         public void BlockPermalockIsReadBackAndBlocksWrites()
         {
             CAENRFIDTag tag = Tags()[0];

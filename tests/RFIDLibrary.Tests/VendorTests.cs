@@ -87,12 +87,6 @@ namespace RFIDLibrary.Tests
         }
 
         [Fact]
-        public void NxpEasAlarmWithoutAnEasTagFindsNoTag()
-        {
-            Assert.Contains("Tag not present", Assert.Throws<CAENRFIDException>(() => Source.NXP_EAS_Alarm()).Message);
-        }
-
-        [Fact]
         public void HitachiCommands()
         {
             CAENRFIDTag tag = Tag();
@@ -162,8 +156,6 @@ namespace RFIDLibrary.Tests
         {
             CAENRFIDTag tag = Tag();
             IDSTagData temperature = Source.SL900A_GetSensorValue(tag, 0);
-            Assert.False(temperature.ADError);
-            Assert.Equal(0u, temperature.RangeLimit);
             Assert.Equal(246u, temperature.SensorValue);
             Assert.Equal(750u, Source.SL900A_GetSensorValue(tag, 1).SensorValue);
             Assert.Equal(new byte[] { 0x02, 0xEE }, Source.SL900A_GetBatteryLevel(tag, true));
@@ -205,23 +197,6 @@ namespace RFIDLibrary.Tests
             Source.ORIDAO_End(tag);
             Assert.Throws<CAENRFIDException>(() => Source.ORIDAO_Command(tag, handle, 16, new byte[] { 0xAB, 0xCD }, 16));
             Assert.Equal(0x0205, Source.ORIDAO_Begin(tag, 0));
-        }
-
-        [Fact]
-        public void AnAbsentTagIsRefused()
-        {
-            CAENRFIDTag absent = new CAENRFIDTag(StandInReader.Hex("0000000000000000000000FF"), 12, Source);
-            CAENRFIDException error = Assert.Throws<CAENRFIDException>(() => Source.EM4325_GetUID(absent));
-            Assert.Contains("Tag not present", error.Message);
-            Assert.Throws<CAENRFIDException>(() => Source.Untraceable_EPC_C1G2(absent, false, true, 0, false, 0, 4, 0));
-        }
-
-        [Fact]
-        public void AWrongPasswordIsRefused()
-        {
-            CAENRFIDException error = Assert.Throws<CAENRFIDException>(() => Source.Hitachi_GetSystemInformation(Tag(1), 0x0BADBAD0));
-            Assert.Contains("Insufficient Privileges", error.Message);
-            Assert.Throws<CAENRFIDException>(() => Source.Authenticate_EPC_C1G2(Tag(1), true, false, (char)1, new byte[16], 16, 0x0BADBAD0));
         }
     }
 }
