@@ -46,8 +46,8 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
-            // The byte offset goes out under the LOCKSTATE attribute id and the byte count under
-            // MASK; the reader matches these ids in this order for this command, so changing an id
+            // The byte offset goes out under the TAGADDRESS attribute id and the byte count under
+            // LENGTH; the reader matches these ids in this order for this command, so changing an id
             // or the order changes what the reader reads.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
@@ -110,7 +110,7 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
-            // Block length and data length both go out under the MASK attribute id; the reader
+            // Block length and data length both go out under the LENGTH attribute id; the reader
             // tells them apart only by position, so blockLength must stay ahead of nbyte.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
@@ -161,7 +161,7 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, membank);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, address);
-            // Both values share the MASK id and are told apart by position: blockLength first,
+            // Both values share the LENGTH id and are told apart by position: blockLength first,
             // then nbyte.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, nbyte);
@@ -201,7 +201,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void LockBlockPermalock_EPC_C1G2(string Source, CAENRFIDTag tag, Int16 membank, Int16 BlockPtr,
                                                                    Int16 Blockrange, byte[] Mask, int SecurePassword)
         {
-            // The start block goes out under LOCKSTATE and the block range under MASK, with the
+            // The start block goes out under TAGADDRESS and the block range under LENGTH, with the
             // lock bitmap as the payload.
             short len = HEADER_SIZE;
             string status;
@@ -268,8 +268,8 @@ namespace com.renvolor.RFIDLibrary
             count = buffer.AddHeader();
             len += buffer.AddCommand((short)Commands.G2LOCKTAG_COMMAND);
             len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
-            // BankMask goes under MEMBANK, PositionMask under LOCKSTATE and LengthMask under
-            // TAG_LENGTH, and the lock mask bytes under TAG_ID; the reader reads these by
+            // BankMask goes under MEMBANK, PositionMask under TAGADDRESS and LengthMask under
+            // TAGIDLENGTH, and the lock mask bytes under TAGID; the reader reads these by
             // attribute id, so the ids must not be swapped.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask);
@@ -424,7 +424,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal void KillTag_EPC_C1G2(string Source, CAENRFIDTag tag, int passwd)
         {
-            // The kill password goes out under the same SECUREPASSWORD attribute used for access
+            // The kill password goes out under the same G2PWD attribute used for access
             // passwords elsewhere; as a C# int it holds 32 bits.
             short len = HEADER_SIZE;
             string status;
@@ -482,7 +482,7 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddCommand((short)Commands.G2KILLTAG_COMMAND);
             len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             // The kill request with masks uses the same attribute mapping as the mask-based lock:
-            // MEMBANK, LOCKSTATE, TAG_LENGTH, then the mask bytes under TAG_ID.
+            // MEMBANK, TAGADDRESS, TAGIDLENGTH, then the mask bytes under TAGID.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_MEMBANK, BankMask);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, PositionMask);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, LengthMask);
@@ -600,7 +600,7 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)tag.GetLength());
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, tag.GetId());
             len += buffer.AddShortAVP((short)AVPCommands.AVP_G2NSI, NSI);
-            // The block length goes out under the MASK attribute, after the identifier.
+            // The block length goes out under the LENGTH attribute, after the identifier.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, blockLength);
             buffer.SetPacketLength(len);
             if (!buffer.SendPacket())
@@ -715,7 +715,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k622]");
             try
             {
-                // The data is read from the TAG_ID attribute with a requested length of 0.
+                // The data is read from the TAGID attribute with a requested length of 0.
                 response = buffer.getDataAVP((short)AVPCommands.AVP_TAGID, 0);
                 status = buffer.getAVPStatus();
             }
@@ -789,8 +789,8 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)Tag.GetLength());
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Tag.GetId());
-            // The packed option word goes under EPC_ELEMENT and the new EPC length under
-            // TAG_LENGTH. This is the second TAG_LENGTH attribute in the packet, so the reader
+            // The packed option word goes under OPTION and the new EPC length under
+            // TAGIDLENGTH. This is the second TAGIDLENGTH attribute in the packet, so the reader
             // tells it apart from the tag length by position.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_OPTION, tmp);
             len += buffer.AddShortAVP((short)AVPCommands.AVP_TAGIDLENGTH, (short)newEPCLen);
@@ -862,11 +862,11 @@ namespace com.renvolor.RFIDLibrary
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAGID, Tag.GetId());
             len += buffer.AddShortAVP((short)AVPCommands.AVP_OPTION, opt);
             // challenge must not be null, since its Length is read here; its length and bytes go
-            // out as a MASK and PAYLOAD pair.
+            // out as a LENGTH and TAG_VALUE pair.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, (short)challenge.Length);
             len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, challenge);
-            // repLen goes out under a second MASK attribute after the challenge, even when
-            // incRepLen is clear; the reader tells the two MASK values apart by position.
+            // repLen goes out under a second LENGTH attribute after the challenge, even when
+            // incRepLen is clear; the reader tells the two LENGTH values apart by position.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, repLen);
             len += buffer.AddIntAVP((short)AVPCommands.AVP_G2PWD, (int)password);
             buffer.SetPacketLength(len);
@@ -880,7 +880,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k630]");
             try
             {
-                // The reply is read from PAYLOAD using repLen as the requested length, so the same
+                // The reply is read from TAG_VALUE using repLen as the requested length, so the same
                 // value sets both the request and how the reply is read.
                 response = buffer.getDataAVP((short)AVPCommands.AVP_TAG_VALUE, repLen);
                 status = buffer.getAVPStatus();
@@ -954,7 +954,7 @@ namespace com.renvolor.RFIDLibrary
                 len += buffer.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, Data);
             }
             // TRLength always goes out, after the optional payload pair; like the payload length
-            // it uses the MASK id and is told apart by position.
+            // it uses the LENGTH id and is told apart by position.
             len += buffer.AddShortAVP((short)AVPCommands.AVP_LENGTH, TRLength);
             if (SecurePassword != null)
             {
