@@ -115,7 +115,7 @@ namespace ReaderStandIn
             int password = Password(request);
             if (status != Status.OK)
                 return status;
-            if (tags[0].Access(password) != Status.OK)
+            if (!tags[0].Admits(password))
                 return Status.InsufficientPrivileges;
             if (bank != 3 || range < 0)
                 return Status.BadTagAddress;
@@ -178,7 +178,7 @@ namespace ReaderStandIn
             if (tags.Count == 0)
                 return Status.TagNotPresent;
             SimTag tag = tags.Find(t => t.Epc.AsSpan().SequenceEqual(id)) ?? tags[0];
-            if (tag.Access(password) != Status.OK)
+            if (!tag.Admits(password))
                 return Status.InsufficientPrivileges;
             if (!tag.Writable(SimTag.EpcField, password) || id.Length > tag.Banks[1].Length - 4)
                 return Status.TagLocked;

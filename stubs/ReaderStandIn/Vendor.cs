@@ -61,7 +61,7 @@ namespace ReaderStandIn
             int password = Password(request);
             if (status != Status.OK)
                 return status;
-            if (tags[0].Access(password) != Status.OK)
+            if (!tags[0].Admits(password))
                 return Status.InsufficientPrivileges;
             using (Aes aes = Aes.Create())
             {
@@ -110,7 +110,7 @@ namespace ReaderStandIn
             }
             else if (tag == null && code != 23 && code != 42)
                 status = status == Status.OK ? Status.InvalidParameter : status;
-            if (status == Status.OK && tag != null && tag.Access(password) != Status.OK)
+            if (status == Status.OK && tag != null && !tag.Admits(password))
                 status = Status.InsufficientPrivileges;
             if (status != Status.OK)
                 return status;
