@@ -1864,6 +1864,8 @@ namespace com.renvolor.RFIDLibrary
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S2;
 					case 3:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S3;
+					case 4:
+						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_TARGET_SELECTEDFLAG;
 				}
 			}
 			catch (CAENRFIDException e)
@@ -2285,14 +2287,18 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Brand identifier extraction is switched on only for the duration of this
-				// inventory and then switched off again. If the inventory throws, the disable call
-				// is skipped and extraction stays enabled on the reader.
+				// inventory and then switched off again, also when the inventory throws.
 				MainReader.NXP_EnableBrandIdentifier(Name, true);
-				CAENRFIDTag_NXP_UCODE8[] tmp = MainReader.NXP_InventoryWithBrandIdentifier(Name);
-				// Runs after the inventory has returned, so the tags in tmp already carry the
-				// brand identifier.
-				MainReader.NXP_EnableBrandIdentifier(Name, false);
-				return tmp;
+				try
+				{
+					return MainReader.NXP_InventoryWithBrandIdentifier(Name);
+				}
+				finally
+				{
+					// Runs after the inventory has returned, so the tags it returns already carry
+					// the brand identifier.
+					MainReader.NXP_EnableBrandIdentifier(Name, false);
+				}
 			}
 			catch (CAENRFIDException e)
 			{

@@ -234,12 +234,12 @@ namespace com.renvolor.RFIDLibrary {
             ret[3] = (byte)(ReplyLengthBit & 0xFF);
             ret[4] = (byte)(handle >> 8);
             ret[5] = (byte)(handle & 0xFF);
-            // WriteData must hold at least the padded length. Otherwise Array.Copy throws
-            // ArgumentException before anything is sent.
-            Array.Copy(WriteData, 0, ret, 6, writePaddedLength);
+            // Only the bytes that hold WriteLengthBit bits are copied, so WriteData need not hold
+            // the padding, which stays zero.
+            Array.Copy(WriteData, 0, ret, 6, (WriteLengthBit + 7) / 8);
 
-            // The reply bit length is divided without rounding up, so 12 bits expect only 1 byte.
-            retpktlen = (short)(ReplyLengthBit / 8);
+            // The reply bit length is rounded up to whole bytes too, so 12 bits expect 2 bytes.
+            retpktlen = (short)((ReplyLengthBit + 7) / 8);
             try {
                 return CustomCMD_EPC_C1G2(Source, Tag, subcmd, subcmdlen, ret, retpktlen);
             } catch (CAENRFIDException ex) {

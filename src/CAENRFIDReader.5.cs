@@ -389,8 +389,8 @@ namespace com.renvolor.RFIDLibrary
 			}
 
 			/// <summary>
-			/// Reads a double AVP that declares 4 value bytes. The value is taken as 64 raw bits
-			/// and reinterpreted as a double.
+			/// Reads a double AVP that declares 4 value bytes. The value is taken as a 4-byte float
+			/// and widened to a double.
 			/// </summary>
 			protected internal double getDoubleAVP(short AVPType){
 
@@ -440,7 +440,7 @@ namespace com.renvolor.RFIDLibrary
 
 				try
 				{
-					doubleValue = BitConverter.ToDouble(BitConverter.GetBytes(IBuffer.getLong()), 0);
+					doubleValue = IBuffer.getFloat();
 				}
 				catch
 				{
@@ -650,10 +650,10 @@ namespace com.renvolor.RFIDLibrary
 				value = stringTemp;
 				try
 				{
-					// Consumes the trailing byte so the next AVP starts at the right offset. The
-					// decoded string has already been copied out, so reusing data_array does no
-					// harm.
-					IBuffer.get(data_array, 0, 1);
+					// Consumes the trailing byte so the next AVP starts at the right offset. It
+					// is read into an array of its own, since data_array is empty for an empty
+					// string.
+					IBuffer.get(new byte[1], 0, 1);
 				}
 				catch
 				{
@@ -1036,8 +1036,7 @@ namespace com.renvolor.RFIDLibrary
 								currentPos = IBuffer.position();
 								Tag_TID_Length = getShortAVP(131);
 								// Only a G2READ with a zero 131 length goes on to the 80/77 pair.
-								// Otherwise the tag is built with whatever TagTID holds, which is
-								// null before the first 77 AVP.
+								// Otherwise the tag is built with no read data.
 								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_TID_Length == 0)
 								{
 									i = 9;
@@ -1045,7 +1044,7 @@ namespace com.renvolor.RFIDLibrary
 
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_Auth, Tag_TID_Length, TagTID);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_Auth, Tag_TID_Length, null);
 									TagsVector.Add(Tag);
 									i = 0;
 								}

@@ -938,9 +938,8 @@ namespace com.renvolor.RFIDLibrary
                             if (avpLength <= 0 || position + avpLength > rx_buffer.Length)
                                 break;
                             position += avpLength;
-                            // An AVP whose value field is 2 is taken as the end of the message,
-                            // but only when bytes follow it.
-                            if (avpValue == 2 && position < rx_buffer.Length)
+                            // An AVP whose value field is 2 is taken as the end of the message.
+                            if (avpValue == 2)
                             {
                                 messageComplete = true;
                                 break;
@@ -991,7 +990,7 @@ namespace com.renvolor.RFIDLibrary
 
                     // An event marker left exactly at the stop position is treated as a pending,
                     // cut-off event.
-                    if (position + 1 <= rx_buffer.Length && rx_buffer[position] == 1 && rx_buffer[position + 1] == 0)
+                    if (position + 1 < rx_buffer.Length && rx_buffer[position] == 1 && rx_buffer[position + 1] == 0)
                     {
                         pendingEvent = true;
                         eventIndexInGlobalBuffer.Add(position);
@@ -1002,7 +1001,7 @@ namespace com.renvolor.RFIDLibrary
                         // The last offset recorded is the pending one; it is held apart so the
                         // cleanup below removes only the complete events.
                         pendingIndex = eventIndexInGlobalBuffer[eventIndexInGlobalBuffer.Count - 1];
-                        eventIndexInGlobalBuffer.Remove(eventIndexInGlobalBuffer.Count - 1);
+                        eventIndexInGlobalBuffer.RemoveAt(eventIndexInGlobalBuffer.Count - 1);
                     }
                     if (eventIndexInGlobalBuffer.Count == 0 && pendingIndex == -1)
                         return messageComplete ? position : -1;

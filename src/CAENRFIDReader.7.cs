@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading;
 using System.IO;
 using System.IO.Ports;
@@ -205,7 +206,7 @@ namespace com.renvolor.RFIDLibrary
             private CAENRFIDPort m_connection_type;
             private SerialPort m_serial_port = null;
             private TcpClient m_tcp_client = null;
-            private static short m_pid = 0;
+            private short m_pid = 0;
 
             // Serial Protocol
             byte[] global_rx_raw_buffer = null;
@@ -599,8 +600,8 @@ namespace com.renvolor.RFIDLibrary
                 return InventoryWPID; 
             }
             /// <summary>
-            /// Uses m_tx_mutex so that two senders never get the same pid. m_pid is static, so
-            /// every DataProvider shares one counter, and it wraps from 32767 to -32768.
+            /// Uses m_tx_mutex so that two senders never get the same pid. Each DataProvider keeps
+            /// its own counter, and it wraps from 32767 to -32768.
             /// </summary>
             public short NextPid
             {
@@ -722,60 +723,64 @@ namespace com.renvolor.RFIDLibrary
                 int dataIndex = 0;
 
                 gb_rx_mutex.WaitOne();
-
-                if (global_rx_raw_buffer == null) { l = 0; }
-                else { l = global_rx_raw_buffer.Length; }
-
-                l += rx_data_len;
-
-                byte[] newBuffer = new byte[l];
-                if (l != rx_data_len)
+                try
                 {
-                    Array.Copy(global_rx_raw_buffer, newBuffer, global_rx_raw_buffer.Length);
-                    dataIndex = global_rx_raw_buffer.Length;
-                }
+                    if (global_rx_raw_buffer == null) { l = 0; }
+                    else { l = global_rx_raw_buffer.Length; }
 
-                Array.Copy(rx_data, 0, newBuffer, dataIndex, rx_data_len);
+                    l += rx_data_len;
 
-                global_rx_raw_buffer = new byte[newBuffer.Length];
-                Array.Copy(newBuffer, global_rx_raw_buffer, newBuffer.Length);
-
-                if (m_isEventModeEnabled)
-                {
-                    try
+                    byte[] newBuffer = new byte[l];
+                    if (l != rx_data_len)
                     {
-                        int res = 0;
-                        int prevFrameLen = 0, curFrameLen = 0;
+                        Array.Copy(global_rx_raw_buffer, newBuffer, global_rx_raw_buffer.Length);
+                        dataIndex = global_rx_raw_buffer.Length;
+                    }
 
-                        prevFrameLen = global_rx_raw_buffer.Length;
+                    Array.Copy(rx_data, 0, newBuffer, dataIndex, rx_data_len);
 
-                        while(res != -1)
+                    global_rx_raw_buffer = new byte[newBuffer.Length];
+                    Array.Copy(newBuffer, global_rx_raw_buffer, newBuffer.Length);
+
+                    if (m_isEventModeEnabled)
+                    {
+                        try
                         {
-                            curFrameLen = global_rx_raw_buffer.Length;
-                            // Analyze may shrink global_rx_raw_buffer by removing a frame, and
-                            // returns the offset to continue from, or -1 when nothing more can be
-                            // taken. The shrink (curFrameLen - prevFrameLen) is taken off that
-                            // offset so it still points at the same bytes in the shorter buffer.
-                            // For example, a 40-byte buffer that drops to 28 with res 30 continues
-                            // from 18.
-                            res = EventAnalyzer.Analyze(res, ref global_rx_raw_buffer, m_evtModeQueue, m_evtModeQueueSemaphore);
-                            if (res == -1)
-                                break;
+                            int res = 0;
+                            int prevFrameLen = 0, curFrameLen = 0;
 
                             prevFrameLen = global_rx_raw_buffer.Length;
-                            res = res - (curFrameLen - prevFrameLen);
-                        }
+
+                            while(res != -1)
+                            {
+                                curFrameLen = global_rx_raw_buffer.Length;
+                                // Analyze may shrink global_rx_raw_buffer by removing a frame, and
+                                // returns the offset to continue from, or -1 when nothing more can be
+                                // taken. The shrink (curFrameLen - prevFrameLen) is taken off that
+                                // offset so it still points at the same bytes in the shorter buffer.
+                                // For example, a 40-byte buffer that drops to 28 with res 30 continues
+                                // from 18.
+                                res = EventAnalyzer.Analyze(res, ref global_rx_raw_buffer, m_evtModeQueue, m_evtModeQueueSemaphore);
+                                if (res == -1)
+                                    break;
+
+                                prevFrameLen = global_rx_raw_buffer.Length;
+                                res = res - (curFrameLen - prevFrameLen);
+                            }
                        
+                        }
+                        catch (Exception ex)
+                        {
+                            throw ex;
+                        }
                     }
-                    catch (Exception ex)
-                    {
-                        throw ex;
-                    }
+
+                    UpdateCache();
                 }
-
-                UpdateCache();
-
-                gb_rx_mutex.ReleaseMutex();
+                finally
+                {
+                    gb_rx_mutex.ReleaseMutex();
+                }
             }
 
             /// <summary>
@@ -839,14 +844,12 @@ namespace com.renvolor.RFIDLibrary
                                 tmp_ByteBuffer.position(2);
                                 short key = tmp_ByteBuffer.getShort();
 
+                                // A reply whose pid still has one waiting in PacketCache, not
+                                // yet read by GetPacket, is queued behind it.
                                 Queue cache;
-                                cache = new Queue();
+                                if (!PacketCache.TryGetValue(key, out cache))
+                                    PacketCache.Add(key, cache = new Queue());
                                 cache.Enqueue(tmp_ByteBuffer);
-
-                                // Dictionary.Add throws if a reply with the same pid is still
-                                // waiting in PacketCache, because it has not been read by
-                                // GetPacket. The exception goes up through UpdateRowBuffer.
-                                PacketCache.Add(key, cache);
 
                                 index += packet_len;
                             }
@@ -946,8 +949,14 @@ namespace com.renvolor.RFIDLibrary
             public void EmulateAbort()
             {
                 m_rx_mutex.WaitOne();
-                UpdateRowBuffer(new byte[] { 0x00, 0x00, 0x00, 0x08, 0x00, 0x02, 0x00, 0x00 }, 8);
-                m_rx_mutex.ReleaseMutex();
+                try
+                {
+                    UpdateRowBuffer(new byte[] { 0x00, 0x00, 0x00, 0x08, 0x00, 0x02, 0x00, 0x00 }, 8);
+                }
+                finally
+                {
+                    m_rx_mutex.ReleaseMutex();
+                }
             }
 
             /// <summary>
@@ -993,15 +1002,15 @@ namespace com.renvolor.RFIDLibrary
 
             /// <summary>
             /// Each completed read schedules the next one, which keeps the listener running. If
-            /// CanRead is false, or BeginRead throws, listening stops for good.
+            /// CanRead is false, the reader closes the connection, or BeginRead throws, listening
+            /// stops for good.
             /// </summary>
             public static void TcpStreamReadCallBack(IAsyncResult ar)
             {
-                // m_rx_mutex is taken only on the normal path. lockTaken is cleared on the abort
-                // path and on exceptions so that finally does not release a mutex this thread
-                // never took. When UpdateRowBuffer throws, m_rx_mutex stays held, because the
-                // catch clears the flag.
-                bool lockTaken = true;
+                // m_rx_mutex is taken only on the normal path, and lockTaken is set only once it
+                // is, so that finally releases it also when UpdateRowBuffer throws, and never
+                // releases a mutex this thread did not take.
+                bool lockTaken = false;
                 DataProvider dataProvider = (DataProvider)ar.AsyncState;
                 int numberOfBytesRead;
                 bool isAbortActive = false;
@@ -1014,6 +1023,8 @@ namespace com.renvolor.RFIDLibrary
                 try
                 {
                     numberOfBytesRead = dataProvider.m_tcp_stream.EndRead(ar);
+                    // A read of zero bytes means the reader closed the connection.
+                    if (numberOfBytesRead == 0) return;
 
                     if (isAbortActive)
                     {
@@ -1030,17 +1041,17 @@ namespace com.renvolor.RFIDLibrary
                     else
                     {
                         dataProvider.m_rx_mutex.WaitOne();
+                        lockTaken = true;
                         dataProvider.UpdateRowBuffer(dataProvider.m_tcp_read_buffer, numberOfBytesRead);
                     }
                 }
-                catch { lockTaken = false; }
+                catch { }
                 finally
                 {
                     if (lockTaken)
                     {
                         dataProvider.m_rx_mutex.ReleaseMutex();
                     }
-                    lockTaken = true;
                 }
                 try
                 {
@@ -1053,10 +1064,10 @@ namespace com.renvolor.RFIDLibrary
             /// <summary>
             /// Walks the incoming bytes against the 8-byte abort reply pattern, keeping the match
             /// position in m_abort_avp_result_index so a pattern split across two reads still
-            /// matches. A mismatching byte resets the position to 0 without re-testing that byte as
-            /// a new start, so a pattern that begins on the byte that broke a partial match is
-            /// missed. Once the last byte matches, m_abortMatched is set and the rest of the chunk
-            /// is dropped.
+            /// matches. A mismatching byte moves the position back to the longest start of the
+            /// pattern that still ends on that byte, so a pattern that begins inside a broken
+            /// partial match is found. Once the last byte matches, m_abortMatched is set and the
+            /// rest of the chunk is dropped.
             /// </summary>
             private static void parseAbortStream(byte[] m_tcp_read_buffer, int numberOfBytesRead, DataProvider dp)
             { 
@@ -1078,7 +1089,12 @@ namespace com.renvolor.RFIDLibrary
                     }
                     else
                     {
-                        dp.m_abort_avp_result_index = 0;
+                        byte[] pattern = dp.m_abort_avp_result;
+                        int matched = dp.m_abort_avp_result_index;
+                        while (matched > 0 && !(m_tcp_read_buffer[i] == pattern[matched - 1]
+                            && pattern.Take(matched - 1).SequenceEqual(pattern.Skip(dp.m_abort_avp_result_index - matched + 1).Take(matched - 1))))
+                            --matched;
+                        dp.m_abort_avp_result_index = matched;
                     }
                 }
             }

@@ -172,12 +172,11 @@ namespace com.renvolor.RFIDLibrary
         {
             byte CmdCode = (byte)1;
             byte[] lsData;
-            short lsDataLength = 4;
+            short lsDataLength = (short)(4 + nbyte);
             short RLRPayloadLength = (short)0;
             // The frame is a 4-byte header (bank, address high, address low, count) followed by
-            // nbyte data bytes. lsDataLength stays 4 and is what gets passed on, not the full
-            // array length.
-            lsData = new byte[lsDataLength + nbyte];
+            // nbyte data bytes, and lsDataLength, what gets passed on, counts both.
+            lsData = new byte[lsDataLength];
             lsData[0] = (byte)membank;
             lsData[1] = (byte)((address & 0xff00) >> 8); //word address MSB
             lsData[2] = (byte)(address & 0xff); //word address LSB
@@ -209,9 +208,9 @@ namespace com.renvolor.RFIDLibrary
         {
             byte CmdCode = (byte)1;
             byte[] lsData;
-            short lsDataLength = 4;
+            short lsDataLength = (short)(4 + nbyte);
             short RLRPayloadLength = (short)0;
-            lsData = new byte[lsDataLength + nbyte];
+            lsData = new byte[lsDataLength];
             lsData[0] = (byte)membank;
             lsData[1] = (byte)((address & 0xff00) >> 8); //word address MSB
             lsData[2] = (byte)(address & 0xff); //word address LSB
@@ -1046,16 +1045,15 @@ namespace com.renvolor.RFIDLibrary
 
                 RespPayload = CustomCMD_EPC_C1G2(Source, Tag, CCSCmdCode, CCSCmdPayloadLength, Payload, RLRPayloadLength);
 
-                // Four bytes are allocated, but only the first three response bytes are copied, so
-                // the last byte is always zero.
+                // The sensor data is response bytes 0 to 3.
                 Sensor = new byte[4];
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 4; i++)
                     Sensor[i] = RespPayload[i];
 
                 UTC = new byte[4];
-                // UTC comes from response bytes 3 to 5, with the fourth array byte left zero.
-                for (int i = 0; i < 3; i++)
-                    UTC[i] = RespPayload[i + 3];
+                // UTC comes from response bytes 4 to 7.
+                for (int i = 0; i < 4; i++)
+                    UTC[i] = RespPayload[i + 4];
 
                 if (UIDEnable)
                 {

@@ -1251,180 +1251,191 @@ namespace com.renvolor.RFIDLibrary
         {
             // a background inventory is already in execution
             _inventory_mutex.WaitOne();
-            // The flag is only checked here and set after the thread starts, so two callers racing
-            // through this point could both start an inventory.
+            // The flag is checked and set in one hold of the mutex, so of two callers racing
+            // through this point only one starts an inventory. The finally below clears it again
+            // when no listener is started.
             if (_inventory_in_progress == true)
             {
                 _inventory_mutex.ReleaseMutex();
                 return false;
             }
+            _inventory_in_progress = true;
             _inventory_mutex.ReleaseMutex();
-
-            const short HEADER_SIZE = 10;
-
-            int i;
-            Int16 packetID;
-            short packetLength = HEADER_SIZE;
-            bool session;
-            bool framed;
-            bool continuous;
-            bool singleptCycle;
-            bool continuousCycle;
-            bool eventTrigger;
-            bool continuousEvents;
-            bool startEvent;
-            bool abortEvent;
-            bool endEvent;
-
-            // Added for support to C108 2.3.2-EPC2, 2.4.2
-            short MasklengthNumByte = MaskLength;
-            // Added for support to C108 2.3.2-EPC2, 2.4.2
-
-
-            IOBuffer commbuf = new IOBuffer(m_data_provider);
-
-            // Added for support to C108 2.3.2-EPC2, 2.4.2            
-            if(Mask == null)
+            bool listenerStarted = false;
+            try
             {
-                Mask = new byte[0];
-            }
-            // Added for support to C108 2.3.2-EPC2, 2.4.2
+                const short HEADER_SIZE = 10;
 
-            short tmp = (short)(flags & 0xffff);
-            session = (tmp & 1) == 1;
-            framed = (tmp & 2) == 2;
-            continuous = (tmp & 4) == 4;
-            singleptCycle = (tmp & 8) == 8;
-            continuousCycle = (tmp & 16) == 16;
-            eventTrigger = (tmp & 32) == 32;
-            continuousEvents = (tmp & 64) == 64;
-            startEvent = (tmp & 256) == 256;
-            abortEvent = (tmp & (1<<13)) == (1<<13);
-            endEvent = (tmp & (1<<14)) == (1<<14);
+                int i;
+                Int16 packetID;
+                short packetLength = HEADER_SIZE;
+                bool session;
+                bool framed;
+                bool continuous;
+                bool singleptCycle;
+                bool continuousCycle;
+                bool eventTrigger;
+                bool continuousEvents;
+                bool startEvent;
+                bool abortEvent;
+                bool endEvent;
 
-            // Single-point cycles, continuous mode and event triggering all need framed mode; any
-            // mix that breaks this returns false before anything is sent.
-            if (singleptCycle && !framed)
-            {
-                return false;
-            }
+                // Added for support to C108 2.3.2-EPC2, 2.4.2
+                short MasklengthNumByte = MaskLength;
+                // Added for support to C108 2.3.2-EPC2, 2.4.2
 
-            if (continuous && !framed)
-            {
-                return false;
-            }
 
-            if (eventTrigger)
-            {
-                if((!continuous || !framed))
+                IOBuffer commbuf = new IOBuffer(m_data_provider);
+
+                // Added for support to C108 2.3.2-EPC2, 2.4.2            
+                if(Mask == null)
+                {
+                    Mask = new byte[0];
+                }
+                // Added for support to C108 2.3.2-EPC2, 2.4.2
+
+                short tmp = (short)(flags & 0xffff);
+                session = (tmp & 1) == 1;
+                framed = (tmp & 2) == 2;
+                continuous = (tmp & 4) == 4;
+                singleptCycle = (tmp & 8) == 8;
+                continuousCycle = (tmp & 16) == 16;
+                eventTrigger = (tmp & 32) == 32;
+                continuousEvents = (tmp & 64) == 64;
+                startEvent = (tmp & 256) == 256;
+                abortEvent = (tmp & (1<<13)) == (1<<13);
+                endEvent = (tmp & (1<<14)) == (1<<14);
+
+                // Single-point cycles, continuous mode and event triggering all need framed mode; any
+                // mix that breaks this returns false before anything is sent.
+                if (singleptCycle && !framed)
                 {
                     return false;
                 }
-            }
 
-            //@ building the commbuf 
-            packetID = commbuf.AddHeader();
-
-            // support for events sincronization
-            m_data_provider.SetInventoryPID(packetID);
-
-            packetLength += commbuf.AddCommand(0x0013);
-            packetLength += commbuf.AddStringAVP(251, Source);
-            if (bank != 1) 
-                packetLength += commbuf.AddShortAVP(113, bank);
-            // Added for support to C108 2.3.2-EPC2, 2.4.2
-            packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
-            // Added for support to C108 2.3.2-EPC2, 2.4.2
-            packetLength += commbuf.AddDataAVP(17, Mask);
-            packetLength += commbuf.AddShortAVP(78, position);
-
-            flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
-            int sendAVP = int.MaxValue;
-            for (i = 3; i >= 0; i--)
-            {
-                if ((short)((flags >> i * 16) & 0xffff) != 0)
+                if (continuous && !framed)
                 {
-                    if (sendAVP == int.MaxValue)
+                    return false;
+                }
+
+                if (eventTrigger)
+                {
+                    if((!continuous || !framed))
                     {
-                        sendAVP = i;
-                        break;
+                        return false;
                     }
                 }
-            }
-            if (sendAVP != int.MaxValue)
-            {
-                for (i = 0; i <= sendAVP; i++)
-                    packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
-            }
-            if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
-            {
-                byte subCommandInRenvolorFormat = (byte)subCommand.CommandType;
-                short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short)subCommand.WordsToWrite.Length;
-                packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
-                packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
-                packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
-                packetLength += commbuf.AddShortAVP(80, lenWords);
-                if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
+
+                //@ building the commbuf 
+                packetID = commbuf.AddHeader();
+
+                // support for events sincronization
+                m_data_provider.SetInventoryPID(packetID);
+
+                packetLength += commbuf.AddCommand(0x0013);
+                packetLength += commbuf.AddStringAVP(251, Source);
+                if (bank != 1) 
+                    packetLength += commbuf.AddShortAVP(113, bank);
+                // Added for support to C108 2.3.2-EPC2, 2.4.2
+                packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
+                // Added for support to C108 2.3.2-EPC2, 2.4.2
+                packetLength += commbuf.AddDataAVP(17, Mask);
+                packetLength += commbuf.AddShortAVP(78, position);
+
+                flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
+                int sendAVP = int.MaxValue;
+                for (i = 3; i >= 0; i--)
                 {
-                    packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                    if ((short)((flags >> i * 16) & 0xffff) != 0)
+                    {
+                        if (sendAVP == int.MaxValue)
+                        {
+                            sendAVP = i;
+                            break;
+                        }
+                    }
                 }
-                if (subCommand.AccessPassword != 0)
+                if (sendAVP != int.MaxValue)
                 {
-                    packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                    for (i = 0; i <= sendAVP; i++)
+                        packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
                 }
-            }
-            commbuf.SetPacketLength(packetLength);
-
-            // Sending a command through the library, in session mode the library must wait for a response to the command INVENTORY 
-            if (!commbuf.SendPacket())
-            {
-                throw new CAENRFIDException("@ Communication Error [k438]");
-            }
-
-            //@ Get the packaet from the socket
-            if (!commbuf.GetPacket())
-            {
-                return false;
-            }
-
-            if (!commbuf.CheckHeader(packetID))
-            {
-                return false;
-            }
-
-            if (!commbuf.CheckCommand(0x0013))
-            {
-                return false;
-            }
-
-            // inventory event mode
-            //negative(inconsistent) commands prevented above
-            if(!continuous || (!continuous && !framed))
-            {
-                if (CAENRFIDEventInventoryTagEndEvent != null)
+                if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
                 {
-                    CAENRFIDEventInventoryTagEndEvent(this, new CAENRFIDEventInventoryTagEndEventArgs("Flags parameter doesn't contains continuous and framed flags."));
+                    byte subCommandInRenvolorFormat = (byte)subCommand.CommandType;
+                    short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short)subCommand.WordsToWrite.Length;
+                    packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
+                    packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
+                    packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
+                    packetLength += commbuf.AddShortAVP(80, lenWords);
+                    if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
+                    {
+                        packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                    }
+                    if (subCommand.AccessPassword != 0)
+                    {
+                        packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                    }
                 }
-                return false;
+                commbuf.SetPacketLength(packetLength);
+
+                // Sending a command through the library, in session mode the library must wait for a response to the command INVENTORY 
+                if (!commbuf.SendPacket())
+                {
+                    throw new CAENRFIDException("@ Communication Error [k438]");
+                }
+
+                //@ Get the packaet from the socket
+                if (!commbuf.GetPacket())
+                {
+                    return false;
+                }
+
+                if (!commbuf.CheckHeader(packetID))
+                {
+                    return false;
+                }
+
+                if (!commbuf.CheckCommand(0x0013))
+                {
+                    return false;
+                }
+
+                // inventory event mode
+                //negative(inconsistent) commands prevented above
+                if(!continuous || (!continuous && !framed))
+                {
+                    if (CAENRFIDEventInventoryTagEndEvent != null)
+                    {
+                        CAENRFIDEventInventoryTagEndEvent(this, new CAENRFIDEventInventoryTagEndEventArgs("Flags parameter doesn't contains continuous and framed flags."));
+                    }
+                    return false;
+                }
+
+                // instantiate the InventoryListener
+                inventoryListenerFunction = new InventoryListener(this, commbuf, GetSource(Source),
+                                                                    packetID,
+                                                                    framed, session,
+                                                                    continuousCycle, singleptCycle,
+                                                                    continuousEvents, startEvent, abortEvent, endEvent,
+                                                                    subCommand);
+                // run the background thread
+                threadInventoryListener = new Thread(new ThreadStart(inventoryListenerFunction.runThread));
+                threadInventoryListener.Start();
+                listenerStarted = true;
+
+                return true;
             }
-
-            // instantiate the InventoryListener
-            inventoryListenerFunction = new InventoryListener(this, commbuf, GetSource(Source),
-                                                                packetID,
-                                                                framed, session,
-                                                                continuousCycle, singleptCycle,
-                                                                continuousEvents, startEvent, abortEvent, endEvent,
-                                                                subCommand);
-            // run the background thread
-            threadInventoryListener = new Thread(new ThreadStart(inventoryListenerFunction.runThread));
-            threadInventoryListener.Start();
-
-            // set the inventory in progress flag
-            _inventory_mutex.WaitOne();
-            _inventory_in_progress = true;
-            _inventory_mutex.ReleaseMutex();
-            
-            return true;
+            finally
+            {
+                // The flag was set above; without a listener to clear it, it is cleared here.
+                if (!listenerStarted)
+                {
+                    _inventory_mutex.WaitOne();
+                    _inventory_in_progress = false;
+                    _inventory_mutex.ReleaseMutex();
+                }
+            }
         }
 
 

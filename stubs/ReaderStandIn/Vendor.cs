@@ -74,8 +74,8 @@ namespace ReaderStandIn
 
         /// <summary>
         /// The custom command: an optional source, an optional tag, the sub-command byte, an
-        /// optional payload (its length, then its bytes), the reply length and an optional
-        /// password.
+        /// optional payload (its length, then its bytes, of which the tag gets as many as the
+        /// length says), the reply length and an optional password.
         /// </summary>
         private short Custom(Request request, Reply reply, Connection connection)
         {
@@ -96,7 +96,7 @@ namespace ReaderStandIn
             byte[] data = new byte[0];
             if (request.NextIs(Avp.TAG_VALUE))
             {
-                data = request.Data(Avp.TAG_VALUE);
+                data = request.Data(Avp.TAG_VALUE).Take(length).ToArray();
                 length = request.Short(Avp.LENGTH);
             }
             int password = Password(request);
@@ -201,7 +201,7 @@ namespace ReaderStandIn
                     return Status.OK;
                 case 20: // EM4325 sensor data: temperature, the time kept from the last sync, [UID]
                     int now = syncTime + (int)(DateTime.Now - syncedAt).TotalSeconds;
-                    byte[] sensor = Reply.Bytes((int)TemperatureCode(tag)).Skip(1).Concat(Reply.Bytes(now)).Concat(new byte[1]).ToArray();
+                    byte[] sensor = Reply.Bytes((int)TemperatureCode(tag)).Concat(Reply.Bytes(now)).ToArray();
                     byte[] uid;
                     VendorCommand(19, tag, data, password, out uid);
                     answer = (data[0] & 1) != 0 ? sensor.Concat(uid).ToArray() : sensor;

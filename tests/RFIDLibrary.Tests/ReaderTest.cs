@@ -3,7 +3,7 @@ using com.renvolor.RFIDLibrary;
 using ReaderStandIn;
 using Xunit;
 
-// Tests share the library's static packet counter, so they run one at a time.
+// Tests run one at a time, since one of them counts what the whole process allocates.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RFIDLibrary.Tests

@@ -49,6 +49,8 @@ namespace RFIDLibrary.Tests
             Assert.Equal(CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_TARGET_SELECTEDFLAG, Source.GetSelectTarget_EPC_C1G2());
             Assert.Equal(CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_ACTION_101, Source.GetSelectAction_EPC_C1G2());
             Assert.Equal(CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_TRUNCATE_TRUE, Source.GetSelectTruncate_EPC_C1G2());
+            Source.SetSelected_EPC_C1G2(CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_TARGET_SELECTEDFLAG);
+            Assert.Equal(CAENRFIDLogicalSourceConstants.EPC_C1G2_SELECT_TARGET_SELECTEDFLAG, Source.GetSelected_EPC_C1G2());
             Source.ResetSession_EPC_C1G2();
         }
 

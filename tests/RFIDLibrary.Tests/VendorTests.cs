@@ -141,9 +141,10 @@ namespace RFIDLibrary.Tests
             Source.ISO180006C_BroadcastSync(new byte[] { 0x00, 0x12, 0x34, 0x56 });
             byte[] uid = null, sensor = null, utc = null;
             Source.EM4325_GetSensorData(tag, true, ref uid, true, ref sensor, ref utc);
-            // 21.5 °C in quarter degrees from -40 °C is 246 (0x0F6).
-            Assert.Equal(new byte[] { 0x00, 0x00, 0xF6, 0x00 }, sensor);
-            Assert.Equal(new byte[] { 0x00, 0x12, 0x34, 0x00 }, utc);
+            // 21.5 °C in quarter degrees from -40 °C is 246 (0x0F6); the clock counts on from the
+            // sync.
+            Assert.Equal(new byte[] { 0x00, 0x00, 0x00, 0xF6 }, sensor);
+            Assert.InRange(utc[0] << 24 | utc[1] << 16 | utc[2] << 8 | utc[3], 0x00123456, 0x00123458);
             Assert.Equal(StandInReader.Hex("E2801105200074A500010203"), uid);
 
             Assert.Equal(new byte[] { 0xA1, 0xB2, 0xC3, 0, 0 }, Source.EM4325_SendSPI(tag, 0x01, new byte[] { 0xA1, 0xB2, 0xC3 }, 5));
@@ -194,6 +195,10 @@ namespace RFIDLibrary.Tests
             ushort handle = Source.ORIDAO_Begin(tag);
             Assert.Equal(0x0204, handle);
             Assert.Equal(new byte[] { 0xAB, 0xCD }, Source.ORIDAO_Command(tag, handle, 16, new byte[] { 0xAB, 0xCD }, 16));
+            // An odd byte count, and bits that end inside a byte: the data holds just the bytes
+            // they need.
+            Assert.Equal(new byte[] { 1, 2, 3 }, Source.ORIDAO_Command(tag, handle, 24, new byte[] { 1, 2, 3 }, 24));
+            Assert.Equal(new byte[] { 0xAB, 0xC0 }, Source.ORIDAO_Command(tag, handle, 12, new byte[] { 0xAB, 0xC0 }, 12));
             Source.ORIDAO_End(tag);
             Assert.Throws<CAENRFIDException>(() => Source.ORIDAO_Command(tag, handle, 16, new byte[] { 0xAB, 0xCD }, 16));
             Assert.Equal(0x0205, Source.ORIDAO_Begin(tag, 0));
