@@ -1028,8 +1028,6 @@ namespace com.renvolor.RFIDLibrary
 
                     if (isAbortActive)
                     {
-                        lockTaken = false;
-
                         dataProvider.m_abortMatchedMutex.WaitOne();
                         dataProvider.m_continuosDataStreaming = true;
                         dataProvider.m_abortMatchedMutex.ReleaseMutex();
