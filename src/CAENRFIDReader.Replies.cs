@@ -186,7 +186,7 @@ namespace com.renvolor.RFIDLibrary
 					return false;
 				}
 
-				if(AVPType != 1){
+				if(AVPType != (short)AVPCommands.AVP_COMMAND){
 					return false;
 				}
 
@@ -708,7 +708,7 @@ namespace com.renvolor.RFIDLibrary
 					throw new CAENRFIDException(getAVPStatus());
 				}
 
-				if(AVPType!=17 && m_AVPSize > AVPSize){
+				if(AVPType != (short)AVPCommands.AVP_TAGID && m_AVPSize > AVPSize){
 
 					IBuffer.position(currentPos);
 					throw new CAENRFIDException(getAVPStatus()) ;
@@ -816,7 +816,7 @@ namespace com.renvolor.RFIDLibrary
 								// A missing or different source name means the tag records have
 								// ended. The position is rewound and the status AVP is read
 								// instead.
-								if(!getstringAVP(251, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
+								if(!getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
 									throw new CAENRFIDException("@ Communication Error [k720]");
 								}
 								i = 1;
@@ -828,7 +828,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// ANTENNA NAME AVP
 						case 1: try{
-								AntennaPort_Name = getstringAVP(34, 5);
+								AntennaPort_Name = getstringAVP((short)AVPCommands.AVP_READPOINT_NAME, 5);
 								i = 2;
 							}
 							catch {
@@ -837,7 +837,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// TIMESTAMP AVP
 						case 2: try{
-								uint[] date = getDateAVP(16);
+								uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
 								Timestamp = DateTimeHelper.DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
 
 								// The second date word is in microseconds. Integer division keeps
@@ -852,7 +852,7 @@ namespace com.renvolor.RFIDLibrary
 							// TAG LENGHT AVP
 
 						case 3: try{
-								Tag_ID_Length = getShortAVP(15);
+								Tag_ID_Length = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
 								i = 4;
 							}
 							catch {
@@ -865,7 +865,7 @@ namespace com.renvolor.RFIDLibrary
 								// failure rewinds and returns to state 0, where the next source
 								// name or the status is expected.
 								currentPos=IBuffer.position();
-								byte[] TagID = getDataAVP(17, Tag_ID_Length);
+								byte[] TagID = getDataAVP((short)AVPCommands.AVP_TAGID, Tag_ID_Length);
 
 								Tag = new CAENRFIDTag(TagID, (short)(TagID.Length), LSource, AntennaPort_Name);
 								TagsVector.Add(Tag);
@@ -920,7 +920,7 @@ namespace com.renvolor.RFIDLibrary
 							// LSOURCE AVP
 						case 0: try{
 								currentPos = IBuffer.position();
-								if(!getstringAVP(251, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
+								if(!getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
 									throw new CAENRFIDException("@ Communication Error [k725]");
 								}
 								i = 1;
@@ -932,7 +932,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// ANTENNA NAME AVP
 						case 1: try{
-								AntennaPort_Name = getstringAVP(34, 5);
+								AntennaPort_Name = getstringAVP((short)AVPCommands.AVP_READPOINT_NAME, 5);
 								i = 2;
 							}
 							catch {
@@ -941,7 +941,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// TIMESTAMP AVP
 						case 2: try{
-								uint[] date = getDateAVP(16);
+								uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
 								Timestamp = DateTimeHelper.DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
 								Timestamp = Timestamp.AddMilliseconds(date[1] / 1000);
 								i = 3;
@@ -952,7 +952,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 4: // TAG LENGHT AVP
 							try{
-								Tag_ID_Length = getShortAVP(15);
+								Tag_ID_Length = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
 								i = 5;
 							}
 							catch {
@@ -961,7 +961,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 3: // TAG PROTOCOL AVP
 							try{
-								Proto proto = (Proto)getShortAVP(18);
+								Proto proto = (Proto)getShortAVP((short)AVPCommands.AVP_TAGTYPE);
 								// A protocol value not listed here leaves Tag_Protocol as it was
 								// for the previous tag.
 								switch(proto){
@@ -994,7 +994,7 @@ namespace com.renvolor.RFIDLibrary
 						   // TAG ID AVP
 						case 5: try{
 								currentPos=IBuffer.position();
-								TagID = getDataAVP(17, Tag_ID_Length);
+								TagID = getDataAVP((short)AVPCommands.AVP_TAGID, Tag_ID_Length);
 
 								// With no sub command, each record ends at the id, and the next
 								// record starts again at the source name.
@@ -1023,7 +1023,7 @@ namespace com.renvolor.RFIDLibrary
 						case 7: try{
 								currentPos = IBuffer.position();
 								// Only the first byte of the 121 AVP is kept.
-								Tag_Auth = getDataAVP(121, 1)[0];
+								Tag_Auth = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
 
 								i = 8;
 							}
@@ -1034,7 +1034,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 8: try {
 								currentPos = IBuffer.position();
-								Tag_TID_Length = getShortAVP(131);
+								Tag_TID_Length = getShortAVP((short)AVPCommands.AVP_UINT16);
 								// Only a G2READ with a zero 131 length goes on to the 80/77 pair.
 								// Otherwise the tag is built with no read data.
 								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_TID_Length == 0)
@@ -1055,7 +1055,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 9: try {
 								currentPos = IBuffer.position();
-								Tag_XPC_Length = getShortAVP(80);
+								Tag_XPC_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
 								i = 10;
 							}
 							catch{
@@ -1065,7 +1065,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 10: try {
 								currentPos = IBuffer.position();
-								TagTID = getDataAVP(77, Tag_XPC_Length);
+								TagTID = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_XPC_Length);
 								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_Auth, Tag_TID_Length, TagTID);
 								TagsVector.Add(Tag);
 								i = 0;
@@ -1130,7 +1130,7 @@ namespace com.renvolor.RFIDLibrary
 							// LSOURCE AVP
 						case 0: try{
 								currentPos = IBuffer.position();
-								if(!getstringAVP(251, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
+								if(!getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName())){
 									throw new CAENRFIDException("@ Communication Error [k732]");
 								}
 								i = 1;
@@ -1142,7 +1142,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// ANTENNA NAME AVP
 						case 1: try{
-								AntennaPort_Name = getstringAVP(34, 5);
+								AntennaPort_Name = getstringAVP((short)AVPCommands.AVP_READPOINT_NAME, 5);
 								i = 2;
 							}
 							catch{
@@ -1151,7 +1151,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// TIMESTAMP AVP
 						case 2: try {
-								uint[] date = getDateAVP(16);
+								uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
 								Timestamp = DateTimeHelper.DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
 								Timestamp = Timestamp.AddMilliseconds(date[1] / 1000);
 								i = 3;
@@ -1162,7 +1162,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 3: // TAG PROTOCOL AVP
 							try {
-								Proto proto = (Proto)getShortAVP(18);
+								Proto proto = (Proto)getShortAVP((short)AVPCommands.AVP_TAGTYPE);
 								switch(proto){
 									case Proto.PROTO_ISO180006B:
 										Tag_Protocol = CAENRFIDProtocol.CAENRFID_ISO18000_6b;
@@ -1191,7 +1191,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 4: // TAG LENGHT AVP
 							try{
-								Tag_ID_Length = getShortAVP(15);
+								Tag_ID_Length = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
 								i = 5;
 							}
 							catch{
@@ -1201,7 +1201,7 @@ namespace com.renvolor.RFIDLibrary
 							// TAG ID AVP
 						case 5: try{
 								currentPos = IBuffer.position();
-								TagID = getDataAVP(17, Tag_ID_Length);
+								TagID = getDataAVP((short)AVPCommands.AVP_TAGID, Tag_ID_Length);
 								if(PHASE) i = 8;
 								else if(FREQUENCY) i = 9;
 								else if(rssi) i = 10;
@@ -1236,7 +1236,7 @@ namespace com.renvolor.RFIDLibrary
 								AntennaPort_Name = "Ant0";
 
 								currentPos = IBuffer.position();
-								TagID = getDataAVPCompact(17);
+								TagID = getDataAVPCompact((short)AVPCommands.AVP_TAGID);
 				
 								if(PHASE) i = 8;
 								else if(FREQUENCY) i = 9;
@@ -1266,7 +1266,7 @@ namespace com.renvolor.RFIDLibrary
 						case 8: // PHASE
 						try {
 								// The 126 AVP is stored in TagTA.
-								TagTA = getDataAVP(126, 4);
+								TagTA = getDataAVP((short)AVPCommands.AVP_PHASE, 4);
 								// TAG PHASE AVP
 								if(FREQUENCY)  i = 9;
 								else if(rssi) i = 10;
@@ -1293,7 +1293,7 @@ namespace com.renvolor.RFIDLibrary
 						case 9: // FREQUENCY
 						try {
 								// The 132 AVP is stored in Tag_RSSI.
-								Tag_RSSI = (uint)getIntAVP(132);
+								Tag_RSSI = (uint)getIntAVP((short)AVPCommands.AVP_FREQUENCY);
 								// TAG FREQUENCY AVP
 								if(rssi) i = 10;
 								else if(TID) i = 11;
@@ -1320,7 +1320,7 @@ namespace com.renvolor.RFIDLibrary
 								// The 122 AVP is stored in Tag_Selector_State. As after the phase
 								// and frequency, a finished record returns to state 7 for compact
 								// replies and to 0 otherwise.
-								Tag_Selector_State = getShortAVP(122);
+								Tag_Selector_State = getShortAVP((short)AVPCommands.AVP_RSSI);
 								// TAG SELECTOR AVP
 								if(TID) i = 11;
 								else if(XPC) i = 13;
@@ -1349,7 +1349,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 11: try {
-								Tag_TID_Length = getShortAVP(80);
+								Tag_TID_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
 								// A zero 80 length means no 77 AVP follows, so that state is
 								// skipped.
 								if(Tag_TID_Length == 0)
@@ -1387,7 +1387,7 @@ namespace com.renvolor.RFIDLibrary
 							// TAG TID AVP
 						case 12: try {
 								// The 77 value is stored in TagPC.
-								TagPC = getDataAVP(77, Tag_TID_Length);
+								TagPC = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_TID_Length);
 								if(XPC) i = 13;
 								else if(PC) i = 14;
 								else if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
@@ -1404,7 +1404,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 13: try {
-								TagXPC = getDataAVP(124, 4);
+								TagXPC = getDataAVP((short)AVPCommands.AVP_XPC, 4);
 								if(PC) i = 14;
 								else if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
 								else
@@ -1420,7 +1420,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 14: try {
-								TagUser = getDataAVP(125, 2);
+								TagUser = getDataAVP((short)AVPCommands.AVP_PC, 2);
 								if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
 								else
 								{
@@ -1435,7 +1435,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 15: try {
-								Tag_Auth = getDataAVP(121, 1)[0];
+								Tag_Auth = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
 								i = 16;
 
 							}
@@ -1444,7 +1444,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 16: try {
-								Tag_User_Length_User = getShortAVP(131);
+								Tag_User_Length_User = getShortAVP((short)AVPCommands.AVP_UINT16);
 								// As in getIDsAVP, only a G2READ with a zero 131 length reads the
 								// 80/77 pair.
 								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_User_Length_User == 0)
@@ -1464,7 +1464,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 17: try {
-								Tag_XPC_Length = getShortAVP(80);
+								Tag_XPC_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
 								if(Tag_XPC_Length != 0) i = 18;
 								else
 								{
@@ -1481,7 +1481,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 18: try {
-								TagUser_User = getDataAVP(77, Tag_XPC_Length);
+								TagUser_User = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_XPC_Length);
 								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI, Tag_Auth, Tag_User_Length_User, TagUser_User);
 								TagsVector.Add(Tag);
 								if(compact) i = 7;

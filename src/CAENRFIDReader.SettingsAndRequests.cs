@@ -380,7 +380,7 @@ namespace com.renvolor.RFIDLibrary {
             try {
                 // Both the regulation and the status are read from the reply. A missing AVP
                 // throws, and it is rethrown with ToString text.
-                RFRegulation = OutputBuffer.getShortAVP(119);
+                RFRegulation = OutputBuffer.getShortAVP((short)AVPCommands.AVP_RF_REGULATION);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -415,11 +415,11 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 			
-            BufferLength += OutputBuffer.AddCommand(161);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETRFREGULATION_COMMAND);
 
             // The regulation goes out as a short AVP of type 119, the same type that
             // GetRFRegulation reads back.
-            BufferLength += OutputBuffer.AddShortAVP(119, (short)RFRegulation);
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_RF_REGULATION, (short)RFRegulation);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -440,7 +440,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(161)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.SETRFREGULATION_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k646]");
             }
 
@@ -474,7 +474,7 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(164);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETCHANNEL_COMMAND);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -495,14 +495,14 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(164)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.GETCHANNEL_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k670]");
             }
 
             /// Get the channel	
             try {
                 // The channel uses AVP type 120 in both the get and the set command.
-                RFChannel = OutputBuffer.getShortAVP(120);
+                RFChannel = OutputBuffer.getShortAVP((short)AVPCommands.AVP_RFCHANNEL);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -534,11 +534,11 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 			
-            BufferLength += OutputBuffer.AddCommand(163);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETCHANNEL_COMMAND);
 
             // The channel code is sent without a range check here, so any check is left to the
             // reader's status reply.
-            BufferLength += OutputBuffer.AddShortAVP(120, Channel);
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_RFCHANNEL, Channel);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -559,7 +559,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(163)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.SETCHANNEL_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k674]");
             }
 
@@ -594,7 +594,7 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(160);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETLBTMODE_COMMAND);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -612,14 +612,14 @@ namespace com.renvolor.RFIDLibrary {
                 throw new CAENRFIDException("@ Communication Error [k677]");
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(160))
+            if (!OutputBuffer.CheckCommand((short)Commands.GETLBTMODE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k678]");
 
             /// Get the LBT Mode	
             try {
                 // GetLBTMode and GetFHSSMode send the same command 160 and read the same AVP 87,
                 // so they return the same value.
-                LBTMode = OutputBuffer.getShortAVP(87);
+                LBTMode = OutputBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -653,10 +653,10 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 			
-            BufferLength += OutputBuffer.AddCommand(159);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETLBTMODE_COMMAND);
 
             // SetLBTMode and SetFHSSMode send the same command 159 with AVP 87.
-            BufferLength += OutputBuffer.AddShortAVP(87, LBTMode);
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_BOOLEAN, LBTMode);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -674,7 +674,7 @@ namespace com.renvolor.RFIDLibrary {
                 throw new CAENRFIDException("@ Communication Error [k681]");
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(159))
+            if (!OutputBuffer.CheckCommand((short)Commands.SETLBTMODE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k682]");
 
             /// Get status	 			
@@ -706,7 +706,7 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(160);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETLBTMODE_COMMAND);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -724,14 +724,14 @@ namespace com.renvolor.RFIDLibrary {
                 throw new CAENRFIDException("@ Communication Error [k685]");
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(160))
+            if (!OutputBuffer.CheckCommand((short)Commands.GETLBTMODE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k686]");
 
             /// Get the LBT Mode	
             try {
                 // This reads the same reply field as GetLBTMode. Values above 1 select the hopping
                 // variants.
-                FHSSMode = OutputBuffer.getShortAVP(87);
+                FHSSMode = OutputBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -764,10 +764,10 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 			
-            BufferLength += OutputBuffer.AddCommand(159);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETLBTMODE_COMMAND);
 
             // The mode value is sent unchecked. The reply status decides whether it is accepted.
-            BufferLength += OutputBuffer.AddShortAVP(87, enable);
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_BOOLEAN, enable);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -785,7 +785,7 @@ namespace com.renvolor.RFIDLibrary {
                 throw new CAENRFIDException("@ Communication Error [k689]");
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(159))
+            if (!OutputBuffer.CheckCommand((short)Commands.SETLBTMODE_COMMAND))
                 throw new CAENRFIDException("@ Communication Error [k690]");
 
             /// Get status	 			
@@ -816,10 +816,10 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(128);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.RFONOFF_COMMAND);
 
             // The cast to short keeps only the low 16 bits of OnOff.
-            BufferLength += OutputBuffer.AddShortAVP(95, (short)OnOff);
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_RFONOFF, (short)OnOff);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -840,7 +840,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(128)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.RFONOFF_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k694]");
             }
 
@@ -877,11 +877,11 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(165);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.RESETSESSION_COMMAND);
 
             // The source name is sent as a null-terminated string AVP. A null Source throws before
             // anything is sent.
-            BufferLength += OutputBuffer.AddStringAVP(251, Source);
+            BufferLength += OutputBuffer.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -902,7 +902,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				    				
-            if (!OutputBuffer.CheckCommand(165)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.RESETSESSION_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k698]");
             }
 
@@ -937,10 +937,10 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(169);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETCHANNELSTATUS_COMMAND);
 
             // The channel name goes out as string AVP 30, and the status comes back in AVP 87.
-            BufferLength += OutputBuffer.AddStringAVP(30, Channel);
+            BufferLength += OutputBuffer.AddStringAVP((short)AVPCommands.AVP_CHANNEL_NAME, Channel);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -961,14 +961,14 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				    				
-            if (!OutputBuffer.CheckCommand(169)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.GETCHANNELSTATUS_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k702]");
             }
 
             /// Get status	
             try {
                 // AVP 87 is reused here for the channel status value.
-                ChStatus = OutputBuffer.getShortAVP(87);
+                ChStatus = OutputBuffer.getShortAVP((short)AVPCommands.AVP_BOOLEAN);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -1007,7 +1007,7 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(137);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.GETIODIRECTION_COMMAND);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -1028,7 +1028,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(137)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.GETIODIRECTION_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k706]");
             }
 
@@ -1036,7 +1036,7 @@ namespace com.renvolor.RFIDLibrary {
             try {
                 // The direction is a 4-byte int AVP of type 105, in both the get and the set
                 // command.
-                IODirection = OutputBuffer.getIntAVP(105);
+                IODirection = OutputBuffer.getIntAVP((short)AVPCommands.AVP_IOREGISTER);
 
                 /// Get status	
                 Status = OutputBuffer.getAVPStatus();
@@ -1069,10 +1069,10 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(136);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETIODIRECTION_COMMAND);
 
             // The direction code is sent as given. The status check below is the only validation.
-            BufferLength += OutputBuffer.AddIntAVP(105, IODirection);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_IOREGISTER, IODirection);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -1093,7 +1093,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				  				
-            if (!OutputBuffer.CheckCommand(136)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.SETIODIRECTION_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k710]");
             }
 
@@ -1129,16 +1129,16 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(131);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETRS232_COMMAND);
 
             // The five serial settings are sent as int AVPs 96 to 100 in a single command 131. The
             // port keeps working at the old settings only until the reply comes back.
-            BufferLength += OutputBuffer.AddIntAVP(96, baud);
-            BufferLength += OutputBuffer.AddIntAVP(97, datab);
-            BufferLength += OutputBuffer.AddIntAVP(98, stopb);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_BAUDRATE, baud);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_DATABIT, datab);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_STOPBITS, stopb);
             // The enum values are sent as their underlying ints.
-            BufferLength += OutputBuffer.AddIntAVP(99, (int)parity);
-            BufferLength += OutputBuffer.AddIntAVP(100, (int)flowc);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_PARITY, (int)parity);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_FLOWCONTROL, (int)flowc);
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -1159,7 +1159,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				    				
-            if (!OutputBuffer.CheckCommand(131)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.SETRS232_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k714]");
             }
 
@@ -1196,16 +1196,16 @@ namespace com.renvolor.RFIDLibrary {
             short pid = OutputBuffer.AddHeader();
 
             /// Add the command and increment the buffer length 				
-            BufferLength += OutputBuffer.AddCommand(131);
+            BufferLength += OutputBuffer.AddCommand((short)Commands.SETRS232_COMMAND);
 
-            BufferLength += OutputBuffer.AddIntAVP(96, baud);
-            BufferLength += OutputBuffer.AddIntAVP(97, datab);
-            BufferLength += OutputBuffer.AddIntAVP(98, stopb);
-            BufferLength += OutputBuffer.AddIntAVP(99, (int)parity);
-            BufferLength += OutputBuffer.AddIntAVP(100, (int)flowc);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_BAUDRATE, baud);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_DATABIT, datab);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_STOPBITS, stopb);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_PARITY, (int)parity);
+            BufferLength += OutputBuffer.AddIntAVP((short)AVPCommands.AVP_FLOWCONTROL, (int)flowc);
             // This differs from SetRS232 only by an extra persistence AVP 87, sent as 1 or 0. Its
             // error codes repeat those of SetRS232.
-            BufferLength += OutputBuffer.AddShortAVP(87, Convert.ToInt16(persistence));
+            BufferLength += OutputBuffer.AddShortAVP((short)AVPCommands.AVP_BOOLEAN, Convert.ToInt16(persistence));
 
             /// Store the length of the packet in the proper position of the packet
             OutputBuffer.SetPacketLength(BufferLength);
@@ -1226,7 +1226,7 @@ namespace com.renvolor.RFIDLibrary {
             }
 
             /// Verify the command 				    				
-            if (!OutputBuffer.CheckCommand(131)) {
+            if (!OutputBuffer.CheckCommand((short)Commands.SETRS232_COMMAND)) {
                 throw new CAENRFIDException("@ Communication Error [k714]");
             }
 
@@ -1427,7 +1427,7 @@ namespace com.renvolor.RFIDLibrary {
                         }
                     } else { // the inventory is not framed
                         // verify if it is valid packet
-                        if (!(mBuffer.GetPacket() && mBuffer.CheckHeader(HeaderID) && mBuffer.CheckCommand(19))) {
+                        if (!(mBuffer.GetPacket() && mBuffer.CheckHeader(HeaderID) && mBuffer.CheckCommand((short)Commands.NEWRAWREADID_COMMAND))) {
                             // Packets whose header pid does not match, or whose command is not 19,
                             // are dropped and the loop reads again.
                             continue;
@@ -1594,7 +1594,7 @@ namespace com.renvolor.RFIDLibrary {
                 // add payload length
                 OBuffer.putShort((short)0x8);
                 // add VDP identifier
-                OBuffer.putShort((short)0x1);
+                OBuffer.putShort((short)AVPCommands.AVP_COMMAND);
                 // put the command
                 OBuffer.putShort(c);
                 // The command is encoded as an 8-byte AVP: a zero word, the length 8, the type 1

@@ -50,7 +50,7 @@ namespace com.renvolor.RFIDLibrary
                                 // Saved so that a record that fails on its first field can be
                                 // re-read from its start as the status AVP.
                                 startPosition = IBuffer.position();
-                                idLength = getShortAVP(15);
+                                idLength = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
                                 state = 1;
                             }
                             catch
@@ -64,7 +64,7 @@ namespace com.renvolor.RFIDLibrary
                         case 1:
                             try
                             {
-                                protocol = (Proto)getShortAVP(18);
+                                protocol = (Proto)getShortAVP((short)AVPCommands.AVP_TAGTYPE);
                                 state = 2;
                             }
                             catch
@@ -76,7 +76,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 startPosition = IBuffer.position();
-                                id = getDataAVP(17, idLength);
+                                id = getDataAVP((short)AVPCommands.AVP_TAGID, idLength);
                                 state = 3;
                             }
                             catch
@@ -87,7 +87,7 @@ namespace com.renvolor.RFIDLibrary
                         case 3:
                             try
                             {
-                                eventType = getIntAVP(14);
+                                eventType = getIntAVP((short)AVPCommands.AVP_EVENTTYPE);
                                 state = 4;
                             }
                             catch
@@ -98,7 +98,7 @@ namespace com.renvolor.RFIDLibrary
                         case 4:
                             try
                             {
-                                sourceName = getstringAVP(251, MAX_CHAR_DESCRIPTION);
+                                sourceName = getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION);
                                 state = 5;
                             }
                             catch
@@ -112,7 +112,7 @@ namespace com.renvolor.RFIDLibrary
                                 // The second element is divided by 1000 with integer division and
                                 // added as milliseconds, so 2500 adds 2 ms and the remaining 500
                                 // is dropped.
-                                uint[] date = getDateAVP(16);
+                                uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
                                 timestamp = DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
                                 timestamp = timestamp.AddMilliseconds(date[1] / 1000u);
                                 // A record that reaches this step without an identifier is skipped
@@ -226,7 +226,7 @@ namespace com.renvolor.RFIDLibrary
                                 // A source name different from the requested source is treated as
                                 // the end of the tag list. The catch rewinds the buffer and reads
                                 // the status instead.
-                                if (!getstringAVP(251, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName()))
+                                if (!getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName()))
                                     throw new CAENRFIDException("@ Communication Error [k750]");
                                 state = 1;
                             }
@@ -240,7 +240,7 @@ namespace com.renvolor.RFIDLibrary
                         case 1:
                             try
                             {
-                                readPoint = getstringAVP(34, 5);
+                                readPoint = getstringAVP((short)AVPCommands.AVP_READPOINT_NAME, 5);
                                 state = 2;
                             }
                             catch (Exception)
@@ -251,7 +251,7 @@ namespace com.renvolor.RFIDLibrary
                         case 2:
                             try
                             {
-                                uint[] date = getDateAVP(16);
+                                uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
                                 timestamp = DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
                                 timestamp = timestamp.AddMilliseconds(date[1] / 1000u);
                                 state = 3;
@@ -266,7 +266,7 @@ namespace com.renvolor.RFIDLibrary
                             {
                                 // Protocol codes not listed keep the previous value, which starts
                                 // as CAENRFID_MULTYPROTOCOL.
-                                switch ((Proto)getShortAVP(18))
+                                switch ((Proto)getShortAVP((short)AVPCommands.AVP_TAGTYPE))
                                 {
                                     case Proto.PROTO_ISO180006B:
                                         protocol = CAENRFIDProtocol.CAENRFID_ISO18000_6b;
@@ -299,7 +299,7 @@ namespace com.renvolor.RFIDLibrary
                         case 4:
                             try
                             {
-                                idLength = getShortAVP(15);
+                                idLength = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
                                 state = 5;
                             }
                             catch (Exception)
@@ -311,7 +311,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 startPosition = IBuffer.position();
-                                id = getDataAVP(17, idLength);
+                                id = getDataAVP((short)AVPCommands.AVP_TAGID, idLength);
                                 // Jumps straight to the first enabled optional field. When none is
                                 // enabled, the tag is built with RSSI 0 and without TID.
                                 state = nextField(8);
@@ -347,7 +347,7 @@ namespace com.renvolor.RFIDLibrary
                                 startPosition = IBuffer.position();
                                 // A failed compact read marks the end of the tags. The catch
                                 // rewinds and reads the status in the same way as state 0.
-                                id = getDataAVPCompact(17);
+                                id = getDataAVPCompact((short)AVPCommands.AVP_TAGID);
                                 state = nextField(8);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, (short)0, timestamp);
@@ -365,7 +365,7 @@ namespace com.renvolor.RFIDLibrary
                                 // Field lengths are fixed at 4 bytes for phase and XPC and 2 bytes
                                 // for PC. The arrays set up before the loop keep their default
                                 // contents when a field is disabled.
-                                phase = getDataAVP(126, 4);
+                                phase = getDataAVP((short)AVPCommands.AVP_PHASE, 4);
                                 state = nextField(9);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -378,7 +378,7 @@ namespace com.renvolor.RFIDLibrary
                         case 9:
                             try
                             {
-                                frequency = (uint)getIntAVP(132);
+                                frequency = (uint)getIntAVP((short)AVPCommands.AVP_FREQUENCY);
                                 state = nextField(10);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -391,7 +391,7 @@ namespace com.renvolor.RFIDLibrary
                         case 10:
                             try
                             {
-                                rssiValue = getShortAVP(122);
+                                rssiValue = getShortAVP((short)AVPCommands.AVP_RSSI);
                                 state = nextField(11);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -406,7 +406,7 @@ namespace com.renvolor.RFIDLibrary
                             {
                                 // A TID length of 0 skips the TID data AVP, and the tag keeps the
                                 // 2-byte default TID array.
-                                tidLength = getShortAVP(80);
+                                tidLength = getShortAVP((short)AVPCommands.AVP_LENGTH);
                                 if (tidLength == 0)
                                 {
                                     state = nextField(13);
@@ -424,7 +424,7 @@ namespace com.renvolor.RFIDLibrary
                         case 12:
                             try
                             {
-                                tid = getDataAVP(77, tidLength);
+                                tid = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, tidLength);
                                 state = nextField(13);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -437,7 +437,7 @@ namespace com.renvolor.RFIDLibrary
                         case 13:
                             try
                             {
-                                xpc = getDataAVP(124, 4);
+                                xpc = getDataAVP((short)AVPCommands.AVP_XPC, 4);
                                 state = nextField(14);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -450,7 +450,7 @@ namespace com.renvolor.RFIDLibrary
                         case 14:
                             try
                             {
-                                pc = getDataAVP(125, 2);
+                                pc = getDataAVP((short)AVPCommands.AVP_PC, 2);
                                 state = nextField(15);
                                 if (state == 0)
                                     tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, phase, frequency);
@@ -464,7 +464,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 // Only the first byte of the sub-command type AVP is kept.
-                                subCommandType = getDataAVP(121, 1)[0];
+                                subCommandType = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
                                 state = 16;
                             }
                             catch (CAENRFIDException)
@@ -475,7 +475,7 @@ namespace com.renvolor.RFIDLibrary
                         case 16:
                             try
                             {
-                                subCommandResult = getShortAVP(131);
+                                subCommandResult = getShortAVP((short)AVPCommands.AVP_UINT16);
                                 // Read data follows only for a G2READ sub-command whose result is
                                 // 0. Any other outcome builds the tag without read data, with
                                 // readData still null.
@@ -501,7 +501,7 @@ namespace com.renvolor.RFIDLibrary
                             {
                                 // The read data length is taken from the same AVP code that gives
                                 // the TID length, so the value depends on the state that reads it.
-                                readDataLength = getShortAVP(80);
+                                readDataLength = getShortAVP((short)AVPCommands.AVP_LENGTH);
                                 if (readDataLength != 0)
                                     state = 18;
                                 else
@@ -518,7 +518,7 @@ namespace com.renvolor.RFIDLibrary
                         case 18:
                             try
                             {
-                                readData = getDataAVP(77, readDataLength);
+                                readData = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, readDataLength);
                                 tag = new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp, xpc, pc, subCommandType, subCommandResult, readData);
                                 state = compact ? 7 : 0;
                             }
@@ -571,7 +571,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 startPosition = IBuffer.position();
-                                if (!getstringAVP(251, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName()))
+                                if (!getstringAVP((short)AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION).Equals(LSource.GetName()))
                                     throw new CAENRFIDException("@ Communication Error [k762]");
                                 state = 1;
                             }
@@ -584,7 +584,7 @@ namespace com.renvolor.RFIDLibrary
                         case 1:
                             try
                             {
-                                readPoint = getstringAVP(34, 5);
+                                readPoint = getstringAVP((short)AVPCommands.AVP_READPOINT_NAME, 5);
                                 state = 2;
                             }
                             catch
@@ -595,7 +595,7 @@ namespace com.renvolor.RFIDLibrary
                         case 2:
                             try
                             {
-                                uint[] date = getDateAVP(16);
+                                uint[] date = getDateAVP((short)AVPCommands.AVP_TIMESTAMP);
                                 timestamp = DateTimeHelperClass.FromUnixSec2DateTime(date[0]);
                                 timestamp = timestamp.AddMilliseconds(date[1] / 1000u);
                                 state = 3;
@@ -608,7 +608,7 @@ namespace com.renvolor.RFIDLibrary
                         case 3:
                             try
                             {
-                                switch ((Proto)getShortAVP(18))
+                                switch ((Proto)getShortAVP((short)AVPCommands.AVP_TAGTYPE))
                                 {
                                     case Proto.PROTO_ISO180006B:
                                         protocol = CAENRFIDProtocol.CAENRFID_ISO18000_6b;
@@ -639,7 +639,7 @@ namespace com.renvolor.RFIDLibrary
                         case 4:
                             try
                             {
-                                idLength = getShortAVP(15);
+                                idLength = getShortAVP((short)AVPCommands.AVP_TAGIDLENGTH);
                                 state = 5;
                             }
                             catch
@@ -651,7 +651,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 startPosition = IBuffer.position();
-                                id = getDataAVP(17, idLength);
+                                id = getDataAVP((short)AVPCommands.AVP_TAGID, idLength);
                                 // The optional fields follow the identifier in the order RSSI then
                                 // TID. States 8 and 11 do not exist in this parser.
                                 if (rssi)
@@ -676,7 +676,7 @@ namespace com.renvolor.RFIDLibrary
                         case 7:
                             try
                             {
-                                rssiValue = getShortAVP(122);
+                                rssiValue = getShortAVP((short)AVPCommands.AVP_RSSI);
                                 if (TID)
                                     state = 9;
                                 else
@@ -693,7 +693,7 @@ namespace com.renvolor.RFIDLibrary
                         case 9:
                             try
                             {
-                                tidLength = getShortAVP(80);
+                                tidLength = getShortAVP((short)AVPCommands.AVP_LENGTH);
                                 if (tidLength == 0)
                                 {
                                     // With a zero TID length the tag is built without TID.
@@ -713,7 +713,7 @@ namespace com.renvolor.RFIDLibrary
                         case 10:
                             try
                             {
-                                tid = getDataAVP(77, tidLength);
+                                tid = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, tidLength);
                                 tags.Add(new CAENRFIDTag(id, protocol, (short)id.Length, LSource, readPoint, rssiValue, tid, timestamp));
                                 state = 0;
                             }
@@ -754,7 +754,7 @@ namespace com.renvolor.RFIDLibrary
                     return "@ AVP_ERROR";
                 }
                 // A different type is reported as "Internal Error!" without reading any code.
-                if (type != 2)
+                if (type != (short)AVPCommands.AVP_RESULT)
                     return "Internal Error!";
                 try
                 {

@@ -229,8 +229,8 @@ namespace com.renvolor.RFIDLibrary
            
             //@ Write SETRFPROFILE Command
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x0072);
-            packetLength += commbuf.AddShortAVP(81, _bitRate);
+            packetLength += commbuf.AddCommand((short)Commands.SETMODULATION_COMMAND);
+            packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_MODULATION, _bitRate);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -250,7 +250,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k360]");
             }
 
-            if (!commbuf.CheckCommand(0x0072))
+            if (!commbuf.CheckCommand((short)Commands.SETMODULATION_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k361]");
             }
@@ -302,8 +302,8 @@ namespace com.renvolor.RFIDLibrary
 
             //@ Write SETPROTOCOL Command
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x0074);
-            packetLength += commbuf.AddIntAVP(84, _Protocol);
+            packetLength += commbuf.AddCommand((short)Commands.SETPROTOCOL_COMMAND);
+            packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_PROTOCOL_NAME, _Protocol);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -321,7 +321,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k364]");
             }
 
-            if (!commbuf.CheckCommand(0x0074))
+            if (!commbuf.CheckCommand((short)Commands.SETPROTOCOL_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k365]");
             }
@@ -365,8 +365,8 @@ namespace com.renvolor.RFIDLibrary
             //@ Write SETEVENTMODE Command
             commbuf = new IOBuffer(m_data_provider);
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x0091);
-            packetLength += commbuf.AddShortAVP(110, mode);
+            packetLength += commbuf.AddCommand((short)Commands.SETEVENTMODE_COMMAND);
+            packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_EVENTMODE, mode);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -384,7 +384,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k368]");
             }
 
-            if (!commbuf.CheckCommand(0x0091))
+            if (!commbuf.CheckCommand((short)Commands.SETEVENTMODE_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k369]");
             }
@@ -423,8 +423,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x0076);
-           packetLength += commbuf.AddStringAVP(34, ReadPoint);
+           packetLength += commbuf.AddCommand((short)Commands.CHECKREADPOINTSTATE);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, ReadPoint);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -442,7 +442,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k372]");
            }
 
-           if (!commbuf.CheckCommand(0x0076))
+           if (!commbuf.CheckCommand((short)Commands.CHECKREADPOINTSTATE))
            {
                throw new CAENRFIDException("@ Communication Error [k373]");
            }
@@ -452,7 +452,7 @@ namespace com.renvolor.RFIDLibrary
            {
                // Status is read before the status AVP is checked, so if the value AVP is missing
                // an exception is thrown even when the reader reported an error.
-               Status = commbuf.getIntAVP(86);
+               Status = commbuf.getIntAVP((short)AVPCommands.AVP_READPOINT_STATUS);
                currentState = commbuf.getAVPStatus();
            }
            catch (CAENRFIDException Exception)
@@ -497,12 +497,12 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00B4);
-           packetLength += commbuf.AddStringAVP(34, ReadPoint);
+           packetLength += commbuf.AddCommand((short)Commands.MATCHRFIMPEDANCE_COMMAND);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, ReadPoint);
            // With no parameters given, matching uses the load setting with value 0; the overload
            // below lets the caller choose both.
-           packetLength += commbuf.AddIntAVP(106, (int)CAENRFIDMatchingParams.RPCMATCHRFALG);
-           packetLength += commbuf.AddIntAVP(107, 0x0000); // Auto Mode
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_CONFIGPARAMETER, (int)CAENRFIDMatchingParams.RPCMATCHRFALG);
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_CONFIGVALUE, 0x0000); // Auto Mode
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -520,7 +520,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k376]");
            }
 
-           if (!commbuf.CheckCommand(0x00B4))
+           if (!commbuf.CheckCommand((short)Commands.MATCHRFIMPEDANCE_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k377]");
            }
@@ -528,7 +528,7 @@ namespace com.renvolor.RFIDLibrary
            string currentState;
            try
            {
-               Impedance = commbuf.getFloatAVP(0x53);
+               Impedance = commbuf.getFloatAVP((short)AVPCommands.AVP_VSWR);
                currentState = commbuf.getAVPStatus();
            }
            catch (CAENRFIDException Exception)
@@ -561,10 +561,10 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00B4);
-           packetLength += commbuf.AddStringAVP(34, ReadPoint);
-           packetLength += commbuf.AddIntAVP(106, (int)MatchParam);
-           packetLength += commbuf.AddIntAVP(107, MatchParamValue); 
+           packetLength += commbuf.AddCommand((short)Commands.MATCHRFIMPEDANCE_COMMAND);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_READPOINT_NAME, ReadPoint);
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_CONFIGPARAMETER, (int)MatchParam);
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_CONFIGVALUE, MatchParamValue); 
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -582,7 +582,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k380]");
            }
 
-           if (!commbuf.CheckCommand(0x00B4))
+           if (!commbuf.CheckCommand((short)Commands.MATCHRFIMPEDANCE_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k381]");
            }
@@ -590,7 +590,7 @@ namespace com.renvolor.RFIDLibrary
            string currentState;
            try
            {
-               Impedance = commbuf.getFloatAVP(0x53);
+               Impedance = commbuf.getFloatAVP((short)AVPCommands.AVP_VSWR);
                currentState = commbuf.getAVPStatus();
            }
            catch (CAENRFIDException Exception)
@@ -617,10 +617,10 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x007A);
-           packetLength += commbuf.AddStringAVP(88, IPAddress);
-           packetLength += commbuf.AddStringAVP(89, NetMask);
-           packetLength += commbuf.AddStringAVP(90, Gateway);
+           packetLength += commbuf.AddCommand((short)Commands.SETNETWORK_COMMAND);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_IPADDRESS, IPAddress);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_IPNETMASK, NetMask);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_IPGATEWAY, Gateway);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -638,7 +638,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k392]");
            }
 
-           if (!commbuf.CheckCommand(0x007A))
+           if (!commbuf.CheckCommand((short)Commands.SETNETWORK_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k393]");
            }
@@ -664,7 +664,7 @@ namespace com.renvolor.RFIDLibrary
             short packetID;
 
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x00C1);
+            packetLength += commbuf.AddCommand((short)Commands.GETNETWORK_COMMAND);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -682,7 +682,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k392]");
             }
 
-            if (!commbuf.CheckCommand(0x00C1))
+            if (!commbuf.CheckCommand((short)Commands.GETNETWORK_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k393]");
             }
@@ -693,9 +693,9 @@ namespace com.renvolor.RFIDLibrary
             {
                 // All three fields are read before the status is checked, so a missing field
                 // throws even when the reader reported its own error.
-                string IPAddress = commbuf.getstringAVP(88, MAX_CHAR_DESCRIPTION);
-                string NetMask = commbuf.getstringAVP(89, MAX_CHAR_DESCRIPTION);
-                string Gateway = commbuf.getstringAVP(90, MAX_CHAR_DESCRIPTION);
+                string IPAddress = commbuf.getstringAVP((short)AVPCommands.AVP_IPADDRESS, MAX_CHAR_DESCRIPTION);
+                string NetMask = commbuf.getstringAVP((short)AVPCommands.AVP_IPNETMASK, MAX_CHAR_DESCRIPTION);
+                string Gateway = commbuf.getstringAVP((short)AVPCommands.AVP_IPGATEWAY, MAX_CHAR_DESCRIPTION);
                 RFIDNetworkInfo = new CAENRFIDNetworkInfo(IPAddress, NetMask, Gateway);
 
                 currentState = commbuf.getAVPStatus();
@@ -729,8 +729,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00AA);
-           packetLength += commbuf.AddShortAVP(123, option);
+           packetLength += commbuf.AddCommand((short)Commands.SETREADEROPTIONS_COMMAND);
+           packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_OPTION, option);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -748,7 +748,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k396]");
            }
 
-           if (!commbuf.CheckCommand(0x00AA))
+           if (!commbuf.CheckCommand((short)Commands.SETREADEROPTIONS_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k397]");
            }
@@ -774,8 +774,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00AC);
-           packetLength += commbuf.AddIntAVP(115, Password);
+           packetLength += commbuf.AddCommand((short)Commands.SETADMINPWD_COMMAND);
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_G2PWD, Password);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -793,7 +793,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k400]");
            }
 
-           if (!commbuf.CheckCommand(0x00AC))
+           if (!commbuf.CheckCommand((short)Commands.SETADMINPWD_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k401]");
            }
@@ -818,8 +818,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00AD);
-           packetLength += commbuf.AddIntAVP(115, Password);
+           packetLength += commbuf.AddCommand((short)Commands.LOGIN_COMMAND);
+           packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_G2PWD, Password);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -837,7 +837,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k404]");
            }
 
-           if (!commbuf.CheckCommand(0x00AD))
+           if (!commbuf.CheckCommand((short)Commands.LOGIN_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k405]");
            }
@@ -862,7 +862,7 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x00AE);
+           packetLength += commbuf.AddCommand((short)Commands.LOGOUT_COMMAND);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -880,7 +880,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k408]");
            }
 
-           if (!commbuf.CheckCommand(0x00AE))
+           if (!commbuf.CheckCommand((short)Commands.LOGOUT_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k409]");
            }
@@ -905,8 +905,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x0084);
-           packetLength += commbuf.AddStringAVP(101, DateTime);
+           packetLength += commbuf.AddCommand((short)Commands.SETDATETIME_COMMAND);
+           packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_DATETIME, DateTime);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -924,7 +924,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k412]");
            }
 
-           if (!commbuf.CheckCommand(0x0084))
+           if (!commbuf.CheckCommand((short)Commands.SETDATETIME_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k413]");
            }
@@ -950,7 +950,7 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x009C);
+           packetLength += commbuf.AddCommand((short)Commands.G2GETQ_COMMAND);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -968,7 +968,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k416]");
            }
 
-           if (!commbuf.CheckCommand(0x009C))
+           if (!commbuf.CheckCommand((short)Commands.G2GETQ_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k417]");
            }
@@ -976,7 +976,7 @@ namespace com.renvolor.RFIDLibrary
            string currentState;
            try
            {
-               Q = commbuf.getShortAVP(117);
+               Q = commbuf.getShortAVP((short)AVPCommands.AVP_G2Q);
                currentState = commbuf.getAVPStatus();
            }
            catch (CAENRFIDException Exception)
@@ -1003,8 +1003,8 @@ namespace com.renvolor.RFIDLibrary
            short packetID;
 
            packetID = commbuf.AddHeader();
-           packetLength += commbuf.AddCommand(0x009B);
-           packetLength += commbuf.AddShortAVP(117, Q);
+           packetLength += commbuf.AddCommand((short)Commands.G2SETQ_COMMAND);
+           packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_G2Q, Q);
            commbuf.SetPacketLength(packetLength);
 
            if (!commbuf.SendPacket())
@@ -1022,7 +1022,7 @@ namespace com.renvolor.RFIDLibrary
                throw new CAENRFIDException("@ Communication Error [k420]");
            }
 
-           if (!commbuf.CheckCommand(0x009B))
+           if (!commbuf.CheckCommand((short)Commands.G2SETQ_COMMAND))
            {
                throw new CAENRFIDException("@ Communication Error [k421]");
            }
@@ -1103,15 +1103,15 @@ namespace com.renvolor.RFIDLibrary
 
             //@ building the commbuf 
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x0013);
-            packetLength += commbuf.AddStringAVP(251, Source);
+            packetLength += commbuf.AddCommand((short)Commands.NEWRAWREADID_COMMAND);
+            packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
             // Bank 1 is left out of the packet, so the reader uses its own default for it; every
             // other value is sent explicitly.
             if (bank != 1) 
-                packetLength += commbuf.AddShortAVP(113, bank);
-            packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
-            packetLength += commbuf.AddDataAVP(17, Mask);
-            packetLength += commbuf.AddShortAVP(78, position);
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_MEMBANK, bank);
+            packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_LENGTH, MasklengthNumByte);
+            packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
+            packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, position);
             // A subcommand is signalled by bit 16 of flags, which goes out as the second flags
             // word; without a subcommand that bit is cleared so a caller cannot request one by
             // setting the flag alone.
@@ -1139,7 +1139,7 @@ namespace com.renvolor.RFIDLibrary
                 // the 64-bit value; skipping a zero word in the middle would shift the higher
                 // words down.
                 for (i = 0; i <= sendAVP; i++)
-                    packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
+                    packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_BYTEMASK, (short)((flags >> i * 16) & 0xffff));
             }
             if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
             {
@@ -1147,18 +1147,18 @@ namespace com.renvolor.RFIDLibrary
                 // For a read the length is the requested word count; for a write it is the length
                 // of the data array.
                 short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short) subCommand.WordsToWrite.Length;
-                packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
-                packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
-                packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
-                packetLength += commbuf.AddShortAVP(80, lenWords);
+                packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_SUBCMD, new byte[] { subCommandInRenvolorFormat });
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_MEMBANK, (short)subCommand.MemoryBank);
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, subCommand.MemoryBankStartAddress);
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_LENGTH, lenWords);
                 if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
                 {
-                    packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                    packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, subCommand.WordsToWrite);
                 }
                 // An access password of zero is treated as "none", and no password AVP is sent.
                 if (subCommand.AccessPassword != 0)
                 {
-                    packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                    packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_G2PWD, subCommand.AccessPassword);
                 }
             }
             commbuf.SetPacketLength(packetLength);
@@ -1184,7 +1184,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k436]");
             }
 
-            if (!commbuf.CheckCommand(0x0013))
+            if (!commbuf.CheckCommand((short)Commands.NEWRAWREADID_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k437]");
             }
@@ -1332,15 +1332,15 @@ namespace com.renvolor.RFIDLibrary
                 // support for events sincronization
                 m_data_provider.SetInventoryPID(packetID);
 
-                packetLength += commbuf.AddCommand(0x0013);
-                packetLength += commbuf.AddStringAVP(251, Source);
+                packetLength += commbuf.AddCommand((short)Commands.NEWRAWREADID_COMMAND);
+                packetLength += commbuf.AddStringAVP((short)AVPCommands.AVP_SOURCE_NAME, Source);
                 if (bank != 1) 
-                    packetLength += commbuf.AddShortAVP(113, bank);
+                    packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_MEMBANK, bank);
                 // Added for support to C108 2.3.2-EPC2, 2.4.2
-                packetLength += commbuf.AddShortAVP(80, MasklengthNumByte);
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_LENGTH, MasklengthNumByte);
                 // Added for support to C108 2.3.2-EPC2, 2.4.2
-                packetLength += commbuf.AddDataAVP(17, Mask);
-                packetLength += commbuf.AddShortAVP(78, position);
+                packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
+                packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, position);
 
                 flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
                 int sendAVP = int.MaxValue;
@@ -1358,23 +1358,23 @@ namespace com.renvolor.RFIDLibrary
                 if (sendAVP != int.MaxValue)
                 {
                     for (i = 0; i <= sendAVP; i++)
-                        packetLength += commbuf.AddShortAVP(103, (short)((flags >> i * 16) & 0xffff));
+                        packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_BYTEMASK, (short)((flags >> i * 16) & 0xffff));
                 }
                 if (subCommand.CommandType != InventorySubCommand.SubCommandType.NONE)
                 {
                     byte subCommandInRenvolorFormat = (byte)subCommand.CommandType;
                     short lenWords = subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) ? subCommand.WordsToRead : (short)subCommand.WordsToWrite.Length;
-                    packetLength += commbuf.AddDataAVP(121, new byte[] { subCommandInRenvolorFormat });
-                    packetLength += commbuf.AddShortAVP(113, (short)subCommand.MemoryBank);
-                    packetLength += commbuf.AddShortAVP(78, subCommand.MemoryBankStartAddress);
-                    packetLength += commbuf.AddShortAVP(80, lenWords);
+                    packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_SUBCMD, new byte[] { subCommandInRenvolorFormat });
+                    packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_MEMBANK, (short)subCommand.MemoryBank);
+                    packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, subCommand.MemoryBankStartAddress);
+                    packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_LENGTH, lenWords);
                     if (subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2WRITE))
                     {
-                        packetLength += commbuf.AddDataAVP(77, subCommand.WordsToWrite);
+                        packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_TAG_VALUE, subCommand.WordsToWrite);
                     }
                     if (subCommand.AccessPassword != 0)
                     {
-                        packetLength += commbuf.AddIntAVP(115, subCommand.AccessPassword);
+                        packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_G2PWD, subCommand.AccessPassword);
                     }
                 }
                 commbuf.SetPacketLength(packetLength);
@@ -1396,7 +1396,7 @@ namespace com.renvolor.RFIDLibrary
                     return false;
                 }
 
-                if (!commbuf.CheckCommand(0x0013))
+                if (!commbuf.CheckCommand((short)Commands.NEWRAWREADID_COMMAND))
                 {
                     return false;
                 }
@@ -1460,7 +1460,7 @@ namespace com.renvolor.RFIDLibrary
 
             //@ building the commbuf
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x00B0);
+            packetLength += commbuf.AddCommand((short)Commands.GETBUFFEREDDATA_COMMAND);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -1478,7 +1478,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k441]");
             }
 
-            if (!commbuf.CheckCommand(0x00B0))
+            if (!commbuf.CheckCommand((short)Commands.GETBUFFEREDDATA_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k442]");
             }
@@ -1556,11 +1556,11 @@ namespace com.renvolor.RFIDLibrary
 
             //@ building the commbuf
             packetID = commbuf.AddHeader();
-            packetLength += commbuf.AddCommand(0x00B0);
+            packetLength += commbuf.AddCommand((short)Commands.GETBUFFEREDDATA_COMMAND);
             // This overload asks for a slice of the reader's buffer from the given address with
             // the given length; the other overload sends neither AVP.
-            packetLength += commbuf.AddIntAVP(130, address);
-            packetLength += commbuf.AddIntAVP(129, length);
+            packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_LONG_ADDRESS, address);
+            packetLength += commbuf.AddIntAVP((short)AVPCommands.AVP_LONG_LENGTH, length);
             commbuf.SetPacketLength(packetLength);
 
             if (!commbuf.SendPacket())
@@ -1580,7 +1580,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error [k445]");
             }
 
-            if (!commbuf.CheckCommand(0x00B0))
+            if (!commbuf.CheckCommand((short)Commands.GETBUFFEREDDATA_COMMAND))
             {
                 throw new CAENRFIDException("@ Communication Error [k446]");
             }
