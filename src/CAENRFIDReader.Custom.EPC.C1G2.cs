@@ -120,7 +120,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = new byte[2];
             // Custom command codes are passed as the low nibble or offset only. The summary's 0x80
             // corresponds to 0 here, and 0x81 to 1, and so on.
-            byte CmdCode = (byte)0;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_readLock;
             short lsDataLength = 2;
             // Zero response bytes are expected, so any result from the reader is discarded.
             short RLRPayloadLength = (short)0;
@@ -146,7 +146,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_ReadLock(string Source, CAENRFIDTag Tag, short Payload, int SecurePassword)
         {
             byte[] lsData = new byte[2];
-            byte CmdCode = (byte)0;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_readLock;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)0;
             lsData[0] = (byte)((Payload & 0xff00) >> 8);//Lock option parameter
@@ -170,7 +170,7 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
         protected internal void Hitachi_WriteMultipleWords(string Source, CAENRFIDTag Tag, short membank, short address, short nbyte, byte[] twrite)
         {
-            byte CmdCode = (byte)1;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_WriteMultipleWords;
             byte[] lsData;
             short lsDataLength = (short)(4 + nbyte);
             short RLRPayloadLength = (short)0;
@@ -206,7 +206,7 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
         protected internal void Hitachi_WriteMultipleWords(string Source, CAENRFIDTag Tag, short membank, short address, short nbyte, byte[] twrite, int SecurePassword)
         {
-            byte CmdCode = (byte)1;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_WriteMultipleWords;
             byte[] lsData;
             short lsDataLength = (short)(4 + nbyte);
             short RLRPayloadLength = (short)0;
@@ -237,7 +237,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_BlockLock(string Source, CAENRFIDTag Tag, byte BlockNum, int UserPassword, byte PayLoad)
         {
 
-            byte CmdCode = (byte)2;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockLock;
             byte[] lsData;
             short lsDataLength = 6;
             short RLRPayloadLength = (short)0;
@@ -273,7 +273,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_BlockLock(string Source, CAENRFIDTag Tag, byte BlockNum, int UserPassword, byte PayLoad, int SecurePassword)
         {
 
-            byte CmdCode = (byte)2;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockLock;
             byte[] lsData;
             short lsDataLength = 6;
             short RLRPayloadLength = (short)0;
@@ -306,7 +306,7 @@ namespace com.renvolor.RFIDLibrary
 
             // This differs from the block lock only in command code; the six-byte frame is
             // identical.
-            byte CmdCode = (byte)3;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockReadLock;
             byte[] lsData;
             short lsDataLength = 6;
             short RLRPayloadLength = (short)0;
@@ -337,7 +337,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_BlockReadLock(string Source, CAENRFIDTag Tag, byte BlockNum, int UserPassword, byte PayLoad, int SecurePassword)
         {
 
-            byte CmdCode = (byte)3;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockReadLock;
             byte[] lsData;
             short lsDataLength = 6;
             short RLRPayloadLength = (short)0;
@@ -368,7 +368,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte[] Hitachi_GetSystemInformation(string Source, CAENRFIDTag Tag)
         {
 
-            byte CmdCode = (byte)4;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_GetSystemInformation;
             short lsDataLength = 2;
             byte[] lsData = new byte[lsDataLength];
             // The two zero bytes are a fixed parameter field. Only the code and expected length
@@ -395,7 +395,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte[] Hitachi_GetSystemInformation(string Source, CAENRFIDTag Tag, int SecurePassword)
         {
 
-            byte CmdCode = (byte)4;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_GetSystemInformation;
             byte[] lsData = new byte[2];
             lsData[0] = (byte)0x00;
             lsData[1] = (byte)0x00;
@@ -427,7 +427,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_SetAttenuate(string Source, CAENRFIDTag Tag, byte Level, bool LevelLock)
         {
 
-            byte CmdCode = (byte)5;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_SetAttenuate;
             byte[] lsData;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)0;
@@ -465,7 +465,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Hitachi_SetAttenuate(string Source, CAENRFIDTag Tag, byte Level, bool LevelLock, int SecurePassword)
         {
 
-            byte CmdCode = (byte)5;
+            byte CmdCode = (byte)CustomCommandCode.Hitachi_SetAttenuate;
             byte[] lsData;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)0;
@@ -506,7 +506,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_Refresh(string Source, CAENRFIDTag Tag, byte option)
         {
 
-            byte CmdCode = (byte)6;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_Refresh;
             byte[] lsData;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)0;
@@ -534,7 +534,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_Refresh(string Source, CAENRFIDTag Tag, byte option, int SecurePassword)
         {
 
-            byte CmdCode = (byte)6;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_Refresh;
             byte[] lsData;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)0;
@@ -559,7 +559,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgWordLock(string Source, CAENRFIDTag Tag, byte MemBank, short WordPtr, byte Payload, int UserPassword)
         {
 
-            byte CmdCode = (byte)7;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgWordLock;
             byte[] lsData;
             short lsDataLength = 8;
             short RLRPayloadLength = (short)0;
@@ -598,7 +598,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgWordLock(string Source, CAENRFIDTag Tag, byte MemBank, short WordPtr, byte Payload, int UserPassword, int SecurePassword)
         {
 
-            byte CmdCode = (byte)7;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgWordLock;
             byte[] lsData;
             short lsDataLength = 8;
             short RLRPayloadLength = (short)0;
@@ -632,7 +632,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgBlockLock(string Source, CAENRFIDTag Tag, byte BlockGroupPtr, int Payload, int UserPassword, int SecurePassword)
         {
 
-            byte CmdCode = (byte)8;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockLock;
             byte[] lsData;
             short lsDataLength = 10;
             short RLRPayloadLength = (short)0;
@@ -669,7 +669,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgBlockLock(string Source, CAENRFIDTag Tag, byte BlockGroupPtr, int Payload, int UserPassword)
         {
 
-            byte CmdCode = (byte)8;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockLock;
             byte[] lsData;
             short lsDataLength = 10;
             short RLRPayloadLength = (short)0;
@@ -705,7 +705,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte[] Fujitsu_ReadBlockLock(string Source, CAENRFIDTag Tag, byte BlockGroupPtr)
         {
 
-            byte CmdCode = (byte)9;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ReadBlockLock;
             byte[] lsData;
             short lsDataLength = 2;
             // Two response bytes are expected and returned raw.
@@ -732,7 +732,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte[] Fujitsu_ReadBlockLock(string Source, CAENRFIDTag Tag, byte BlockGroupPtr, int SecurePassword)
         {
 
-            byte CmdCode = (byte)9;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ReadBlockLock;
             byte[] lsData;
             short lsDataLength = 2;
             short RLRPayloadLength = (short)2;
@@ -758,7 +758,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgBlockGroupPassword(string Source, CAENRFIDTag Tag, byte BlockGroupPtr, int NewPassword, int CurrentPassword)
         {
 
-            byte CmdCode = (byte)10;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockGroupPassword;
             byte[] lsData;
             short lsDataLength = 10;
             short RLRPayloadLength = (short)0;
@@ -794,7 +794,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void Fujitsu_ChgBlockGroupPassword(string Source, CAENRFIDTag Tag, byte BlockGroupPtr, int NewPassword, int CurrentPassword, int SecurePassword)
         {
 
-            byte CmdCode = (byte)10;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockGroupPassword;
             byte[] lsData;
             short lsDataLength = 10;
             short RLRPayloadLength = (short)0;
@@ -827,7 +827,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte Fujitsu_BurstWrite(string Source, CAENRFIDTag Tag, byte MemBank, short address, byte nbyte, byte[] data)
         {
 
-            byte CmdCode = (byte)11;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_BurstWrite;
             byte[] lsData;
             // The length covers the 4-byte header plus the data, so the whole frame is sent,
             // unlike the multi-word write. For example, nbyte 8 gives 12.
@@ -861,7 +861,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte Fujitsu_BurstWrite(string Source, CAENRFIDTag Tag, byte MemBank, short address, byte nbyte, byte[] data, int SecurePassword)
         {
 
-            byte CmdCode = (byte)11;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_BurstWrite;
             byte[] lsData;
             short lsDataLength = (short)(4 + (short)nbyte);
             short RLRPayloadLength = 1;
@@ -889,7 +889,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte Fujitsu_BurstErase(string Source, CAENRFIDTag Tag, byte MemBank, short address, byte nbyte)
         {
 
-            byte CmdCode = (byte)12;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_BurstErase;
             byte[] lsData;
             short lsDataLength = 4;
             // Two response bytes are requested, but only the first is returned.
@@ -918,7 +918,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal byte Fujitsu_BurstErase(string Source, CAENRFIDTag Tag, byte MemBank, short address, byte nbyte, int SecurePassword)
         {
 
-            byte CmdCode = (byte)12;
+            byte CmdCode = (byte)CustomCommandCode.Fujitsu_BurstErase;
             byte[] lsData;
             short lsDataLength = 4;
             short RLRPayloadLength = (short)2;
@@ -957,7 +957,7 @@ namespace com.renvolor.RFIDLibrary
             // The request carries no payload, so a null buffer with length zero is passed.
             byte[] Payload = null;
             byte[] RespPayload;
-            byte EM4325CmdCode = (byte)0x13;
+            byte EM4325CmdCode = (byte)CustomCommandCode.EM4325_GetUID;
 
             try
             {
@@ -990,7 +990,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] Payload = null;
             byte[] RespPayload;
-            byte EM4325CmdCode = (byte)0x13;
+            byte EM4325CmdCode = (byte)CustomCommandCode.EM4325_GetUID;
 
             try
             {
@@ -1021,7 +1021,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] Payload;
             byte[] RespPayload;
-            byte CCSCmdCode = (byte)0x14;
+            byte CCSCmdCode = (byte)CustomCommandCode.EM4325_GetSensorData;
 
             try
             {
@@ -1098,7 +1098,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] Payload = null;
             byte[] RespPayload;
-            byte SPICmdCode = (byte)0x15;
+            byte SPICmdCode = (byte)CustomCommandCode.EM4325_SendSPI;
             short SPICmdPayloadLength = (short)0;
             short SPIRLRPayloadLength = (short)0;
             bool odd = false;
@@ -1155,7 +1155,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void EM4325_ResetAlarms(string Source, CAENRFIDTag Tag, int SecurePassword)
         {
             byte[] Payload = null;
-            byte ResetAlarmCmdCode = (byte)0x16;
+            byte ResetAlarmCmdCode = (byte)CustomCommandCode.EM4325_ResetAlarms;
             short ResetAlarmCmdPayloadLength = (short)0;
             short ResetAlarmRLRPayloadLength = (short)0;
 
@@ -1179,7 +1179,7 @@ namespace com.renvolor.RFIDLibrary
             // A broadcast addresses no single tag, so both Source and Tag are passed as null.
             string Source = null;
             CAENRFIDTag Tag = null;
-            byte CmdCode = (byte)0x17;
+            byte CmdCode = (byte)CustomCommandCode.ISO180006C_BroadcastSync;
 
             try
             {
@@ -1207,7 +1207,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void IDS_SL900A_Initialize(string Source, CAENRFIDTag Tag, ushort DelayTime, ushort ApplicationData)
         {
             byte[] lsData = null;
-            byte CmdCode = (byte)0x18;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_Initialize;
             short lsDataLength = 4;
             short RLRPayloadLength = (short)0;
 
@@ -1236,7 +1236,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void IDS_SL900A_SetLog(string Source, CAENRFIDTag Tag, uint LogMode)
         {
             byte[] lsData = null;
-            byte CmdCode = (byte)0x19;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_SetLog;
             short lsDataLength = 4;
             short RLRPayloadLength = (short)0;
 
@@ -1264,7 +1264,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void IDS_SL900A_StartLog(string Source, CAENRFIDTag Tag, uint StartTime)
         {
             byte[] lsData = null;
-            byte CmdCode = (byte)0x1A;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_StartLog;
             short lsDataLength = 4;
             short RLRPayloadLength = (short)0;
 
@@ -1291,7 +1291,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void IDS_SL900A_EndLog(string Source, CAENRFIDTag Tag)
         {
             byte[] lsData = null;
-            byte CmdCode = (byte)0x1B;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_EndLog;
             short lsDataLength = (short)0;
             short RLRPayloadLength = (short)0;
 
@@ -1314,7 +1314,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] lsData = null;
             byte[] data;
-            byte CmdCode = (byte)0x1D;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_GetLogState;
             short lsDataLength = (short)2;
             short RLRPayloadLength;
 
@@ -1359,7 +1359,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] lsData = null;
 
-            byte CmdCode = (byte)0x1C;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_GetSensorValue;
             short lsDataLength = (short)2;
             short RLRPayloadLength = (short)2;
 
@@ -1386,7 +1386,7 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
         protected internal void IDS_SL900A_SetLogLimits(string Source, CAENRFIDTag Tag, byte[] LogLimits)
         {
-            byte CmdCode = 0x21;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_SetLogLimits;
             short lsDataLength = 5;
             short RLRPayloadLength = (short)0;
 
@@ -1413,7 +1413,7 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
         protected internal byte[] IDS_SL900A_GetMeasurementSetup(string Source, CAENRFIDTag Tag)
         {
-            byte CmdCode = 0x22;
+            byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_GetMeasurementSetup;
             short lsDataLength = 0x0000;
             short RLRPayloadLength = 0x10;
             try

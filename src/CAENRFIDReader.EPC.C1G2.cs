@@ -1008,7 +1008,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] Data = null;
             // Sub-command 13 with no payload and no reply data; this overload sends no password
             // attribute.
-            byte subCmd = 13;
+            byte subCmd = (byte)CustomCommandCode.NXP_ReadProtect;
             short Length = 0;
             short TRLength = 0;
             try
@@ -1034,7 +1034,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] Data = null;
             // Same sub-command 13 as the overload without a password; only the password attribute
             // is added.
-            byte subCmd = 13;
+            byte subCmd = (byte)CustomCommandCode.NXP_ReadProtect;
             short Length = 0;
             short TRLength = 0;
             try
@@ -1061,7 +1061,7 @@ namespace com.renvolor.RFIDLibrary
             // A four-byte payload goes with sub-command 14; Length must stay equal to Data.Length,
             // because the full overload does not check that the two agree.
             byte[] Data = new byte[4];
-            byte subCmd = 14;
+            byte subCmd = (byte)CustomCommandCode.NXP_ResetReadProtect;
             short Length = 4;
             short TRLength = 0;
             try
@@ -1084,7 +1084,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal void NXP_ChangeEAS(string Source, CAENRFIDTag Tag, bool EAS, int SecurePassword)
         {
-            byte subCmd = 15;
+            byte subCmd = (byte)CustomCommandCode.NXP_ChangeEAS;
             byte[] Data = new byte[2];
             short Length = 2;
             short TRLength = 0;
@@ -1111,7 +1111,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal byte[] NXP_EAS_Alarm(string Source, CAENRFIDTag Tag)
         {
-            byte subCmd = 16;
+            byte subCmd = (byte)CustomCommandCode.NXP_EAS_Alarm;
             byte[] Data = null;
             short Length = 0;
             // An 8-byte reply is requested, and the bytes are returned to the caller; the reply
@@ -1139,7 +1139,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void NXP_Calibrate(string Source, CAENRFIDTag Tag)
         {
             byte[] Data = null;
-            byte subCmd = 17;
+            byte subCmd = (byte)CustomCommandCode.NXP_Calibrate;
             short Length = 0;
             // A 34-byte reply is requested, but this method discards it and only failures show.
             short TRLength = 34;
@@ -1167,7 +1167,7 @@ namespace com.renvolor.RFIDLibrary
         protected internal void NXP_Calibrate(string Source, CAENRFIDTag Tag, int SecurePassword)
         {
             byte[] Data = null;
-            byte subCmd = 17;
+            byte subCmd = (byte)CustomCommandCode.NXP_Calibrate;
             short Length = 0;
             // Same request as the overload without a password, with the password attribute added;
             // the reply is discarded here too.
@@ -1191,7 +1191,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal void NXP_ChangeConfig(string Source, CAENRFIDTag Tag, ushort ConfigWord)
         {
-            byte subCmd = 18;
+            byte subCmd = (byte)CustomCommandCode.NXP_ChangeConfig;
             byte[] Data = new byte[2];
             short Length = 2;
             short TRLength = 0;
@@ -1219,7 +1219,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal void NXP_ChangeConfig(string Source, CAENRFIDTag Tag, ushort ConfigWord, int SecurePassword)
         {
-            byte subCmd = 18;
+            byte subCmd = (byte)CustomCommandCode.NXP_ChangeConfig;
             byte[] Data = new byte[2];
             short Length = 2;
             short TRLength = 0;
@@ -1245,7 +1245,7 @@ namespace com.renvolor.RFIDLibrary
         /// <exception cref="CAENRFIDException">Something wrong happened. Please read the exception error information.</exception>
         protected internal void NXP_EnableBrandIdentifier(string Source, bool Enable)
         {
-            byte subCmd = 42;
+            byte subCmd = (byte)CustomCommandCode.NXP_EnableBrandIdentifier;
 
             byte[] Data = new byte[2];
 

@@ -24,7 +24,7 @@ namespace com.renvolor.RFIDLibrary {
 
             // Sub-command 35 sends no request data and expects a 9-byte reply, which is returned
             // as is.
-            byte subcmd = 35;
+            byte subcmd = (byte)CustomCommandCode.IDS_SL900A_GetCalibrationData;
             short subcmdlen = 0;
             short retpktlen = 9;
 
@@ -49,7 +49,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal void IDS_SL900A_OpenArea(string Source, CAENRFIDTag Tag, byte PasswordLevel, int Password) {
             byte[] ret = null;
 
-            byte subcmd = 36;
+            byte subcmd = (byte)CustomCommandCode.IDS_SL900A_OpenArea;
             short subcmdlen = 6;
             short retpktlen = 0;
 
@@ -82,7 +82,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal void IDS_SL900A_SetPassword(string Source, CAENRFIDTag Tag, byte PasswordLevel, int Password) {
             byte[] ret = null;
 
-            byte subcmd = 37;
+            byte subcmd = (byte)CustomCommandCode.IDS_SL900A_SetPassword;
             short subcmdlen = 6;
             short retpktlen = 0;
 
@@ -111,7 +111,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal byte[] IDS_SL900A_GetBatteryLevel(string Source, CAENRFIDTag Tag, bool BatteryTypeReCheck) {
             byte[] ret = null;
 
-            byte subcmd = 38;
+            byte subcmd = (byte)CustomCommandCode.IDS_SL900A_GetBatteryLevel;
             short subcmdlen = 2;
             short retpktlen = 2;
 
@@ -144,7 +144,7 @@ namespace com.renvolor.RFIDLibrary {
         /// <returns>Temperature value.</returns>
         protected internal byte[] RFMicron_MAGNUSS3_ReadTemperature(string Source, CAENRFIDTag Tag) {
             // Sub-command 39 expects a 12-byte reply, while the two sensor reads expect 4 bytes.
-            return do_RFMicron_MAGNUS_S(Source, Tag, 39, 0, 12);
+            return do_RFMicron_MAGNUS_S(Source, Tag, (byte)CustomCommandCode.RFMicron_MAGNUSS3_ReadTemperature, 0, 12);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace com.renvolor.RFIDLibrary {
         /// </summary>
         /// <returns>Sensor events.</returns>
         protected internal byte[] RFMicron_MAGNUSS3_ReadSensor(string Source, CAENRFIDTag Tag) {
-            return do_RFMicron_MAGNUS_S(Source, Tag, 40, 0, 4);
+            return do_RFMicron_MAGNUS_S(Source, Tag, (byte)CustomCommandCode.RFMicron_MAGNUSS3_ReadSensor, 0, 4);
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace com.renvolor.RFIDLibrary {
         /// </summary>
         /// <returns>Sensor events.</returns>
         protected internal byte[] RFMicron_MAGNUSS2_ReadSensor(string Source, CAENRFIDTag Tag) {
-            return do_RFMicron_MAGNUS_S(Source, Tag, 41, 0, 4);
+            return do_RFMicron_MAGNUS_S(Source, Tag, (byte)CustomCommandCode.RFMicron_MAGNUSS2_ReadSensor, 0, 4);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal ushort Oridao_Begin(string Source, CAENRFIDTag Tag) {
             byte[] ret = null;
 
-            byte subcmd = 30;
+            byte subcmd = (byte)CustomCommandCode.OridaoBegin;
             short subcmdlen = 0;
             short retpktlen = 2;
             try {
@@ -198,7 +198,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal ushort Oridao_Begin(string Source, CAENRFIDTag Tag, int SecurePassword) {
             byte[] ret = null;
 
-            byte subcmd = 30;
+            byte subcmd = (byte)CustomCommandCode.OridaoBegin;
             short subcmdlen = 0;
             short retpktlen = 2;
             try {
@@ -213,7 +213,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal byte[] Oridao_Command(string Source, CAENRFIDTag Tag, ushort handle, ushort WriteLengthBit, byte[] WriteData, ushort ReplyLengthBit) {
             byte[] ret = null;
 
-            byte subcmd = 31;
+            byte subcmd = (byte)CustomCommandCode.OridaoCommand;
             short subcmdlen, writePaddedLength;
             short retpktlen = 0;
 
@@ -253,7 +253,7 @@ namespace com.renvolor.RFIDLibrary {
         protected internal void Oridao_End(string Source, CAENRFIDTag Tag) {
             byte[] ret = null;
 
-            byte subcmd = 32;
+            byte subcmd = (byte)CustomCommandCode.OridaoEnd;
             short subcmdlen = 0;
             short retpktlen = 0;
 
