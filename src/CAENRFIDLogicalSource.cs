@@ -94,12 +94,10 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				// Source settings are addressed by a numeric parameter id: 0 read cycle, 8 dwell
-				// time, 10 inventory counts, 15 quiet time, 3 Q, 11 min Q, 12 max Q, 16 NumMinQ, 4
-				// session, 5 target, 6 selected, 17 select target, 18 select action, 19 truncate,
-				// 13 TID length. Each setter must use the same id as its getter, or a value
-				// written here will be read back from a different parameter.
-				MainReader.SetSourceConfiguration(Name, 0, value);
+				// Source settings are addressed by a parameter id of CAENRFIDReader.Config. Each
+				// setter must use the same id as its getter, or a value written here will be read
+				// back from a different parameter.
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_READCYCLE, value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -115,7 +113,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 0, the same id SetReadCycle writes.
-				return MainReader.GetSourceConfiguration(Name, 0);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_READCYCLE);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -131,7 +129,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 10, paired with GetInventoryCounts.
-				MainReader.SetSourceConfiguration(Name, 10, value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_INV_COUNT, value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -146,7 +144,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 10);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_INV_COUNT);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -162,7 +160,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 8, paired with GetInventoryDwellTime.
-				MainReader.SetSourceConfiguration(Name, 8, value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_DWELL_TIME, value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -177,7 +175,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 8);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_DWELL_TIME);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -193,7 +191,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 15, paired with GetInventoryQuietTime.
-				MainReader.SetSourceConfiguration(Name, 15, value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_QUIETTIME, value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -208,7 +206,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 15);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_QUIETTIME);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1563,7 +1561,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 3, paired with GetQ_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 3, Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_VALUE, Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1582,7 +1580,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 3);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_VALUE);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1603,7 +1601,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 11, paired with GetMinQ_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 11, Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_MIN, Value);
 			}
 
 			catch (CAENRFIDException e)
@@ -1625,7 +1623,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 11);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_MIN);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1646,7 +1644,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 12, paired with GetMaxQ_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 12, Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_MAX, Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1665,7 +1663,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 12);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_Q_MAX);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1685,7 +1683,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 16, paired with GetNumMinQ_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 16, Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_NUM_MIN_Q, Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1704,7 +1702,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 16);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_NUM_MIN_Q);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1728,7 +1726,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// The enum's numeric value is sent as is, so the setting depends on how the
 				// constants are numbered.
-				MainReader.SetSourceConfiguration(Name, 4, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SESSION, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1752,7 +1750,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Only 0 to 3 are mapped to a session constant.
-				switch (MainReader.GetSourceConfiguration(Name, 4))
+				switch (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SESSION))
 				{
 					case 0:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
@@ -1786,7 +1784,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 5, paired with GetTarget_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 5, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_TARGET, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1805,7 +1803,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Only 0 and 1 are mapped, and any other value falls through to S0 below.
-				switch (MainReader.GetSourceConfiguration(Name, 5))
+				switch (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_TARGET))
 				{
 					case 0:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
@@ -1835,7 +1833,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 6, paired with GetSelected_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 6, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECTED, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1856,7 +1854,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Value 1 has no case here, so it falls through to the default below.
-				switch (MainReader.GetSourceConfiguration(Name, 6))
+				switch (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECTED))
 				{
 					case 0:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
@@ -1905,7 +1903,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 17, paired with GetSelectTarget_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 17, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_TARGET, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1927,7 +1925,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Values 0 to 3 are returned as the session constants.
-				switch (MainReader.GetSourceConfiguration(Name, 17))
+				switch (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_TARGET))
 				{
 					case 0:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
@@ -1967,7 +1965,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 18, paired with GetSelectAction_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 18, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_ACTION, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -1983,7 +1981,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// Values 0 to 7 each get a case. Anything from 7 upward, and any negative value,
 				// reaches the default.
-				switch (MainReader.GetSourceConfiguration(Name, 18))
+				switch (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_ACTION))
 				{
 					case 0:
 						return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
@@ -2020,7 +2018,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 19, paired with GetSelectTruncate_EPC_C1G2.
-				MainReader.SetSourceConfiguration(Name, 19, (int)Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_TRUNCATE, (int)Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -2042,7 +2040,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				// Only zero and non-zero are told apart: 0 gives one constant, and every other
 				// value gives the second.
-				if (MainReader.GetSourceConfiguration(Name, 19) == 0)
+				if (MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_G2_SELECT_TRUNCATE) == 0)
 					return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S0;
 				return CAENRFIDLogicalSourceConstants.EPC_C1G2_SESSION_S1;
 			
@@ -3337,7 +3335,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				// Id 13, paired with GetTIDLength, with the length given in bytes.
-				MainReader.SetSourceConfiguration(Name, 13, Value);
+				MainReader.SetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_TID_LENGTH, Value);
 			}
 			catch (CAENRFIDException e)
 			{
@@ -3352,7 +3350,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			try
 			{
-				return MainReader.GetSourceConfiguration(Name, 13);
+				return MainReader.GetSourceConfiguration(Name, (int)CAENRFIDReader.Config.CONFIG_TID_LENGTH);
 			}
 			catch (CAENRFIDException e)
 			{
