@@ -158,8 +158,6 @@ namespace com.renvolor.RFIDLibrary
 
             // Every packet starts at the 10-byte header; each Add call returns the bytes it
             // appended, and the sum is written back as the total length before sending.
-            const short HEADER_SIZE = 10;
-
             short packetLength = HEADER_SIZE;
             IOBuffer commbuf = new IOBuffer(m_data_provider);
             short packetID;
@@ -275,8 +273,6 @@ namespace com.renvolor.RFIDLibrary
         public void SetProtocol(CAENRFIDProtocol Protocol) 
         {
 
-            const short HEADER_SIZE = 10;
-
             // ISO18000_6B and EPC119 both go out as 0. EPC_C1G2 is 3 and barcode is 6, so the enum
             // order does not follow the wire value; keep this explicit mapping.
             int _Protocol = 0x0000;
@@ -345,8 +341,6 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>   
         public void SetEventMode(HashSet<CAENRFIDReaderEventMode> Modes)
         {
-            const short HEADER_SIZE = 10;
-
             Int16 mode = 0;
             short packetLength = HEADER_SIZE;
             IOBuffer commbuf;
@@ -415,8 +409,6 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
        public CAENRFIDReadPointStatus GetReadPointStatus(string ReadPoint)
        {
-           const short HEADER_SIZE = 10;
-
            int Status;
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider); 
@@ -489,8 +481,6 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
        public float MatchReadPointImpedance(string ReadPoint)
        {
-           const short HEADER_SIZE = 10;
-
            float Impedance;
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider); 
@@ -553,8 +543,6 @@ namespace com.renvolor.RFIDLibrary
                                             CAENRFIDMatchingParams MatchParam,
                                             Int16 MatchParamValue)
        {
-           const short HEADER_SIZE = 10;
-
            float Impedance;
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider); 
@@ -610,8 +598,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void SetNetwork(string IPAddress,string NetMask,string Gateway)
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider); 
            short packetID;
@@ -657,8 +643,6 @@ namespace com.renvolor.RFIDLibrary
        
        public CAENRFIDNetworkInfo GetNetwork()
        {
-            const short HEADER_SIZE = 10;
-
             short packetLength = HEADER_SIZE;
             IOBuffer commbuf = new IOBuffer(m_data_provider);
             short packetID;
@@ -722,8 +706,6 @@ namespace com.renvolor.RFIDLibrary
        [Obsolete("This method is obsolete.No longer support")]
        public void SetReaderOptions(Int16 option)
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider); 
            short packetID;
@@ -767,8 +749,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void SetAdminPassword(int Password) 
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
            short packetID;
@@ -811,8 +791,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void DoLogin(int Password)
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
            short packetID;
@@ -855,8 +833,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void DoLogout()
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
            short packetID;
@@ -898,8 +874,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void SetDateTime(string DateTime)
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
            short packetID;
@@ -942,8 +916,6 @@ namespace com.renvolor.RFIDLibrary
 
        public short GetQ_EPC_C1G2()
        {
-           const short HEADER_SIZE = 10;
-
            short Q;
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
@@ -996,8 +968,6 @@ namespace com.renvolor.RFIDLibrary
 
        public void SetQ_EPC_C1G2(Int16 Q)
        {
-           const short HEADER_SIZE = 10;
-
            short packetLength = HEADER_SIZE;
            IOBuffer commbuf = new IOBuffer(m_data_provider);
            short packetID;
@@ -1058,8 +1028,6 @@ namespace com.renvolor.RFIDLibrary
                                             ulong  flags,
                                             InventorySubCommand subCommand)
        {
-            const short HEADER_SIZE = 10;
-
             int i, ii;
             Int16 packetID;
             short packetLength = HEADER_SIZE;
@@ -1264,8 +1232,6 @@ namespace com.renvolor.RFIDLibrary
             bool listenerStarted = false;
             try
             {
-                const short HEADER_SIZE = 10;
-
                 int i;
                 Int16 packetID;
                 short packetLength = HEADER_SIZE;
@@ -1446,8 +1412,6 @@ namespace com.renvolor.RFIDLibrary
        /// <returns>a list of the buffered data</returns>  
        protected internal CAENRFIDTag[] GetBufferedData(string Source)
        {
-             const short HEADER_SIZE = 10;
-
             int i, ii;
             Int16 packetID;
             short packetLength = HEADER_SIZE;
@@ -1542,8 +1506,6 @@ namespace com.renvolor.RFIDLibrary
         /// <returns>a list of the buffered data</returns>  
         protected internal CAENRFIDTag[] GetBufferedData(string Source,int address, int length)
         {
-            const short HEADER_SIZE = 10;
-
             int i, ii;
             Int16 packetID;
             short packetLength = HEADER_SIZE;
