@@ -905,10 +905,10 @@ namespace com.renvolor.RFIDLibrary
 				CAENRFIDProtocol Tag_Protocol = CAENRFIDProtocol.CAENRFID_MULTYPROTOCOL;
 				byte[] TagID = null;
 				// READ EPC G2 AVPs
-				short Tag_Auth = 0;
-				short Tag_TID_Length = 0;
-				short Tag_XPC_Length = 0;
-				byte[] TagTID = null;
+				short Tag_SubCmd = 0;
+				short Tag_SubCmd_Result = 0;
+				short Tag_SubCmd_Data_Length = 0;
+				byte[] TagSubCmdData = null;
 				CAENRFIDTag Tag;
 
 				System.Collections.ArrayList TagsVector = new System.Collections.ArrayList();
@@ -1023,7 +1023,7 @@ namespace com.renvolor.RFIDLibrary
 						case 7: try{
 								currentPos = IBuffer.position();
 								// Only the first byte of the 121 AVP is kept.
-								Tag_Auth = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
+								Tag_SubCmd = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
 
 								i = 8;
 							}
@@ -1034,17 +1034,17 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 8: try {
 								currentPos = IBuffer.position();
-								Tag_TID_Length = getShortAVP((short)AVPCommands.AVP_UINT16);
+								Tag_SubCmd_Result = getShortAVP((short)AVPCommands.AVP_UINT16);
 								// Only a G2READ with a zero 131 length goes on to the 80/77 pair.
 								// Otherwise the tag is built with no read data.
-								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_TID_Length == 0)
+								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_SubCmd_Result == 0)
 								{
 									i = 9;
 								}
 
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_Auth, Tag_TID_Length, null);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_SubCmd, Tag_SubCmd_Result, null);
 									TagsVector.Add(Tag);
 									i = 0;
 								}
@@ -1055,7 +1055,7 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 9: try {
 								currentPos = IBuffer.position();
-								Tag_XPC_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
+								Tag_SubCmd_Data_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
 								i = 10;
 							}
 							catch{
@@ -1065,8 +1065,8 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 10: try {
 								currentPos = IBuffer.position();
-								TagTID = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_XPC_Length);
-								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_Auth, Tag_TID_Length, TagTID);
+								TagSubCmdData = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_SubCmd_Data_Length);
+								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)(TagID.Length), LSource, AntennaPort_Name, (short)0, Timestamp, Tag_SubCmd, Tag_SubCmd_Result, TagSubCmdData);
 								TagsVector.Add(Tag);
 								i = 0;
 							}
@@ -1100,22 +1100,22 @@ namespace com.renvolor.RFIDLibrary
 				System.DateTime Timestamp = System.DateTime.Now;
 				short Tag_ID_Length = 12;
 				short Tag_TID_Length = 0;
-				short Tag_Selector_State = 0; //all 0s
+				short Tag_RSSI = 0; //all 0s
 				CAENRFIDProtocol Tag_Protocol = CAENRFIDProtocol.CAENRFID_MULTYPROTOCOL;
 
 				byte[] TagID = new byte[2];
-				byte[] TagPC = new byte[2];
+				byte[] TagTID = new byte[2];
 				byte[] TagXPC = new byte[4];
-				byte[] TagUser = new byte[2];
+				byte[] TagPC = new byte[2];
 
-				byte[] TagTA = new byte[4];
-				uint Tag_RSSI = 0;
+				byte[] TagPhase = new byte[4];
+				uint Tag_Frequency = 0;
 
-				short Tag_Auth = 0;
-				short Tag_User_Length_User = 0;
-				short Tag_XPC_Length = 0;
+				short Tag_SubCmd = 0;
+				short Tag_SubCmd_Result = 0;
+				short Tag_SubCmd_Data_Length = 0;
 
-				byte[] TagUser_User = null;
+				byte[] TagSubCmdData = null;
 				CAENRFIDTag Tag;
 
 				System.Collections.ArrayList TagsVector = new System.Collections.ArrayList();
@@ -1250,7 +1250,7 @@ namespace com.renvolor.RFIDLibrary
 								}
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI, Tag_Auth, Tag_User_Length_User, TagUser_User);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency, Tag_SubCmd, Tag_SubCmd_Result, TagSubCmdData);
 									TagsVector.Add(Tag);
 									i = 7;
 								}
@@ -1265,8 +1265,7 @@ namespace com.renvolor.RFIDLibrary
 						break;
 						case 8: // PHASE
 						try {
-								// The 126 AVP is stored in TagTA.
-								TagTA = getDataAVP((short)AVPCommands.AVP_PHASE, 4);
+								TagPhase = getDataAVP((short)AVPCommands.AVP_PHASE, 4);
 								// TAG PHASE AVP
 								if(FREQUENCY)  i = 9;
 								else if(rssi) i = 10;
@@ -1279,7 +1278,7 @@ namespace com.renvolor.RFIDLibrary
 								}
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 									i = compact ? 7 : 0;
 								}
@@ -1292,8 +1291,7 @@ namespace com.renvolor.RFIDLibrary
 
 						case 9: // FREQUENCY
 						try {
-								// The 132 AVP is stored in Tag_RSSI.
-								Tag_RSSI = (uint)getIntAVP((short)AVPCommands.AVP_FREQUENCY);
+								Tag_Frequency = (uint)getIntAVP((short)AVPCommands.AVP_FREQUENCY);
 								// TAG FREQUENCY AVP
 								if(rssi) i = 10;
 								else if(TID) i = 11;
@@ -1305,7 +1303,7 @@ namespace com.renvolor.RFIDLibrary
 								}
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 									i = compact ? 7 : 0;
 								}
@@ -1317,11 +1315,10 @@ namespace com.renvolor.RFIDLibrary
 							break;
 						case 10:
 						   try {
-								// The 122 AVP is stored in Tag_Selector_State. As after the phase
-								// and frequency, a finished record returns to state 7 for compact
-								// replies and to 0 otherwise.
-								Tag_Selector_State = getShortAVP((short)AVPCommands.AVP_RSSI);
-								// TAG SELECTOR AVP
+								// As after the phase and frequency, a finished record returns
+								// to state 7 for compact replies and to 0 otherwise.
+								Tag_RSSI = getShortAVP((short)AVPCommands.AVP_RSSI);
+								// TAG RSSI AVP
 								if(TID) i = 11;
 								else if(XPC) i = 13;
 								else if(PC) i = 14;
@@ -1331,7 +1328,7 @@ namespace com.renvolor.RFIDLibrary
 								}
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 
 									if(compact)
@@ -1362,7 +1359,7 @@ namespace com.renvolor.RFIDLibrary
 									}
 									else
 									{
-										Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+										Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 										TagsVector.Add(Tag);
 										if(compact)
 										{
@@ -1386,14 +1383,13 @@ namespace com.renvolor.RFIDLibrary
 							break;
 							// TAG TID AVP
 						case 12: try {
-								// The 77 value is stored in TagPC.
-								TagPC = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_TID_Length);
+								TagTID = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_TID_Length);
 								if(XPC) i = 13;
 								else if(PC) i = 14;
 								else if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 									if(compact) i = 7;
 									else i = 0;
@@ -1409,7 +1405,7 @@ namespace com.renvolor.RFIDLibrary
 								else if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 									if(compact) i = 7;
 									else i = 0;
@@ -1420,11 +1416,11 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 14: try {
-								TagUser = getDataAVP((short)AVPCommands.AVP_PC, 2);
+								TagPC = getDataAVP((short)AVPCommands.AVP_PC, 2);
 								if(!subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.NONE)) i = 15;
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency);
 									TagsVector.Add(Tag);
 									if(compact) i = 7;
 									else i = 0;
@@ -1435,7 +1431,7 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 15: try {
-								Tag_Auth = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
+								Tag_SubCmd = getDataAVP((short)AVPCommands.AVP_SUBCMD, 1)[0];
 								i = 16;
 
 							}
@@ -1444,16 +1440,16 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 16: try {
-								Tag_User_Length_User = getShortAVP((short)AVPCommands.AVP_UINT16);
+								Tag_SubCmd_Result = getShortAVP((short)AVPCommands.AVP_UINT16);
 								// As in getIDsAVP, only a G2READ with a zero 131 length reads the
 								// 80/77 pair.
-								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_User_Length_User == 0)
+								if(subCommand.CommandType.Equals(InventorySubCommand.SubCommandType.G2READ) && Tag_SubCmd_Result == 0)
 								{
 									i = 17;
 								}
 								else
 								{
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI, Tag_Auth, Tag_User_Length_User, TagUser_User);
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency, Tag_SubCmd, Tag_SubCmd_Result, TagSubCmdData);
 									TagsVector.Add(Tag);
 									if(compact) i = 7;
 									else i = 0;
@@ -1464,12 +1460,12 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 17: try {
-								Tag_XPC_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
-								if(Tag_XPC_Length != 0) i = 18;
+								Tag_SubCmd_Data_Length = getShortAVP((short)AVPCommands.AVP_LENGTH);
+								if(Tag_SubCmd_Data_Length != 0) i = 18;
 								else
 								{
-									// This constructor overload takes no TagTA or Tag_RSSI.
-									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, Tag_Auth, Tag_User_Length_User, TagUser_User);
+									// This constructor overload takes no TagPhase or Tag_Frequency.
+									Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, Tag_SubCmd, Tag_SubCmd_Result, TagSubCmdData);
 									TagsVector.Add(Tag);
 									if(compact) i = 7;
 									else i = 0;
@@ -1481,8 +1477,8 @@ namespace com.renvolor.RFIDLibrary
 							}
 							break;
 						case 18: try {
-								TagUser_User = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_XPC_Length);
-								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_Selector_State, TagPC, Timestamp, TagXPC, TagUser, TagTA, Tag_RSSI, Tag_Auth, Tag_User_Length_User, TagUser_User);
+								TagSubCmdData = getDataAVP((short)AVPCommands.AVP_TAG_VALUE, Tag_SubCmd_Data_Length);
+								Tag = new CAENRFIDTag(TagID, Tag_Protocol, (short)TagID.Length, LSource, AntennaPort_Name, Tag_RSSI, TagTID, Timestamp, TagXPC, TagPC, TagPhase, Tag_Frequency, Tag_SubCmd, Tag_SubCmd_Result, TagSubCmdData);
 								TagsVector.Add(Tag);
 								if(compact) i = 7;
 								else i = 0;
