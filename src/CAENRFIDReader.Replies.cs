@@ -579,13 +579,13 @@ namespace com.renvolor.RFIDLibrary
 			/// <summary>
 			/// Reads an ASCII string AVP. The value bytes include one trailing byte that is read
 			/// and dropped. For example, a size of 11 gives 5 value bytes, which are 4 characters
-			/// plus the dropped byte. AVPSize is the largest value length the caller accepts.
+			/// plus the dropped byte. maxSize is the largest value length the caller accepts.
 			/// </summary>
-			protected internal string getstringAVP(short AVPType, int AVPSize){
+			protected internal string getstringAVP(short AVPType, int maxSize){
 
 				string value = "";
 				int currentPos;
-				short m_AVPSize;
+				short AVPSize;
 				currentPos = IBuffer.position();
 
 				try
@@ -598,14 +598,14 @@ namespace com.renvolor.RFIDLibrary
 				}
 				try
 				{
-					m_AVPSize = IBuffer.getShort();
+					AVPSize = IBuffer.getShort();
 				}
 				catch
 				{
 					throw new CAENRFIDException("@ AVP_ERROR");
 				}
 
-				m_AVPSize -= 6;
+				AVPSize -= 6;
 
 				short Avp_Type;
 				try
@@ -625,19 +625,18 @@ namespace com.renvolor.RFIDLibrary
 
 				// A longer value is rejected before anything is allocated. The position is rewound
 				// so the AVP can be read as a status.
-				if(m_AVPSize > AVPSize){
+				if(AVPSize > maxSize){
 					IBuffer.position(currentPos);
 					throw new CAENRFIDException(getAVPStatus()) ;
 				}
 
-				string stringTemp;
 				byte[] data_array;
 				try
 				{
 					// A value length of 0 makes the array length -1, which throws. That is turned
 					// into a status exception after a rewind.
-					data_array = new byte[m_AVPSize-1];
-					IBuffer.get(data_array, 0, (m_AVPSize-1));
+					data_array = new byte[AVPSize-1];
+					IBuffer.get(data_array, 0, (AVPSize-1));
 				}
 				catch
 				{
@@ -645,9 +644,7 @@ namespace com.renvolor.RFIDLibrary
 					throw new CAENRFIDException(getAVPStatus());
 				}
 
-				stringTemp = Encoding.ASCII.GetString(data_array, 0, data_array.Length);
-
-				value = stringTemp;
+				value = Encoding.ASCII.GetString(data_array, 0, data_array.Length);
 				try
 				{
 					// Consumes the trailing byte so the next AVP starts at the right offset. It
@@ -663,10 +660,10 @@ namespace com.renvolor.RFIDLibrary
 			}
 
 			/// <summary>
-			/// Reads a raw AVP value of at most AVPSize bytes. Type 17 is exempt from the limit, so
+			/// Reads a raw AVP value of at most maxSize bytes. The tag id type is exempt from the limit, so
 			/// tag ids longer than the announced length are still accepted.
 			/// </summary>
-			protected internal byte[] getDataAVP(short AVPType, int AVPSize){
+			protected internal byte[] getDataAVP(short AVPType, int maxSize){
 
 				byte[] dataAVP = null;
 				int currentPos = IBuffer.position();
@@ -680,18 +677,18 @@ namespace com.renvolor.RFIDLibrary
 					throw new CAENRFIDException("@ AVP_ERROR");
 				}
 
-				short m_AVPSize;
+				short AVPSize;
 
 				try
 				{
-					m_AVPSize = IBuffer.getShort();
+					AVPSize = IBuffer.getShort();
 				}
 				catch
 				{
 					throw new CAENRFIDException("@ AVP_ERROR");
 				}
 
-				m_AVPSize -= 6;
+				AVPSize -= 6;
 
 				short Avp_Type;
 				try
@@ -708,7 +705,7 @@ namespace com.renvolor.RFIDLibrary
 					throw new CAENRFIDException(getAVPStatus());
 				}
 
-				if(AVPType != (short)AVPCommands.AVP_TAGID && m_AVPSize > AVPSize){
+				if(AVPType != (short)AVPCommands.AVP_TAGID && AVPSize > maxSize){
 
 					IBuffer.position(currentPos);
 					throw new CAENRFIDException(getAVPStatus()) ;
@@ -717,8 +714,8 @@ namespace com.renvolor.RFIDLibrary
 
 				try
 				{
-					dataAVP = new byte[m_AVPSize];
-					IBuffer.get(dataAVP, 0, m_AVPSize);
+					dataAVP = new byte[AVPSize];
+					IBuffer.get(dataAVP, 0, AVPSize);
 				}
 				catch
 				{
@@ -747,18 +744,18 @@ namespace com.renvolor.RFIDLibrary
 					throw new CAENRFIDException("@ AVP_ERROR");
 				}
 
-				short m_AVPSize;
+				short AVPSize;
 
 				try
 				{
-					m_AVPSize = IBuffer.getShort();
+					AVPSize = IBuffer.getShort();
 				}
 				catch
 				{
 					throw new CAENRFIDException("@ AVP_ERROR");
 				}
 
-				m_AVPSize -= 6;
+				AVPSize -= 6;
 
 				short Avp_Type;
 				try
@@ -777,8 +774,8 @@ namespace com.renvolor.RFIDLibrary
 
 				try
 				{
-					dataAVP = new byte[m_AVPSize];
-					IBuffer.get(dataAVP, 0, m_AVPSize);
+					dataAVP = new byte[AVPSize];
+					IBuffer.get(dataAVP, 0, AVPSize);
 				}
 				catch
 				{
