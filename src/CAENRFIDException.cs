@@ -31,8 +31,8 @@ namespace com.renvolor.RFIDLibrary
         public CAENRFIDEventArgs(System.Collections.ArrayList obj, System.Collections.ArrayList nData2) : this(obj)
         {
             // TagsData stays null when the single-list constructor is used.
-            this.nData2 = new CAENRFIDTag[nData2.Count];
-            nData2.CopyTo(this.nData2);
+            this.tagsData = new CAENRFIDTag[nData2.Count];
+            nData2.CopyTo(this.tagsData);
         }
 
         /// <summary>
@@ -59,14 +59,14 @@ namespace com.renvolor.RFIDLibrary
         /// <summary>
         /// Tags and the aditional content asscoiated with them (e.g. when an Opcode is used)
         /// </summary>
-        public CAENRFIDTag[] TagsData { get { return this.nData2; } }
+        public CAENRFIDTag[] TagsData { get { return this.tagsData; } }
 
         /// <summary>
         /// Both arrays are fixed at construction; TagsData hands out the stored array itself, not a
         /// copy.
         /// </summary>
         private readonly CAENRFIDNotify[] data;
-        private readonly CAENRFIDTag[] nData2;
+        private readonly CAENRFIDTag[] tagsData;
     }
 
 

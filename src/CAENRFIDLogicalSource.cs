@@ -22,9 +22,9 @@ namespace com.renvolor.RFIDLibrary
 		/// Only the library can create a source, so the name always comes from the reader and is
 		/// not chosen freely by an application.
 		/// </summary>
-		protected internal CAENRFIDLogicalSource(CAENRFIDReader Reader, String nome)
+		protected internal CAENRFIDLogicalSource(CAENRFIDReader Reader, String name)
 		{
-			this.Name = nome;
+			this.Name = name;
 			this.MainReader = Reader;
 				
 		}

@@ -108,6 +108,6 @@ namespace com.renvolor.RFIDLibrary
         /// </summary>
         private delegate void eventDelegate(CAENRFIDEventArgs e);
         private delegate void eventModeDelegate(CAENRFIDEventModeEventArgs e);
-        private delegate void errorDelegte(CAENRFIDEventInventoryTagEndEventArgs errorMessage);
+        private delegate void errorDelegate(CAENRFIDEventInventoryTagEndEventArgs errorMessage);
     }
 }

@@ -249,7 +249,7 @@ namespace com.renvolor.RFIDLibrary
             private bool m_abortMatched = false;
 
             // True if there is a continuous inventory set and the reader is transmitting data
-            private bool m_continuosDataStreaming = false;
+            private bool m_continuousDataStreaming = false;
 
             //EventMode Related
             private ConcurrentQueue<CAENRFIDEventModeEventArgs> m_evtModeQueue;
@@ -300,15 +300,15 @@ namespace com.renvolor.RFIDLibrary
             /// <summary>   Checks if the continuous inventory is currently active. </summary>
             /// <returns>   True if the continuous inventory is active, false if not. </returns>
 
-            private bool isContinuosDataStreaming()
+            private bool isContinuousDataStreaming()
             {
                 bool toReturn;
                 m_abortMatchedMutex.WaitOne();
-                toReturn = m_continuosDataStreaming;
+                toReturn = m_continuousDataStreaming;
                 // Reading also clears the flag, so each call reports only reads that came in since
                 // the last call. ForceAbort relies on this to extend its deadline once per new
                 // burst.
-                m_continuosDataStreaming = false;
+                m_continuousDataStreaming = false;
                 m_abortMatchedMutex.ReleaseMutex();
                 return toReturn;
             }
@@ -357,7 +357,7 @@ namespace com.renvolor.RFIDLibrary
                     m_enableForcedAbortMutex.ReleaseMutex();
 
                     m_abortMatchedMutex.WaitOne();
-                    m_continuosDataStreaming = false;
+                    m_continuousDataStreaming = false;
                     m_abortMatched = false;
                     m_abortMatchedMutex.ReleaseMutex();
 
@@ -373,7 +373,7 @@ namespace com.renvolor.RFIDLibrary
                         if (DateTimeHelperClass.FromDateTime2UnixSec(DateTime.Now) > startTime)
                         {
                             m_abortMatchedMutex.WaitOne();
-                            m_continuosDataStreaming = false;
+                            m_continuousDataStreaming = false;
                             m_abortMatchedMutex.ReleaseMutex();
                             break;
                         }
@@ -395,7 +395,7 @@ namespace com.renvolor.RFIDLibrary
                         // The deadline is pushed forward each time a read arrives while aborting,
                         // so a reader that keeps streaming keeps the wait alive. The loop ends on
                         // timeout only after a full quiet period of about timeout/1000 seconds.
-                        if (isContinuosDataStreaming())
+                        if (isContinuousDataStreaming())
                         {
                             startTime = DateTimeHelperClass.FromDateTime2UnixSec(DateTime.Now) + (long)timeout / 1000;
                         }
@@ -527,8 +527,8 @@ namespace com.renvolor.RFIDLibrary
                             // Names that contain "dev", such as Unix device paths, are kept as
                             // written, since those paths are case-sensitive. Other names are
                             // upper-cased, for example "com3" becomes "COM3".
-                            string aux = (address.Trim().Contains("dev")) ? address.Trim() : address.Trim().ToUpper();
-                            m_serial_port = new SerialPort(aux, baudRate, parity, dataBits, stopBits);
+                            string portName = (address.Trim().Contains("dev")) ? address.Trim() : address.Trim().ToUpper();
+                            m_serial_port = new SerialPort(portName, baudRate, parity, dataBits, stopBits);
                             m_serial_port.DataReceived += new SerialDataReceivedEventHandler(OnSerialDataReceived);
                             m_serial_port.WriteTimeout = 3000;
                             m_serial_port.Open();
@@ -717,7 +717,7 @@ namespace com.renvolor.RFIDLibrary
             /// event-mode frames, then splits whatever complete replies remain into PacketCache.
             /// Everything runs under gb_rx_mutex, and callers also hold m_rx_mutex.
             /// </summary>
-            private void UpdateRowBuffer(byte[] rx_data, int rx_data_len)
+            private void UpdateRawBuffer(byte[] rx_data, int rx_data_len)
             {
                 int l;
                 int dataIndex = 0;
@@ -951,7 +951,7 @@ namespace com.renvolor.RFIDLibrary
                 m_rx_mutex.WaitOne();
                 try
                 {
-                    UpdateRowBuffer(new byte[] { 0x00, 0x00, 0x00, 0x08, 0x00, 0x02, 0x00, 0x00 }, 8);
+                    UpdateRawBuffer(new byte[] { 0x00, 0x00, 0x00, 0x08, 0x00, 0x02, 0x00, 0x00 }, 8);
                 }
                 finally
                 {
@@ -985,13 +985,13 @@ namespace com.renvolor.RFIDLibrary
                         if (isInAbortMode)
                         {
                             m_abortMatchedMutex.WaitOne();
-                            m_continuosDataStreaming = true;
+                            m_continuousDataStreaming = true;
                             m_abortMatchedMutex.ReleaseMutex();
 
                             parseAbortStream(rx_data, rx_data_len, this);
                         }
                         else
-                            UpdateRowBuffer(rx_data, rx_data_len);
+                            UpdateRawBuffer(rx_data, rx_data_len);
                     }
                 }
                 finally
@@ -1008,7 +1008,7 @@ namespace com.renvolor.RFIDLibrary
             public static void TcpStreamReadCallBack(IAsyncResult ar)
             {
                 // m_rx_mutex is taken only on the normal path, and lockTaken is set only once it
-                // is, so that finally releases it also when UpdateRowBuffer throws, and never
+                // is, so that finally releases it also when UpdateRawBuffer throws, and never
                 // releases a mutex this thread did not take.
                 bool lockTaken = false;
                 DataProvider dataProvider = (DataProvider)ar.AsyncState;
@@ -1029,7 +1029,7 @@ namespace com.renvolor.RFIDLibrary
                     if (isAbortActive)
                     {
                         dataProvider.m_abortMatchedMutex.WaitOne();
-                        dataProvider.m_continuosDataStreaming = true;
+                        dataProvider.m_continuousDataStreaming = true;
                         dataProvider.m_abortMatchedMutex.ReleaseMutex();
 
                         // parseAbortStream is passed numberOfBytesRead, so only the bytes filled
@@ -1040,7 +1040,7 @@ namespace com.renvolor.RFIDLibrary
                     {
                         dataProvider.m_rx_mutex.WaitOne();
                         lockTaken = true;
-                        dataProvider.UpdateRowBuffer(dataProvider.m_tcp_read_buffer, numberOfBytesRead);
+                        dataProvider.UpdateRawBuffer(dataProvider.m_tcp_read_buffer, numberOfBytesRead);
                     }
                 }
                 catch { }
@@ -1067,11 +1067,11 @@ namespace com.renvolor.RFIDLibrary
             /// partial match is found. Once the last byte matches, m_abortMatched is set and the
             /// rest of the chunk is dropped.
             /// </summary>
-            private static void parseAbortStream(byte[] m_tcp_read_buffer, int numberOfBytesRead, DataProvider dp)
+            private static void parseAbortStream(byte[] data, int numberOfBytesRead, DataProvider dp)
             { 
                 for (int i = 0; i < numberOfBytesRead; ++i)
                 {
-                    if( m_tcp_read_buffer[i] == dp.m_abort_avp_result[dp.m_abort_avp_result_index] )
+                    if( data[i] == dp.m_abort_avp_result[dp.m_abort_avp_result_index] )
                     {
                         if( dp.m_abort_avp_result_index == (dp.m_abort_avp_result.Length - 1) )
                         {
@@ -1089,7 +1089,7 @@ namespace com.renvolor.RFIDLibrary
                     {
                         byte[] pattern = dp.m_abort_avp_result;
                         int matched = dp.m_abort_avp_result_index;
-                        while (matched > 0 && !(m_tcp_read_buffer[i] == pattern[matched - 1]
+                        while (matched > 0 && !(data[i] == pattern[matched - 1]
                             && pattern.Take(matched - 1).SequenceEqual(pattern.Skip(dp.m_abort_avp_result_index - matched + 1).Take(matched - 1))))
                             --matched;
                         dp.m_abort_avp_result_index = matched;

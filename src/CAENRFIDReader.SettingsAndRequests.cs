@@ -1364,8 +1364,8 @@ namespace com.renvolor.RFIDLibrary {
                 loop = true;
                 // bool to notify a stop detection
                 bool endOfInventory = false;
-                // string for documentation at the TagEnd
-                string detectionTime = String.Empty;
+                // status text for the tag-end event
+                string endStatus = String.Empty;
 
                 // counter in the buffer
                 int i;
@@ -1388,7 +1388,7 @@ namespace com.renvolor.RFIDLibrary {
                         try {
                             // A read that throws is skipped with continue, so the loop tries
                             // again. A stream that keeps failing is left only by cancellation.
-                            tag = mBuffer.getFramedTag(TheSource, ThereIsRSSI, ThereIsTID, IsCompact, ThereIsXPC, ThereIsPC, ThereIsPhase, ThereIsFrequency, out endOfInventory, out detectionTime, subCommand);
+                            tag = mBuffer.getFramedTag(TheSource, ThereIsRSSI, ThereIsTID, IsCompact, ThereIsXPC, ThereIsPC, ThereIsPhase, ThereIsFrequency, out endOfInventory, out endStatus, subCommand);
                         } catch (Exception) {
                             continue;
                         }
@@ -1499,10 +1499,10 @@ namespace com.renvolor.RFIDLibrary {
 
 
                 // notify that the tag end was detected
-                if (!String.IsNullOrEmpty(detectionTime)) {
-                    // The tag-end event fires only when the framed path set a non-empty detection
-                    // time. The non-framed path never sets it.
-                    TheReader.fireCAENRFIDEventInventoryTagEnd(TheReader, new CAENRFIDEventInventoryTagEndEventArgs(detectionTime));
+                if (!String.IsNullOrEmpty(endStatus)) {
+                    // The tag-end event fires only when the framed path set a non-empty end
+                    // status. The non-framed path never sets it.
+                    TheReader.fireCAENRFIDEventInventoryTagEnd(TheReader, new CAENRFIDEventInventoryTagEndEventArgs(endStatus));
                 }
             }
         }

@@ -169,7 +169,7 @@ namespace com.renvolor.RFIDLibrary
 			_inventory_mutex.WaitOne();
 			// If no inventory is running, the loop is skipped and the method returns without
 			// waiting.
-			bool inventori_con_flag = _inventory_in_progress;
+			bool inventoryInProgress = _inventory_in_progress;
 			_inventory_mutex.ReleaseMutex();
 			bool timeout = false;
 
@@ -180,9 +180,9 @@ namespace com.renvolor.RFIDLibrary
 
 			// This is a busy poll with no sleep. It spins one CPU until the inventory side clears
 			// the flag.
-			while(inventori_con_flag) {
+			while(inventoryInProgress) {
 				_inventory_mutex.WaitOne();
-				inventori_con_flag = _inventory_in_progress;
+				inventoryInProgress = _inventory_in_progress;
 				_inventory_mutex.ReleaseMutex();
 
 				// The timeout flag makes EmulateAbort run at most once. After Timeout ms, for
