@@ -123,7 +123,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_readLock;
             short lsDataLength = 2;
             // Zero response bytes are expected, so any result from the reader is discarded.
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData[0] = (byte)((Payload & 0xff00) >> 8);//Lock option parameter
             lsData[1] = (byte)(Payload & 0xff);//Tag lock configuration value
 
@@ -148,7 +148,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = new byte[2];
             byte CmdCode = (byte)CustomCommandCode.Hitachi_readLock;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData[0] = (byte)((Payload & 0xff00) >> 8);//Lock option parameter
             lsData[1] = (byte)(Payload & 0xff);//Tag lock configuration value
 
@@ -173,7 +173,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_WriteMultipleWords;
             byte[] lsData;
             short lsDataLength = (short)(4 + nbyte);
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             // The frame is a 4-byte header (bank, address high, address low, count) followed by
             // nbyte data bytes, and lsDataLength, what gets passed on, counts both.
             lsData = new byte[lsDataLength];
@@ -209,7 +209,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_WriteMultipleWords;
             byte[] lsData;
             short lsDataLength = (short)(4 + nbyte);
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
             lsData[0] = (byte)membank;
             lsData[1] = (byte)((address & 0xff00) >> 8); //word address MSB
@@ -240,7 +240,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockLock;
             byte[] lsData;
             short lsDataLength = 6;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             // Frame layout is block number, four password bytes, then the lock payload, six bytes
@@ -276,7 +276,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockLock;
             byte[] lsData;
             short lsDataLength = 6;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             lsData[0] = BlockNum;
@@ -309,7 +309,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockReadLock;
             byte[] lsData;
             short lsDataLength = 6;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             lsData[0] = BlockNum;
@@ -340,7 +340,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_BlockReadLock;
             byte[] lsData;
             short lsDataLength = 6;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             lsData[0] = BlockNum;
@@ -373,11 +373,11 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = new byte[lsDataLength];
             // The two zero bytes are a fixed parameter field. Only the code and expected length
             // distinguish this request.
-            lsData[0] = (byte)0x00;
-            lsData[1] = (byte)0x00;
+            lsData[0] = 0x00;
+            lsData[1] = 0x00;
 
             // Sixteen response bytes are requested and returned unparsed to the caller.
-            short RLRPayloadLength = (short)16;
+            short RLRPayloadLength = 16;
 
             try
             {
@@ -397,12 +397,12 @@ namespace com.renvolor.RFIDLibrary
 
             byte CmdCode = (byte)CustomCommandCode.Hitachi_GetSystemInformation;
             byte[] lsData = new byte[2];
-            lsData[0] = (byte)0x00;
-            lsData[1] = (byte)0x00;
+            lsData[0] = 0x00;
+            lsData[1] = 0x00;
             short lsDataLength = 2;
 
 
-            short RLRPayloadLength = (short)16;
+            short RLRPayloadLength = 16;
 
             try
             {
@@ -430,7 +430,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_SetAttenuate;
             byte[] lsData;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             // Level is sent as given; the summary lists the values that readers accept. No check
@@ -439,9 +439,9 @@ namespace com.renvolor.RFIDLibrary
 
             // LevelLock is encoded as 1 or 0 in the second byte.
             if (LevelLock)
-                lsData[1] = (byte)1;
+                lsData[1] = 1;
             else
-                lsData[1] = (byte)0;
+                lsData[1] = 0;
 
             try
             {
@@ -468,15 +468,15 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Hitachi_SetAttenuate;
             byte[] lsData;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             lsData[0] = Level;
 
             if (LevelLock)
-                lsData[1] = (byte)1;
+                lsData[1] = 1;
             else
-                lsData[1] = (byte)0;
+                lsData[1] = 0;
 
             try
             {
@@ -509,12 +509,12 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_Refresh;
             byte[] lsData;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             // The first byte is always zero, described as the high byte of the payload length, so
             // option fills the low byte.
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = option; //Command Option
 
             try
@@ -537,10 +537,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_Refresh;
             byte[] lsData;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
 
             lsData = new byte[lsDataLength];
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = option; //Command Option
 
             try
@@ -562,7 +562,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgWordLock;
             byte[] lsData;
             short lsDataLength = 8;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             // MemBank is accepted but never written into the frame; only the word pointer, payload
@@ -571,7 +571,7 @@ namespace com.renvolor.RFIDLibrary
             lsData[1] = (byte)(WordPtr & 0xff);//WordPtr LSB
             // The layout is pointer (2 bytes), zero, payload, then the 4-byte password,
             // big-endian, eight bytes in all.
-            lsData[2] = (byte)0; //cmd payload length MSB
+            lsData[2] = 0; //cmd payload length MSB
             lsData[3] = Payload;
             lsData[4] = (byte)((UserPassword & 0xFF000000) >> 24);
             lsData[5] = (byte)((UserPassword & 0xFF0000) >> 16);
@@ -601,12 +601,12 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgWordLock;
             byte[] lsData;
             short lsDataLength = 8;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
             lsData[0] = (byte)((WordPtr & 0xff00) >> 8); //WordPtr MSB
             lsData[1] = (byte)(WordPtr & 0xff);//WordPtr LSB
-            lsData[2] = (byte)0; //cmd payload length MSB
+            lsData[2] = 0; //cmd payload length MSB
             lsData[3] = Payload;
             lsData[4] = (byte)((UserPassword & 0xFF000000) >> 24);
             lsData[5] = (byte)((UserPassword & 0xFF0000) >> 16);
@@ -635,10 +635,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockLock;
             byte[] lsData;
             short lsDataLength = 10;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
             // The 32-bit Payload and the password each take four bytes big-endian after the zero
             // byte and the group pointer, ten bytes in all.
@@ -672,10 +672,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockLock;
             byte[] lsData;
             short lsDataLength = 10;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
             lsData[2] = (byte)((Payload & 0xFF000000) >> 24);
             lsData[3] = (byte)((Payload & 0xFF0000) >> 16);
@@ -709,10 +709,10 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData;
             short lsDataLength = 2;
             // Two response bytes are expected and returned raw.
-            short RLRPayloadLength = (short)2;
+            short RLRPayloadLength = 2;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
 
             try
@@ -735,10 +735,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ReadBlockLock;
             byte[] lsData;
             short lsDataLength = 2;
-            short RLRPayloadLength = (short)2;
+            short RLRPayloadLength = 2;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
 
             try
@@ -761,10 +761,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockGroupPassword;
             byte[] lsData;
             short lsDataLength = 10;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
             // The new password comes before the current one in the frame; swapping them would send
             // the wrong credential.
@@ -797,10 +797,10 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_ChgBlockGroupPassword;
             byte[] lsData;
             short lsDataLength = 10;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
             lsData = new byte[lsDataLength];
 
-            lsData[0] = (byte)0; //cmd payload length MSB
+            lsData[0] = 0; //cmd payload length MSB
             lsData[1] = BlockGroupPtr;
             lsData[2] = (byte)((NewPassword & 0xFF000000) >> 24);
             lsData[3] = (byte)((NewPassword & 0xFF0000) >> 16);
@@ -893,7 +893,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData;
             short lsDataLength = 4;
             // Two response bytes are requested, but only the first is returned.
-            short RLRPayloadLength = (short)2;
+            short RLRPayloadLength = 2;
             lsData = new byte[lsDataLength];
 
             lsData[0] = MemBank; //Mem Bank
@@ -921,7 +921,7 @@ namespace com.renvolor.RFIDLibrary
             byte CmdCode = (byte)CustomCommandCode.Fujitsu_BurstErase;
             byte[] lsData;
             short lsDataLength = 4;
-            short RLRPayloadLength = (short)2;
+            short RLRPayloadLength = 2;
             lsData = new byte[lsDataLength];
 
             lsData[0] = MemBank; //Mem Bank
@@ -961,9 +961,9 @@ namespace com.renvolor.RFIDLibrary
 
             try
             {
-                short RLCmdPayloadLength = (short)0;
+                short RLCmdPayloadLength = 0;
                 // Thirteen bytes are expected: a length byte followed by up to twelve UID bytes.
-                short RLRPayloadLength = (short)13;
+                short RLRPayloadLength = 13;
                 RespPayload = CustomCMD_EPC_C1G2(Source, Tag, EM4325CmdCode, RLCmdPayloadLength, Payload, RLRPayloadLength);
 
                 // The first response byte gives the UID length. A value above the bytes actually
@@ -994,8 +994,8 @@ namespace com.renvolor.RFIDLibrary
 
             try
             {
-                short RLCmdPayloadLength = (short)0;
-                short RLRPayloadLength = (short)13;
+                short RLCmdPayloadLength = 0;
+                short RLRPayloadLength = 13;
                 RespPayload = CustomCMD_EPC_C1G2(Source, Tag, EM4325CmdCode, RLCmdPayloadLength, Payload, RLRPayloadLength,password);
 
                 byte UIDLength = RespPayload[0];
@@ -1025,22 +1025,22 @@ namespace com.renvolor.RFIDLibrary
 
             try
             {
-                short CCSCmdPayloadLength = (short)1;
-                short RLRPayloadLength = (short)8;
+                short CCSCmdPayloadLength = 1;
+                short RLRPayloadLength = 8;
                 Payload = new byte[CCSCmdPayloadLength];
 
                 // Bit 0 asks for the UID to be appended, which grows the expected response from 8
                 // to 21 bytes.
                 if (UIDEnable)
                 {
-                    Payload[0] = (byte)1;
-                    RLRPayloadLength = (short)21;
+                    Payload[0] = 1;
+                    RLRPayloadLength = 21;
                 }
 
                 // Bit 1 requests a fresh sample. It is ORed so that it combines with the UID bit;
                 // for example, both flags set give 0x03.
                 if (NewSample)
-                    Payload[0] |= (byte)2;
+                    Payload[0] |= 2;
 
 
                 RespPayload = CustomCMD_EPC_C1G2(Source, Tag, CCSCmdCode, CCSCmdPayloadLength, Payload, RLRPayloadLength);
@@ -1099,8 +1099,8 @@ namespace com.renvolor.RFIDLibrary
             byte[] Payload = null;
             byte[] RespPayload;
             byte SPICmdCode = (byte)CustomCommandCode.EM4325_SendSPI;
-            short SPICmdPayloadLength = (short)0;
-            short SPIRLRPayloadLength = (short)0;
+            short SPICmdPayloadLength = 0;
+            short SPIRLRPayloadLength = 0;
             bool odd = false;
 
             try
@@ -1120,7 +1120,7 @@ namespace com.renvolor.RFIDLibrary
                 // The new array is already zeroed, so this write only makes the pad byte explicit;
                 // it lands after the copied command bytes and is not overwritten.
                 if (odd)
-                    Payload[SPICmdPayloadLength - 1] = (byte)0;
+                    Payload[SPICmdPayloadLength - 1] = 0;
                 // The length byte holds SPICmd.Length without the header or pad, and it truncates
                 // above 255.
                 Payload[0] = (byte)SPICmd.Length;
@@ -1156,8 +1156,8 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] Payload = null;
             byte ResetAlarmCmdCode = (byte)CustomCommandCode.EM4325_ResetAlarms;
-            short ResetAlarmCmdPayloadLength = (short)0;
-            short ResetAlarmRLRPayloadLength = (short)0;
+            short ResetAlarmCmdPayloadLength = 0;
+            short ResetAlarmRLRPayloadLength = 0;
 
             try
             {
@@ -1186,7 +1186,7 @@ namespace com.renvolor.RFIDLibrary
                 // The length is fixed at 4, so UTC should carry at least four bytes; only that
                 // many are declared to the reader.
                 short lsDataLength = 4;
-                short RLRPayloadLength = (short)0;
+                short RLRPayloadLength = 0;
                 CustomCMD_EPC_C1G2(Source, Tag, CmdCode, lsDataLength, UTC, RLRPayloadLength);
             }
             catch (CAENRFIDException ex)
@@ -1209,7 +1209,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = null;
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_Initialize;
             short lsDataLength = 4;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
 
             lsData = new byte[lsDataLength];
             // Both 16-bit values go high byte first. For example, DelayTime 0x0102 gives 01 02.
@@ -1238,12 +1238,12 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = null;
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_SetLog;
             short lsDataLength = 4;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
 
             lsData = new byte[lsDataLength];
             // Only the low 24 bits of LogMode are sent, with the first byte forced to zero. Higher
             // bits are dropped.
-            lsData[0] = (byte)0;
+            lsData[0] = 0;
             lsData[1] = (byte)((LogMode >> 16) & 0xff);
             lsData[2] = (byte)((LogMode >> 8) & 0xff);
             lsData[3] = (byte)(LogMode & 0xff);
@@ -1266,7 +1266,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = null;
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_StartLog;
             short lsDataLength = 4;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
 
             lsData = new byte[lsDataLength];
             // StartTime is sent as a full 32-bit big-endian value.
@@ -1292,8 +1292,8 @@ namespace com.renvolor.RFIDLibrary
         {
             byte[] lsData = null;
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_EndLog;
-            short lsDataLength = (short)0;
-            short RLRPayloadLength = (short)0;
+            short lsDataLength = 0;
+            short RLRPayloadLength = 0;
 
             try
             {
@@ -1315,7 +1315,7 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = null;
             byte[] data;
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_GetLogState;
-            short lsDataLength = (short)2;
+            short lsDataLength = 2;
             short RLRPayloadLength;
 
             lsData = new byte[lsDataLength];
@@ -1360,8 +1360,8 @@ namespace com.renvolor.RFIDLibrary
             byte[] lsData = null;
 
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_GetSensorValue;
-            short lsDataLength = (short)2;
-            short RLRPayloadLength = (short)2;
+            short lsDataLength = 2;
+            short RLRPayloadLength = 2;
 
             // TagData is built but never read in this method.
             IDSTagData TagData = new IDSTagData();
@@ -1388,7 +1388,7 @@ namespace com.renvolor.RFIDLibrary
         {
             byte CmdCode = (byte)CustomCommandCode.IDS_SL900A_SetLogLimits;
             short lsDataLength = 5;
-            short RLRPayloadLength = (short)0;
+            short RLRPayloadLength = 0;
 
             // The check runs before the try block, so a wrong length throws this exception
             // directly instead of a wrapped one. A null array throws NullReferenceException here.

@@ -15,8 +15,8 @@ namespace com.renvolor.RFIDLibrary
         public IDSTagData()
         {
             ADError_i = false;
-            RangeLimit_i = (UInt32)0;
-            SensorValue_i = (UInt32)0;
+            RangeLimit_i = 0;
+            SensorValue_i = 0;
         }
 
         public bool ADError
