@@ -1,5 +1,3 @@
-using ins = com.renvolor.RFIDLibrary.CAENRFIDTag.MemBanks;
-using slct = com.renvolor.RFIDLibrary.CAENRFIDLogicalSourceConstants;
 namespace com.renvolor.RFIDLibrary
 {
     /// <summary>
@@ -27,10 +25,10 @@ namespace com.renvolor.RFIDLibrary
         EPC_C1G2_SELECTED_NO = 2,
         EPC_C1G2_ALL_SELECTED = 0,
         //C1G2 Logical Source: Select target
-        EPC_C1G2_SELECT_TARGET_SESSION0 = slct.EPC_C1G2_SESSION_S0,
-        EPC_C1G2_SELECT_TARGET_SESSION1 = slct.EPC_C1G2_SESSION_S1,
-        EPC_C1G2_SELECT_TARGET_SESSION2 = slct.EPC_C1G2_SESSION_S2,
-        EPC_C1G2_SELECT_TARGET_SESSION3 = slct.EPC_C1G2_SESSION_S3,
+        EPC_C1G2_SELECT_TARGET_SESSION0 = EPC_C1G2_SESSION_S0,
+        EPC_C1G2_SELECT_TARGET_SESSION1 = EPC_C1G2_SESSION_S1,
+        EPC_C1G2_SELECT_TARGET_SESSION2 = EPC_C1G2_SESSION_S2,
+        EPC_C1G2_SELECT_TARGET_SESSION3 = EPC_C1G2_SESSION_S3,
         /// <summary>
         /// Follows SESSION3, which is 3, so this member takes 4.
         /// </summary>

@@ -20,8 +20,6 @@ namespace com.renvolor.RFIDLibrary {
         /// Gets the calibration data.
         /// </summary>
         protected internal byte[] IDS_SL900A_GetCalibrationData(string Source, CAENRFIDTag Tag) {
-            byte[] ret = null;
-
             // Sub-command 35 sends no request data and expects a 9-byte reply, which is returned
             // as is.
             byte subcmd = (byte)CustomCommandCode.IDS_SL900A_GetCalibrationData;
@@ -29,9 +27,8 @@ namespace com.renvolor.RFIDLibrary {
             short retpktlen = 9;
 
             try {
-                // The variable ret is still null here and serves as the empty request data, since
-                // subcmdlen is 0.
-                return CustomCMD_EPC_C1G2(Source, Tag, subcmd, subcmdlen, ret, retpktlen);
+                // The request data is null, since subcmdlen is 0.
+                return CustomCMD_EPC_C1G2(Source, Tag, subcmd, subcmdlen, null, retpktlen);
             } catch (CAENRFIDException ex) {
                 // The exception is rethrown with its ToString text as the message, so the original
                 // stack trace becomes part of the text.
@@ -47,8 +44,6 @@ namespace com.renvolor.RFIDLibrary {
         /// <param name="PasswordLevel">Specifie level of access: 0 = public, 1 = protected, 2 = secured</param>
         /// <param name="Password">32-bit value representng the password</param>
         protected internal void IDS_SL900A_OpenArea(string Source, CAENRFIDTag Tag, byte PasswordLevel, int Password) {
-            byte[] ret = null;
-
             byte subcmd = (byte)CustomCommandCode.IDS_SL900A_OpenArea;
             short subcmdlen = 6;
             short retpktlen = 0;
@@ -80,8 +75,6 @@ namespace com.renvolor.RFIDLibrary {
         /// <param name="PasswordLevel">Specifie level of access: 0 = public, 1 = protected, 2 = secured</param>
         /// <param name="Password">32-bit value representng the new password</param>
         protected internal void IDS_SL900A_SetPassword(string Source, CAENRFIDTag Tag, byte PasswordLevel, int Password) {
-            byte[] ret = null;
-
             byte subcmd = (byte)CustomCommandCode.IDS_SL900A_SetPassword;
             short subcmdlen = 6;
             short retpktlen = 0;
@@ -109,8 +102,6 @@ namespace com.renvolor.RFIDLibrary {
         /// </summary>
         /// <returns>The battery level and battery type.</returns>
         protected internal byte[] IDS_SL900A_GetBatteryLevel(string Source, CAENRFIDTag Tag, bool BatteryTypeReCheck) {
-            byte[] ret = null;
-
             byte subcmd = (byte)CustomCommandCode.IDS_SL900A_GetBatteryLevel;
             short subcmdlen = 2;
             short retpktlen = 2;
