@@ -331,10 +331,6 @@ namespace com.renvolor.RFIDLibrary
                         m_serial_port.Write(new byte[] { 0xAB }, 0, 1);
                     }
                 }
-                catch (Exception)
-                {
-                    throw;
-                }
                 finally
                 {
                     m_tx_mutex.ReleaseMutex();

@@ -1331,7 +1331,7 @@ namespace com.renvolor.RFIDLibrary {
                     TheReader._inventory_mutex.ReleaseMutex();
                     // The one-millisecond sleep gives up the time slice so that the poll does not
                     // spin a core.
-                    System.Threading.Thread.Sleep(1); ; // release used time-slice
+                    System.Threading.Thread.Sleep(1); // release used time-slice
                 }
             }
 
@@ -1501,7 +1501,7 @@ namespace com.renvolor.RFIDLibrary {
         private partial class IOBuffer {
 
             // input and output buffers
-            private com.renvolor.RFIDLibrary.Data.ByteBuffer OBuffer, IBuffer;
+            private ByteBuffer OBuffer, IBuffer;
             // here we store the pid for the packets
             private short m_pid;
             private DataProvider m_data_provider;
@@ -1513,7 +1513,6 @@ namespace com.renvolor.RFIDLibrary {
             /// <param name="data_provider">The reader data_provider.</param>
             public IOBuffer(DataProvider data_provider) {
                 m_data_provider = data_provider;
-                return;
             }
 
             /// <summary>
@@ -1540,7 +1539,7 @@ namespace com.renvolor.RFIDLibrary {
                 // The buffer starts at 18 bytes so that only the header fits. Each Add*AVP call
                 // grows it by copying into a larger array, so the final capacity always equals the
                 // bytes written.
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.allocate(18);
+                OBuffer = ByteBuffer.allocate(18);
                 OBuffer.putShort(preamble);
                 // The caller keeps the returned pid and passes it to CheckHeader, which ties the
                 // reply to this request.
@@ -1569,9 +1568,8 @@ namespace com.renvolor.RFIDLibrary {
                 // abort request command signature
                 byte[] abortreq = new byte[] { 0xab };
 
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.allocate(abortreq.Length);
+                OBuffer = ByteBuffer.allocate(abortreq.Length);
                 OBuffer.put(abortreq);
-                return;
             }
 
             /// <summary>
@@ -1609,7 +1607,7 @@ namespace com.renvolor.RFIDLibrary {
                 byte[] newbuffer = new byte[length + 8];
 
                 Array.Copy(tmp, 0, newbuffer, 0, tmp.Length);
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.wrap(newbuffer);
+                OBuffer = ByteBuffer.wrap(newbuffer);
                 OBuffer.position(length);
 
                 // add null packet length
@@ -1639,7 +1637,7 @@ namespace com.renvolor.RFIDLibrary {
                 byte[] newbuffer = new byte[length + 10];
 
                 Array.Copy(tmp, 0, newbuffer, 0, tmp.Length);
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.wrap(newbuffer);
+                OBuffer = ByteBuffer.wrap(newbuffer);
                 OBuffer.position(length);
 
                 // add null packet length
@@ -1671,7 +1669,7 @@ namespace com.renvolor.RFIDLibrary {
                 byte[] newbuffer = new byte[length + value.Length + 1 + 6];
 
                 Array.Copy(tmp, 0, newbuffer, 0, tmp.Length);
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.wrap(newbuffer);
+                OBuffer = ByteBuffer.wrap(newbuffer);
                 OBuffer.position(length);
 
                 // add null packet length
@@ -1704,7 +1702,7 @@ namespace com.renvolor.RFIDLibrary {
                 byte[] newbuffer = new byte[length + value.Length + 6];
 
                 Array.Copy(tmp, 0, newbuffer, 0, tmp.Length);
-                OBuffer = com.renvolor.RFIDLibrary.Data.ByteBuffer.wrap(newbuffer);
+                OBuffer = ByteBuffer.wrap(newbuffer);
                 OBuffer.position(length);
 
                 // add null packet length

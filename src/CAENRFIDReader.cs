@@ -389,7 +389,7 @@ namespace com.renvolor.RFIDLibrary
             if (currentState.Equals("Status_OK"))
             {
                 //memorize whether or not the event mode is enabled to keep unchanged the value after SetReset and the other restoring. 
-                isEventModeEnabled = mode > 0 ? true : false;
+                isEventModeEnabled = mode > 0;
 
                 //enable/disable SetEndOfRound when setting the event mode on the device
                 m_data_provider.EnableEventMode(isEventModeEnabled);
