@@ -38,7 +38,7 @@ namespace com.renvolor.RFIDLibrary
         /// A one-shot inventory never asks for framed (2), continuous (4) or event-trigger (32)
         /// mode.
         /// </summary>
-        private const ulong MASK_CONTINUOUS_FLAGS = ~(ulong)(2 | 4 | 32);
+        private const ulong MASK_CONTINUOUS_FLAGS = ~(ulong)(CAENRFIDLogicalSource.InventoryFlag.FRAMED | CAENRFIDLogicalSource.InventoryFlag.CONTINUOUS | CAENRFIDLogicalSource.InventoryFlag.EVENT_TRIGGER);
 
         private DataProvider m_data_provider;
         private Mutex _inventory_mutex = new Mutex();
@@ -1032,13 +1032,13 @@ namespace com.renvolor.RFIDLibrary
             Int16 packetID;
             short packetLength = HEADER_SIZE;
             ArrayList CAENRFIDTagsArrayList;
-            bool session;
-            bool singleptCycle;
-            bool continuousCycle;
-            bool continuousEvents;
-            bool startEvent;
-            bool abortEvent;
-            bool endEvent;
+            bool rssi;
+            bool compact;
+            bool tidReading;
+            bool xpc;
+            bool pc;
+            bool phase;
+            bool frequency;
 
             // Added for support to C108 2.3.2-EPC2, 2.4.2
             short MasklengthNumByte = MaskLength;
@@ -1055,16 +1055,16 @@ namespace com.renvolor.RFIDLibrary
             }
             // Added for support to C108 2.3.2-EPC2, 2.4.2
 
-            short tmp = (short)(flags & 0xffff);
+            short lowFlags = (short)(flags & 0xffff);
             // The mode booleans are read from the low 16 bits before the continuous bits are
             // masked off below, so the response parser still sees what the caller asked for.
-            session = (tmp & 1) == 1;
-            singleptCycle = (tmp & 8) == 8;
-            continuousCycle = (tmp & 16) == 16;
-            continuousEvents = (tmp & 64) == 64;
-            startEvent = (tmp & 256) == 256;
-            abortEvent = (tmp & (1 << 13)) == (1 << 13);
-            endEvent = (tmp & (1 << 14)) == (1 << 14);
+            rssi = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.RSSI) != 0;
+            compact = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.COMPACT) != 0;
+            tidReading = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.TID_READING) != 0;
+            xpc = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.XPC) != 0;
+            pc = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.PC) != 0;
+            phase = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.PHASE) != 0;
+            frequency = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.FREQUENCY) != 0;
 
             // mask continuous flags always sending in COMMAND INVENTORY WR
             flags &= MASK_CONTINUOUS_FLAGS;
@@ -1083,7 +1083,7 @@ namespace com.renvolor.RFIDLibrary
             // A subcommand is signalled by bit 16 of flags, which goes out as the second flags
             // word; without a subcommand that bit is cleared so a caller cannot request one by
             // setting the flag alone.
-            flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
+            flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | (ulong)CAENRFIDLogicalSource.InventoryFlag.SUBCOMMAND : flags & ~(ulong)CAENRFIDLogicalSource.InventoryFlag.SUBCOMMAND;
             // Finds the highest 16-bit word of flags that is non-zero; only words up to that one
             // are sent. For example flags 0x0001_0009 gives sendAVP 1, so two flag AVPs go out,
             // 0x0009 then 0x0001.
@@ -1163,9 +1163,9 @@ namespace com.renvolor.RFIDLibrary
                 //we suppose that after a response to the command INVENTORY we have a list of framed tags, each of them with its relative RSSI 
 
                 CAENRFIDTagsArrayList = commbuf.getIDsAVPNew(GetSource(Source),
-                                                        singleptCycle, session,
-                                                        continuousCycle, continuousEvents,
-                                                        startEvent, abortEvent, endEvent, subCommand);
+                                                        compact, rssi,
+                                                        tidReading, xpc,
+                                                        pc, phase, frequency, subCommand);
 
                 // Tags are moved out of the list from the front so the returned array keeps the
                 // order the reader reported. If none were found the method returns null, not an
@@ -1235,16 +1235,16 @@ namespace com.renvolor.RFIDLibrary
                 int i;
                 Int16 packetID;
                 short packetLength = HEADER_SIZE;
-                bool session;
+                bool rssi;
                 bool framed;
                 bool continuous;
-                bool singleptCycle;
-                bool continuousCycle;
+                bool compact;
+                bool tidReading;
                 bool eventTrigger;
-                bool continuousEvents;
-                bool startEvent;
-                bool abortEvent;
-                bool endEvent;
+                bool xpc;
+                bool pc;
+                bool phase;
+                bool frequency;
 
                 // Added for support to C108 2.3.2-EPC2, 2.4.2
                 short MasklengthNumByte = MaskLength;
@@ -1260,21 +1260,21 @@ namespace com.renvolor.RFIDLibrary
                 }
                 // Added for support to C108 2.3.2-EPC2, 2.4.2
 
-                short tmp = (short)(flags & 0xffff);
-                session = (tmp & 1) == 1;
-                framed = (tmp & 2) == 2;
-                continuous = (tmp & 4) == 4;
-                singleptCycle = (tmp & 8) == 8;
-                continuousCycle = (tmp & 16) == 16;
-                eventTrigger = (tmp & 32) == 32;
-                continuousEvents = (tmp & 64) == 64;
-                startEvent = (tmp & 256) == 256;
-                abortEvent = (tmp & (1<<13)) == (1<<13);
-                endEvent = (tmp & (1<<14)) == (1<<14);
+                short lowFlags = (short)(flags & 0xffff);
+                rssi = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.RSSI) != 0;
+                framed = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.FRAMED) != 0;
+                continuous = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.CONTINUOUS) != 0;
+                compact = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.COMPACT) != 0;
+                tidReading = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.TID_READING) != 0;
+                eventTrigger = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.EVENT_TRIGGER) != 0;
+                xpc = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.XPC) != 0;
+                pc = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.PC) != 0;
+                phase = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.PHASE) != 0;
+                frequency = (lowFlags & (int)CAENRFIDLogicalSource.InventoryFlag.FREQUENCY) != 0;
 
-                // Single-point cycles, continuous mode and event triggering all need framed mode; any
+                // Compact replies, continuous mode and event triggering all need framed mode; any
                 // mix that breaks this returns false before anything is sent.
-                if (singleptCycle && !framed)
+                if (compact && !framed)
                 {
                     return false;
                 }
@@ -1308,7 +1308,7 @@ namespace com.renvolor.RFIDLibrary
                 packetLength += commbuf.AddDataAVP((short)AVPCommands.AVP_TAGID, Mask);
                 packetLength += commbuf.AddShortAVP((short)AVPCommands.AVP_TAGADDRESS, position);
 
-                flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | 0x00010000 : flags & 0xfffffffffffeffff;
+                flags = subCommand.CommandType != InventorySubCommand.SubCommandType.NONE ? flags | (ulong)CAENRFIDLogicalSource.InventoryFlag.SUBCOMMAND : flags & ~(ulong)CAENRFIDLogicalSource.InventoryFlag.SUBCOMMAND;
                 int sendAVP = int.MaxValue;
                 for (i = 3; i >= 0; i--)
                 {
@@ -1381,9 +1381,9 @@ namespace com.renvolor.RFIDLibrary
                 // instantiate the InventoryListener
                 inventoryListenerFunction = new InventoryListener(this, commbuf, GetSource(Source),
                                                                     packetID,
-                                                                    framed, session,
-                                                                    continuousCycle, singleptCycle,
-                                                                    continuousEvents, startEvent, abortEvent, endEvent,
+                                                                    framed, rssi,
+                                                                    tidReading, compact,
+                                                                    xpc, pc, phase, frequency,
                                                                     subCommand);
                 // run the background thread
                 threadInventoryListener = new Thread(new ThreadStart(inventoryListenerFunction.runThread));
@@ -1416,8 +1416,8 @@ namespace com.renvolor.RFIDLibrary
             Int16 packetID;
             short packetLength = HEADER_SIZE;
             ArrayList CAENRFIDTagsArrayList = new ArrayList();
-            bool falseVar = true;
-            bool framed = false;            
+            bool moreTags = true;
+            bool endOfData = false;            
             CAENRFIDTag[] CAENRFIDTagsArray = null;
 
             IOBuffer commbuf = new IOBuffer(m_data_provider);
@@ -1453,14 +1453,14 @@ namespace com.renvolor.RFIDLibrary
                 // Framed tags are read until one ends the frame or the parser throws. A throw only
                 // ends the loop, so a short or broken reply returns the tags gathered so far with
                 // no error.
-                while (falseVar)
+                while (moreTags)
                 {
                     try
                     {
                         CAENRFIDTag tag = commbuf.getFramedTag(GetSource(Source),
                                                          false, false, false,
                                                          false, false, false,
-                                                         false, out framed, out reason, InventorySubCommand.buildNoneSubCommand());
+                                                         false, out endOfData, out reason, InventorySubCommand.buildNoneSubCommand());
                         if(tag != null)
                             CAENRFIDTagsArrayList.Add(tag);
 
@@ -1470,9 +1470,9 @@ namespace com.renvolor.RFIDLibrary
                         break;
                     }
 
-                    if (framed == true)
+                    if (endOfData == true)
                     {
-                        falseVar = false;
+                        moreTags = false;
                     }
                 }
 
@@ -1510,8 +1510,8 @@ namespace com.renvolor.RFIDLibrary
             Int16 packetID;
             short packetLength = HEADER_SIZE;
             ArrayList CAENRFIDTagsArrayList = new ArrayList();
-            bool falseVar = true;
-            bool framed = false;
+            bool moreTags = true;
+            bool endOfData = false;
             CAENRFIDTag[] CAENRFIDTagsArray = null;
 
             IOBuffer commbuf = new IOBuffer(m_data_provider);
@@ -1550,14 +1550,14 @@ namespace com.renvolor.RFIDLibrary
             string reason = string.Empty;
             try
             {
-                while (falseVar)
+                while (moreTags)
                 {
                     try
                     {
                         CAENRFIDTag tag = commbuf.getFramedTag(GetSource(Source),
                                                         false, false, false,
                                                         false, false, false,
-                                                        false, out framed, out reason, InventorySubCommand.buildNoneSubCommand());
+                                                        false, out endOfData, out reason, InventorySubCommand.buildNoneSubCommand());
                         if (tag != null)
                             CAENRFIDTagsArrayList.Add(tag);
 
@@ -1567,9 +1567,9 @@ namespace com.renvolor.RFIDLibrary
                         break;
                     }
 
-                    if (framed == true)
+                    if (endOfData == true)
                     {
-                        falseVar = false;
+                        moreTags = false;
                     }
                 }
 
