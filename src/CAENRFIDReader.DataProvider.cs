@@ -9,8 +9,6 @@ using System.IO.Ports;
 using System.Net.Sockets;
 
 using com.renvolor.RFIDLibrary.Data;
-
-using Data = com.renvolor.RFIDLibrary.Data;
 using DateTimeHelper;
 
 #pragma warning disable 0169

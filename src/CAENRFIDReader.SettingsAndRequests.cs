@@ -14,7 +14,7 @@ namespace com.renvolor.RFIDLibrary {
     /// </summary>
     public partial class CAENRFIDReader : IDisposable {
 
-        #region Sled
+        #region IDS_SL900A
 
         /// <summary>
         /// Gets the calibration data.
@@ -125,7 +125,7 @@ namespace com.renvolor.RFIDLibrary {
             }
         }
 
-        #endregion Sled
+        #endregion IDS_SL900A
 
         #region RFMicron
 
