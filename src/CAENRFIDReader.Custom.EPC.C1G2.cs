@@ -21,20 +21,20 @@ namespace com.renvolor.RFIDLibrary
                 {
                     for (int i = 0; i < raw_tags.Length; i++)
                     {
-                        byte[] buffer;
-                        byte[] buffer2;
+                        byte[] tagId;
+                        byte[] brandId;
 
                         // Each ID is split so that its last BRAND_ID_LENGTH bytes become the brand
                         // identifier and everything before them becomes the new tag ID. An ID
                         // shorter than BRAND_ID_LENGTH makes this size negative and throws before
                         // any tag is built.
-                        buffer = new byte[raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
-                        buffer2 = new byte[CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
-                        Array.Copy(raw_tags[i].GetId(), buffer, raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
-                        Array.Copy(raw_tags[i].GetId(), raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH, buffer2, 0, CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
+                        tagId = new byte[raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
+                        brandId = new byte[CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
+                        Array.Copy(raw_tags[i].GetId(), tagId, raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
+                        Array.Copy(raw_tags[i].GetId(), raw_tags[i].GetLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH, brandId, 0, CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
                         // The remainder length is cast to short. Source and read point are carried
                         // over unchanged, so the split tag still reports where it was seen.
-                        CAENRFIDTag_NXP_UCODE8 item = new CAENRFIDTag_NXP_UCODE8(buffer, (short)buffer.Length, buffer2, raw_tags[i].GetSource(), raw_tags[i].GetReadPoint());
+                        CAENRFIDTag_NXP_UCODE8 item = new CAENRFIDTag_NXP_UCODE8(tagId, (short)tagId.Length, brandId, raw_tags[i].GetSource(), raw_tags[i].GetReadPoint());
                         list.Add(item);
                     }
                     // Null input and an empty array both give a null result rather than an empty
@@ -78,17 +78,17 @@ namespace com.renvolor.RFIDLibrary
                 {
                     for (int i = 0; i < notifications.Length; i++)
                     {
-                        byte[] buffer;
-                        byte[] buffer2;
+                        byte[] tagId;
+                        byte[] brandId;
 
                         // This uses the same split as for tags, but the length comes from
                         // getTagLength, not from the ID array. If the two disagree, the copy below
                         // throws.
-                        buffer = new byte[notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
-                        buffer2 = new byte[CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
-                        Array.Copy(notifications[i].getTagID(), buffer, notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
-                        Array.Copy(notifications[i].getTagID(), notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH, buffer2, 0, CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
-                        CAENRFIDTag_NXP_UCODE8 item = new CAENRFIDTag_NXP_UCODE8(buffer, (short)buffer.Length, buffer2, notifications[i].getTagSource(), notifications[i].getReadPoint());
+                        tagId = new byte[notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
+                        brandId = new byte[CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH];
+                        Array.Copy(notifications[i].getTagID(), tagId, notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
+                        Array.Copy(notifications[i].getTagID(), notifications[i].getTagLength() - CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH, brandId, 0, CAENRFIDTag_NXP_UCODE8.BRAND_ID_LENGTH);
+                        CAENRFIDTag_NXP_UCODE8 item = new CAENRFIDTag_NXP_UCODE8(tagId, (short)tagId.Length, brandId, notifications[i].getTagSource(), notifications[i].getReadPoint());
                         list.Add(item);
                     }
                     num = list.Count;
