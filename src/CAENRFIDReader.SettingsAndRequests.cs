@@ -1263,7 +1263,7 @@ namespace com.renvolor.RFIDLibrary {
             private IOBuffer mBuffer;
             // the pid of the packet
             private short HeaderID;
-            // the thread handle
+            // true while the listener's loop runs
             private bool loop;
 
             private InventorySubCommand subCommand;
@@ -1339,7 +1339,7 @@ namespace com.renvolor.RFIDLibrary {
             /// Gets the status of the inventory thread.
             /// </summary>
             /// <returns>True if the thread was evere launched and has not been stopped, false otherwise.</returns>
-            public bool MyThreadStatus {
+            public bool ThreadRunning {
                 // This stays false until runThread starts, and becomes false again once the end of
                 // inventory is seen.
                 get { return loop; }

@@ -543,14 +543,14 @@ namespace com.renvolor.RFIDLibrary
             /// </summary>
             /// <returns>list of CAENRFIDTag</returns>
             /// <exception cref="CAENRFIDException">CAENRFIDException</exception>
-            protected internal ArrayList getNotFramedTags(CAENRFIDLogicalSource LSource, bool rssi, bool TID, out bool rescod)
+            protected internal ArrayList getNotFramedTags(CAENRFIDLogicalSource LSource, bool rssi, bool TID, out bool statusOk)
             {
                 // Parses every tag in an answer that is already fully buffered, so unlike
                 // getFramedTag no packets are requested. The first record whose source name fails
                 // or does not match is taken as the status AVP.
                 int startPosition = 0;
                 int state = 0;
-                // Stays as this error text unless state 6 is reached, so rescod is false when the
+                // Stays as this error text unless state 6 is reached, so statusOk is false when the
                 // buffer ends without a status.
                 string status = "@ Communication Error [k761]";
                 string readPoint = "";
@@ -725,8 +725,8 @@ namespace com.renvolor.RFIDLibrary
                     }
                 }
                 // The tags already collected are returned even when the status is not OK; callers
-                // must check rescod.
-                rescod = status.Equals("Status_OK");
+                // must check statusOk.
+                statusOk = status.Equals("Status_OK");
                 return tags;
             }
 
